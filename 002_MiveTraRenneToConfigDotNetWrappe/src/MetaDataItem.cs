@@ -1,0 +1,54 @@
+using System;
+using MiveTra.RenneTo.Config.DotNetWrapper;
+using Module1 = global::DotNetWrapper.Module1;
+
+using HgError = MiveTra.RenneTo.Config.Library.IError;
+using HgId = MiveTra.RenneTo.Config.Library.Id;
+
+namespace MiveTra.RenneTo.Config.DotNetWrapper
+{   
+    /// <summary>
+    /// Wraps a native metadata item pointer. It has no finalizer, and disposal releases nothing
+    /// native.
+    /// </summary>
+    internal class MetaDataItem : IMetaDataItem, IDisposable
+    {
+        private unsafe Library.IMetaDataItem* _metaDataItemRef;
+
+        public unsafe MetaDataItem(Library.IMetaDataItem* metaDataItemRef)
+        {
+            _metaDataItemRef = metaDataItemRef;
+        }
+        
+        private void
+		ReleaseManagedResources()
+		{
+		}
+
+        /// <summary>
+        /// Disposing this wrapper neither clears nor frees the returned pointer.
+        /// </summary>
+        public unsafe Library.IMetaDataItem* GetMetaDataItemRef()
+        {
+            return _metaDataItemRef;
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                // Cleanup managed objects by calling their Dispose() methods.            
+                ReleaseManagedResources();
+            }
+        }
+        
+        /// <summary>
+		/// Dispose the Object, make sure it is destructed
+		/// </summary>
+		public void Dispose()
+		{
+			Dispose(true);
+            GC.SuppressFinalize(this);
+		}
+    }
+}

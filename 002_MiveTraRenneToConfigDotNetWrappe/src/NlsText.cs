@@ -1,0 +1,50 @@
+using System;
+using MiveTra.RenneTo.Config.DotNetWrapper;
+using Module1 = global::DotNetWrapper.Module1;
+
+using HgError = MiveTra.RenneTo.Config.Library.IError;
+using HgId = MiveTra.RenneTo.Config.Library.Id;
+
+namespace MiveTra.RenneTo.Config.DotNetWrapper
+{   
+    /// <summary>
+    /// Wraps a native localized text pointer. Dispose(bool) is empty, so disposing leaves the
+    /// native object untouched.
+    /// </summary>
+    internal class NlsText : INlsText, IDisposable
+    {
+        private unsafe Library.INlsText* _nlsTextRef;
+
+		private NlsText()
+        {
+        }
+                
+        /// <summary>
+        /// The pointer is stored without a null check.
+        /// </summary>
+        public unsafe NlsText(Library.INlsText* nlsTextRef) 
+        {
+            _nlsTextRef = nlsTextRef;
+        }
+
+        private void
+		ReleaseManagedResources()
+        {
+        }
+
+        public unsafe Library.INlsText* GetNlsTextRef() { return _nlsTextRef; }
+
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+
+        /// <summary>
+		/// Dispose the Object, make sure it is destructed
+		/// </summary>
+		public void Dispose()
+		{
+			Dispose(true);
+            GC.SuppressFinalize(this);
+		}
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+
+using MiveTra.RenneTo.Config.Library;
+
+
+namespace MiveTra.RenneTo.Config.DotNetWrapper
+{
+    /// <summary>
+    /// Holds a native global description pointer without owning it. Dispose releases nothing, so
+    /// the pointer must stay valid while this wrapper is in use.
+    /// </summary>
+    internal class GlobalDescription : IGlobalDescription, IDisposable
+    {
+        #region member
+
+        // unmanaged reference
+        unsafe Library.IGlobalDescription* _globalDescriptionRef;
+
+        #endregion
+
+        #region construction
+
+        /// <summary>
+        /// Private, so a wrapper can only be built from a native pointer.
+        /// </summary>
+        private GlobalDescription()
+        { }
+
+        unsafe public GlobalDescription(Library.IGlobalDescription* globalDescriptionRef)
+        {
+            _globalDescriptionRef = globalDescriptionRef;
+        }
+
+        #endregion
+
+        #region destruction
+
+        // deconstruction
+        private unsafe void ReallyDelete()
+        {
+
+        }
+
+        #endregion
+
+        #region helpers
+
+        #endregion
+
+        #region IDispose
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                // get rid of managed resources (call Dispose on member variables here)
+                ReallyDelete();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+        #endregion
+
+    }
+}

@@ -1,0 +1,14 @@
+namespace MiveTra.Base.ListBase
+{
+  internal enum InternalLockingAction
+  {
+    /// <summary>
+    /// TryLock
+    /// </summary>
+    TryLock,
+    /// <summary>
+    /// Unlock
+    /// </summary>
+    Unlock
+  }
+}

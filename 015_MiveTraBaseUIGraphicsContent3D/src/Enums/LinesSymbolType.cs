@@ -1,0 +1,23 @@
+namespace MiveTra.Base.UI.Graphics.Content3D.Enums
+{
+    /// <summary>
+    /// Contains the different line symbols.
+    /// </summary>
+    public enum LinesSymbolType
+    {
+        /// <summary>
+        /// No line symbol.
+        /// </summary>
+        None = 0,
+
+        /// <summary>
+        /// Cross line symbol.
+        /// </summary>
+        Cross,
+        
+        /// <summary>
+        /// Plus (shape) line symbol.
+        /// </summary>
+        Plus
+    }
+}

@@ -1,0 +1,62 @@
+#region Using directives
+
+using System.Collections.Generic;
+using MiveTra.Base.UI.Graphics.Content3D.Model3D;
+using MiveTra.Base.UI.Graphics.Content3D.Model3D.Positioning;
+using MiveTra.Base.UI.Graphics.Viewer3D.ModelVisualContent3D;
+
+#endregion
+
+namespace MiveTra.Base.UI.Graphics.Viewer3D.Mapper
+{
+    /// <summary>
+    /// Class for generation of cuboid Object3D instances
+    /// </summary>
+    public class CuboidObject3DGenerator : Object3DGeneratorBase
+    {
+        #region Methods
+        
+        /// <summary>
+        /// Components that are not cuboids return null so that other generators can handle them.
+        /// </summary>
+        public override Object3D GenerateVisualObjectFromComponent3D(Component3DBase component3D, TransformationCollection transformationGroup)
+        {
+            var cuboid = component3D as CuboidComponent;
+            if (cuboid != null)
+            {
+                return ConvertCuboidToObject3D(cuboid, transformationGroup);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Converts the cuboid to object3 d.
+        /// </summary>
+        /// <param name="cuboid">The cuboid.</param>
+        /// <param name="transformationGroup">The transformation group.</param>
+        /// <returns></returns>
+        private static Object3D ConvertCuboidToObject3D(CuboidComponent cuboid, IEnumerable<Transformation> transformationGroup)
+        {
+            // The supplied transformations are added to the cuboid itself, which changes it. The
+            // Contains check stops repeated generation from adding the same transformation twice.
+            foreach (var transformation in transformationGroup)
+            {
+                if (!cuboid.TransformationGroup.Contains(transformation))
+                {
+                    cuboid.TransformationGroup.Add(transformation);
+                }
+            }
+            // The transform is built from the cuboid's full list, its own transformations followed
+            // by any added ones, in that order.
+            var cuboidObject3D = new GeneratedCuboidObject3D(
+                Helper.TransformationHelper.ConvertModelTransformationsToTransform3DGroup(
+                    cuboid.TransformationGroup), cuboid);
+            // Content is loaded before the object is returned, so the caller receives an object
+            // that is ready to display.
+            cuboidObject3D.LoadContent();
+            return cuboidObject3D;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,26 @@
+namespace MiveTra.Connectors.Framework.Diagnose.Contracts {
+  /// <summary>
+  /// Represents a causemodifier.
+  /// </summary>
+  public enum CauseModifier {
+    /// <summary>
+    /// The cause is got.
+    /// </summary>
+    Get,
+
+    /// <summary>
+    /// The cause is created.
+    /// </summary>
+    Create,
+
+    /// <summary>
+    /// The cause is modified.
+    /// </summary>
+    Modify,
+
+    /// <summary>
+    /// The cause is deleted.
+    /// </summary>
+    Delete
+  }
+}

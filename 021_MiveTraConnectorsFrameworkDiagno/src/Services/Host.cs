@@ -1,0 +1,72 @@
+using System;
+using System.ServiceModel;
+using MiveTra.Base.Logging;
+using MiveTra.Base.Services;
+
+namespace MiveTra.Connectors.Framework.Diagnose.Services
+{
+	internal class Host : IDisposable
+	{
+		#region Private
+
+		private static readonly ILogger _Logger = LogManager.GetLogger(typeof(Host));
+
+		private ServiceHostWithTag<MessageManager> _ServiceHost;
+
+		#endregion
+
+		internal void Start(MessageManager messageManager, string appName, string instanceId)
+		{
+			ServiceHostHelper.LockServiceHostPortSelector(() => StartInternal(messageManager, appName, instanceId));
+		}
+
+		private void StartInternal(MessageManager messageManager, string appName, string instanceId)
+		{
+			_ServiceHost = new ServiceHostWithTag<MessageManager>(messageManager, typeof(Service), ServiceHostHelper.ServiceHostBaseAddress(appName));
+			var binding = ServiceHostHelper.DefaultBindingHighQuotas(BindingTimeouts.HostTimeouts);
+			_ServiceHost.AddServiceEndpoint(typeof(Contracts.IJournal), binding, "Journal");
+			_ServiceHost.AddServiceEndpoint(typeof(Contracts.IDiagnose), binding, "Diagnose");
+			// Runs after both endpoints are added so that Journal and Diagnose are both made
+			// discoverable.
+			DiscoveryHelper.AddDiscoveryToAllEndpoints(_ServiceHost, appName, instanceId);
+			ServiceHostHelper.AddHighServiceThrottlingBehavior(_ServiceHost);
+			// Endpoints, discovery and throttling must all be added before Open, because an opened
+			// host's description can no longer change.
+			_ServiceHost.Open();
+			_Logger.Debug("Open");
+		}
+
+		internal void Close()
+		{
+			_Logger.Debug("Close");
+			Dispose();
+		}
+
+		#region IDisposable Members
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+
+		#endregion
+
+		#region protected
+
+		protected virtual void Dispose(bool disposing)
+		{
+			if (disposing && _ServiceHost != null)
+			{
+				// An already closed host is left as it is, so repeated Dispose calls do nothing.
+				if (_ServiceHost.State != CommunicationState.Closed)
+				{
+					_ServiceHost.Close(TimeSpan.FromSeconds(1));
+					_ServiceHost = null;
+				}
+			}
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,12 @@
+namespace MiveTra.Base.Communication.Distributed.Castle.DynamicProxy.Contributors
+{
+	using System.Reflection;
+
+	using MiveTra.Base.Communication.Distributed.Castle.DynamicProxy.Generators.Emitters;
+	using MiveTra.Base.Communication.Distributed.Castle.DynamicProxy.Generators.Emitters.SimpleAST;
+
+	/// <summary>
+	/// Yields the reference holding the target object used when emitting calls to method.
+	/// </summary>
+	internal delegate Reference GetTargetReferenceDelegate(ClassEmitter @class, MethodInfo method);
+}
