@@ -1,4 +1,5 @@
 using System;
+using MiveTra.RenneTo.Config.Library;
 using System.Runtime.ExceptionServices;
 
 namespace MiveTra.RenneTo.Config.DotNetWrapper
@@ -38,6 +39,11 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 				}
 			}
 		}
+
+        public uint Value
+        {
+            get { return uint.Parse(A.Raw ?? "0", System.Globalization.CultureInfo.InvariantCulture); }
+        }
 
         ~AutoIndexAttribute()
         {

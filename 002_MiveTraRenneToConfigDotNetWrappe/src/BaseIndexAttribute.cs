@@ -1,4 +1,5 @@
 using System;
+using MiveTra.RenneTo.Config.Library;
 using System.Runtime.ExceptionServices;
 
 namespace MiveTra.RenneTo.Config.DotNetWrapper
@@ -36,6 +37,11 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
                     base.Dispose(true);
                 }
             }
+        }
+
+        public int Value
+        {
+            get { return int.Parse(A.Raw ?? "0", System.Globalization.CultureInfo.InvariantCulture); }
         }
 
         ~BaseIndexAttribute()

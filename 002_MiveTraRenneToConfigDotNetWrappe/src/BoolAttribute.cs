@@ -1,4 +1,5 @@
 using System;
+using MiveTra.RenneTo.Config.Library;
 using System.Runtime.ExceptionServices;
 
 namespace MiveTra.RenneTo.Config.DotNetWrapper
@@ -36,6 +37,12 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
                     base.Dispose(true);
                 }
             }
+        }
+
+        public bool Value
+        {
+            get { return A.Raw == "true" || A.Raw == "1"; }
+            set { SetRaw(value ? "true" : "false"); }
         }
 
         ~BoolAttribute()

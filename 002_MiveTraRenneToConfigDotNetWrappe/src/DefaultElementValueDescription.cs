@@ -1,4 +1,5 @@
 using System;
+using MiveTra.RenneTo.Config.Library;
 using System.Runtime.InteropServices;
 
 namespace MiveTra.RenneTo.Config.DotNetWrapper
@@ -32,6 +33,21 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 
 
         #region implementation of IDefaultElementValueDescription
+
+        private CfgDefaultElementValueDescription X
+        {
+            get { unsafe { return Native.Target<CfgDefaultElementValueDescription>(_defaultElementValueDescriptionRef); } }
+        }
+
+        public string Name
+        {
+            get { return X.Name; }
+        }
+
+        public string Value
+        {
+            get { return X.Value; }
+        }
 
         #endregion
 

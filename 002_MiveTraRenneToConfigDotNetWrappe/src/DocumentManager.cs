@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using MiveTra.RenneTo.Config.Library;
 
 namespace MiveTra.RenneTo.Config.DotNetWrapper
 {
@@ -48,6 +50,240 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 
 
         #region implementation of IDocumentManager
+
+        private CfgManager M
+        {
+            get { unsafe { return Native.Target<CfgManager>(_documentManagerRef); } }
+        }
+
+        public ValidationState ValidationState
+        {
+            get { return DotNetHelper.ConvertValidationState(M.State); }
+        }
+
+        public IEnumerable<IValidationInfo> ValidationInfo
+        {
+            get { return Wrap.List(M.Infos, Wrap.ValidationInfo); }
+        }
+
+        public IEnumerable<IDocument> Documents
+        {
+            get { return Wrap.List(M.Documents, Wrap.Document); }
+        }
+
+        public IEnumerable<IDocumentDescription> DocumentDescriptions
+        {
+            get { return Wrap.List(M.Descriptions, Wrap.DocumentDescription); }
+        }
+
+        public IHeader Header
+        {
+            get { unsafe { return new Header(Native.P<Library.IHeader>(M.Header)); } }
+        }
+
+        public IDocument CreateDocument()
+        {
+            return Wrap.Document(M.CreateDocument());
+        }
+
+        public void Read(bool readDocumentDescriptions)
+        {
+            M.Read(readDocumentDescriptions);
+        }
+
+        public void Read()
+        {
+            M.Read(true);
+        }
+
+        public void Write()
+        {
+            M.Write();
+        }
+
+        public string ExportToStandardXml(bool exportCommentedOutElements)
+        {
+            return M.Export(exportCommentedOutElements);
+        }
+
+        public void ImportFromStandardXml(string xmlString)
+        {
+            M.Import(xmlString);
+        }
+
+        public string FileName
+        {
+            get { return M.FileName; }
+            set { M.FileName = value; }
+        }
+
+        public bool IncludeDocumentDescriptionsInFile
+        {
+            get { return M.IncludeDescriptionsInFile; }
+            set { M.IncludeDescriptionsInFile = value; }
+        }
+
+        public void AddDocumentDescription(IDocumentDescription documentDescription)
+        {
+            var description = Wrap.DocumentDescription(documentDescription);
+            if (description != null && !M.Descriptions.Contains(description))
+            {
+                M.Descriptions.Add(description);
+            }
+        }
+
+        public void AddDocumentDescription(string filename)
+        {
+            M.AddDescriptionFile(filename);
+        }
+
+        public void RemoveDocumentDescription(IDocumentDescription documentDescription)
+        {
+            M.Descriptions.Remove(Wrap.DocumentDescription(documentDescription));
+        }
+
+        public IEnumerable<IValidation> FindValidationsByValidationState(ValidationState validationState)
+        {
+            return Wrap.List(M.FindByState(DotNetHelper.ConvertValidationState(validationState)), Wrap.Validation);
+        }
+
+        public bool CanUndo()
+        {
+            return M.CanUndo;
+        }
+
+        public bool CanRedo()
+        {
+            return M.CanRedo;
+        }
+
+        public void Undo()
+        {
+            M.Undo();
+        }
+
+        public void Redo()
+        {
+            M.Redo();
+        }
+
+        public bool Changed
+        {
+            get { return M.Changed; }
+            set { M.Changed = value; }
+        }
+
+        public bool AutoGenerateEnabled
+        {
+            get { return M.AutoGenerate; }
+            set { M.AutoGenerate = value; }
+        }
+
+        public void Generate()
+        {
+            M.Generate();
+        }
+
+        public bool AutoValidateEnabled
+        {
+            get { return M.AutoValidate; }
+            set { M.AutoValidate = value; }
+        }
+
+        public void Validate()
+        {
+            M.Validate();
+        }
+
+        public IDocumentPart Copy(IElement element)
+        {
+            return Wrap.DocumentPart(M.Copy(Wrap.Elements(new[] { element })));
+        }
+
+        public IDocumentPart Copy(IEnumerable<IElement> elements)
+        {
+            return Wrap.DocumentPart(M.Copy(Wrap.Elements(elements)));
+        }
+
+        public IDocumentPart Cut(IElement element)
+        {
+            return Wrap.DocumentPart(M.Cut(Wrap.Elements(new[] { element })));
+        }
+
+        public IDocumentPart Cut(IEnumerable<IElement> elements)
+        {
+            return Wrap.DocumentPart(M.Cut(Wrap.Elements(elements)));
+        }
+
+        public IDocumentPart FromXml(string xmlString)
+        {
+            return Wrap.DocumentPart(M.FromXml(xmlString));
+        }
+
+        public void AddDocumentDescriptionFromXmlString(string xmlDocumentDescriptionString)
+        {
+            M.AddDescriptionXml(xmlDocumentDescriptionString);
+        }
+
+        public bool AutoResolveLinkAttributesEnabled
+        {
+            get { return M.AutoResolveLinks; }
+            set { M.AutoResolveLinks = value; }
+        }
+
+        public void ResolveLinkAttributes()
+        {
+            M.ResolveLinks();
+        }
+
+        public bool UndoRedoEnabled
+        {
+            get { return M.UndoRedoEnabled; }
+            set { M.UndoRedoEnabled = value; }
+        }
+
+        public bool LogEnabled
+        {
+            get { return M.LogEnabled; }
+            set { M.LogEnabled = value; }
+        }
+
+        public void RemoveAllDocumentChanges()
+        {
+            M.RemoveAllChanges();
+        }
+
+        public bool CommentEnabled
+        {
+            get { return M.CommentEnabled; }
+            set { M.CommentEnabled = value; }
+        }
+
+        public void RemoveAllComments()
+        {
+            M.RemoveAllComments();
+        }
+
+        public bool RecordingEnabled
+        {
+            get { return M.RecordingEnabled; }
+            set { M.RecordingEnabled = value; }
+        }
+
+        public IRecordingSet CreateRecordingSet()
+        {
+            return Wrap.RecordingSet(M.CreateRecordingSet());
+        }
+
+        public void RemoveRecordingSet(IRecordingSet recordingSet)
+        {
+            M.RecordingSets.Remove(Wrap.RecordingSet(recordingSet));
+        }
+
+        public IEnumerable<INlsTextError> CheckNlsTexts()
+        {
+            return Wrap.List(M.CheckNlsTexts(), Wrap.NlsTextError);
+        }
 
         #endregion
 

@@ -15,7 +15,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 		OkState,
 		WarningState,
 		ErrorState,
-		NoState
+		NoState,
+		Valid = OkState,
+		Invalid = ErrorState
     };
 
     public enum InsertCategoryEnum : int
@@ -45,7 +47,8 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 		/// reads as Error.
 		/// </summary>
 		Error      = 0,
-		Fatal      = 1
+		Fatal      = 1,
+		RuntimeError = Fatal
     };
 
 	/// <summary>
@@ -94,13 +97,15 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 	public enum EnumType : int
 	{
 		NameType,
-		NlsType
+		NlsType,
+		IndexType
 	}
 
 	public enum AttributeTypeEnum : int
 	{
 		Required,
-		Optional
+		Optional,
+		Undefined
 	}
 
 	public enum PermissionTypeEnum : int
@@ -113,7 +118,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 	{
 		Default,
 		Invisible,
-		TreeText
+		TreeText,
+		ReadOnly,
+		Undefined
 	}
 
 	public interface INlsText

@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.Runtime.InteropServices;
+using MiveTra.RenneTo.Config.Library;
 
 namespace MiveTra.RenneTo.Config.DotNetWrapper
 {
@@ -51,6 +53,21 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
             _container = container;
 
             return;
+        }
+        //------------------------------------------------------------------------------
+        private CfgAppendable D
+        {
+            get { unsafe { return Native.Target<CfgAppendable>(_appendableElementDescriptionRef); } }
+        }
+
+        public IElementDescription ElementDescription
+        {
+            get { return Wrap.ElementDescription(D.Element); }
+        }
+
+        public INamedDefaultElementDescription NamedDefaultElementDescription
+        {
+            get { return Wrap.NamedDefaultElementDescription(D.NamedDefault); }
         }
         //------------------------------------------------------------------------------
         protected virtual void Dispose(bool fromSourceCode)
@@ -128,6 +145,76 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
             }
         }
         //------------------------------------------------------------------------------
+        private CfgElementDescription D
+        {
+            get { unsafe { return Native.Target<CfgElementDescription>(_elementDescriptionRef); } }
+        }
+
+        public string Name
+        {
+            get { return D.Name; }
+        }
+
+        public System.Collections.Generic.IEnumerable<string> Submodels
+        {
+            get { return new System.Collections.Generic.List<string>(D.Submodels); }
+        }
+
+        public InsertCategoryEnum InsertCategory
+        {
+            get { return unmanagedInsertCategoryToManagedInsertCategory(D.InsertCategory); }
+        }
+
+        public string DescriptionId
+        {
+            get { return D.DescriptionId; }
+        }
+
+        public string ResolvedDescriptionId
+        {
+            get { return D.ResolvedDescriptionId; }
+        }
+
+        public string Comment
+        {
+            get { return D.Comment; }
+        }
+
+        public string LargeImage
+        {
+            get { return D.LargeImage; }
+        }
+
+        public string SmallImage
+        {
+            get { return D.SmallImage; }
+        }
+
+        public System.Collections.Generic.IEnumerable<IAttributeDescription> AttributeDescriptions
+        {
+            get { return Wrap.List(D.Attributes, Wrap.AttributeDescription); }
+        }
+
+        public System.Collections.Generic.IEnumerable<IBaseElementDescription> BaseElementDescriptions
+        {
+            get { unsafe { return Wrap.List(D.Bases, b => (IBaseElementDescription)new BaseElementDescription(Native.P<MiveTra.RenneTo.Config.Library.IBaseElementDescription>(b))); } }
+        }
+
+        public bool IsDerivedFrom(string @base)
+        {
+            return D.IsDerivedFrom(@base);
+        }
+
+        public System.Collections.Generic.IEnumerable<IChildElementDescription> ChildElementDescriptions
+        {
+            get { return Wrap.List(D.Children, Wrap.ChildElementDescription); }
+        }
+
+        public System.Collections.Generic.IEnumerable<ISetDescription> SetDescriptions
+        {
+            get { unsafe { return Wrap.List(D.Sets, s => (ISetDescription)new SetDescription(Native.P<MiveTra.RenneTo.Config.Library.ISetDescription>(s))); } }
+        }
+        //------------------------------------------------------------------------------
         protected virtual void Dispose(bool fromSourceCode)
         {
             // No managed references are held, so there is nothing to release on either path.
@@ -164,6 +251,26 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
         {
 
             return;
+        }
+        //------------------------------------------------------------------------------
+        private CfgNamedDefaultElementDescription D
+        {
+            get { unsafe { return Native.Target<CfgNamedDefaultElementDescription>(_namedDefaultElementDescriptionRef); } }
+        }
+
+        public string Name
+        {
+            get { return D.Name; }
+        }
+
+        public System.Collections.Generic.IEnumerable<IDefaultElementValueDescription> DefaultElementValueDescriptions
+        {
+            get { return Wrap.List(D.Values, Wrap.DefaultElementValueDescription); }
+        }
+
+        public System.Collections.Generic.IEnumerable<IDefaultElementDescription> DefaultElementDescriptions
+        {
+            get { return Wrap.List(D.Defaults, Wrap.DefaultElementDescription); }
         }
         //------------------------------------------------------------------------------
         protected virtual void Dispose(bool fromSourceCode)
@@ -210,6 +317,65 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
             return _attributeRef;
         }
         //------------------------------------------------------------------------------
+        /// <summary>The engine attribute behind this wrapper (shared by the typed attribute classes).</summary>
+        internal CfgAttribute A
+        {
+            get { unsafe { return Native.Target<CfgAttribute>(_attributeRef); } }
+        }
+
+        /// <summary>Sets the raw value through the manager, so the edit enters undo, log and recording.</summary>
+        internal void SetRaw(string raw)
+        {
+            var a = A;
+            a.Mgr.SetAttribute(a.Owner, a, a.Name, raw);
+        }
+
+        public ValidationState ValidationState
+        {
+            get { return DotNetHelper.ConvertValidationState(A.State); }
+        }
+
+        public System.Collections.Generic.IEnumerable<IValidationInfo> ValidationInfo
+        {
+            get { return Wrap.List(A.Infos, Wrap.ValidationInfo); }
+        }
+
+        public string Name
+        {
+            get { return A.Name; }
+        }
+
+        public string ResolvedValueAsString
+        {
+            get { return A.Resolved; }
+        }
+
+        public string RawValueAsString
+        {
+            get { return A.Raw; }
+            set { SetRaw(value ?? string.Empty); }
+        }
+
+        public IElement OwnerElement
+        {
+            get { return Wrap.Element(A.Owner); }
+        }
+
+        public IAttributeDescription AttributeDescription
+        {
+            get { return Wrap.AttributeDescription(A.Description); }
+        }
+
+        public string CreateAbsoluteXPath()
+        {
+            return CfgXPath.Absolute(A);
+        }
+
+        public void Clear()
+        {
+            SetRaw(null);
+        }
+        //------------------------------------------------------------------------------
         protected virtual void Dispose(bool fromSourceCode)
         {
             return;
@@ -251,6 +417,263 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
         {
             // Returns the stored pointer as is, with no null or disposal check.
             return _elementRef;
+        }
+        //------------------------------------------------------------------------------
+        private CfgElement E
+        {
+            get { unsafe { return Native.Target<CfgElement>(_elementRef); } }
+        }
+
+        private CfgManager M
+        {
+            get { return E.Mgr; }
+        }
+
+        public ValidationState ValidationState
+        {
+            get { return DotNetHelper.ConvertValidationState(E.State); }
+        }
+
+        public System.Collections.Generic.IEnumerable<IValidationInfo> ValidationInfo
+        {
+            get { return Wrap.List(E.Infos, Wrap.ValidationInfo); }
+        }
+
+        public string Name
+        {
+            get { return E.Name; }
+        }
+
+        public System.Collections.Generic.IEnumerable<IAttribute> Attributes
+        {
+            get { return Wrap.List(E.Attributes.Where(a => a.Raw != null), Wrap.Attribute); }
+        }
+
+        public IAttribute GetAttribute(string attributeName)
+        {
+            var a = E.FindAttribute(attributeName);
+            return a == null || a.Raw == null ? null : Wrap.Attribute(a);
+        }
+
+        public IAttribute SetAttributeRawValue(string attributeName, string attributeRawValue)
+        {
+            return Wrap.Attribute(M.SetAttribute(E, null, attributeName, attributeRawValue ?? string.Empty));
+        }
+
+        public IDocument Document
+        {
+            get { return Wrap.Document(E.Document); }
+        }
+
+        public IElement ParentElement
+        {
+            get { return Wrap.Element(E.Parent); }
+        }
+
+        public System.Collections.Generic.IEnumerable<IElement> ChildElements
+        {
+            get { return Wrap.List(E.Children, Wrap.Element); }
+        }
+
+        public IElement PreviousSiblingElement
+        {
+            get
+            {
+                var siblings = E.Siblings;
+                int index = siblings.IndexOf(E);
+                return index > 0 ? Wrap.Element(siblings[index - 1]) : null;
+            }
+        }
+
+        public IElement NextSiblingElement
+        {
+            get
+            {
+                var siblings = E.Siblings;
+                int index = siblings.IndexOf(E);
+                return index >= 0 && index + 1 < siblings.Count ? Wrap.Element(siblings[index + 1]) : null;
+            }
+        }
+
+        public IElement SelectElement(string xpath)
+        {
+            return Wrap.Element(CfgXPath.Select(M, E.Document, E, xpath).OfType<CfgElement>().FirstOrDefault());
+        }
+
+        public System.Collections.Generic.IEnumerable<IElement> SelectElements(string xpath)
+        {
+            return Wrap.List(CfgXPath.Select(M, E.Document, E, xpath).OfType<CfgElement>(), Wrap.Element);
+        }
+
+        public IAttribute SelectAttribute(string xpath)
+        {
+            return Wrap.Attribute(CfgXPath.Select(M, E.Document, E, xpath).OfType<CfgAttribute>().FirstOrDefault());
+        }
+
+        public System.Collections.Generic.IEnumerable<IAttribute> SelectAttributes(string xpath)
+        {
+            return Wrap.List(CfgXPath.Select(M, E.Document, E, xpath).OfType<CfgAttribute>(), Wrap.Attribute);
+        }
+
+        public System.Collections.Generic.IEnumerable<IAttribute> SelectPossibleAttributes(string xpath)
+        {
+            return Wrap.List(CfgXPath.SelectPossible(M, E.Document, E, xpath), Wrap.Attribute);
+        }
+
+        public IElementDescription ElementDescription
+        {
+            get { return Wrap.ElementDescription(E.Description); }
+        }
+
+        public System.Collections.Generic.IEnumerable<IMetaData> MetaDatas
+        {
+            get { return Wrap.List(E.MetaDatas, Wrap.MetaData); }
+        }
+
+        public bool CommentedOut
+        {
+            get { return E.CommentedOut; }
+            set { M.SetCommentedOut(E, value); }
+        }
+
+        public string CreateAbsoluteXPath()
+        {
+            return CfgXPath.Absolute(E);
+        }
+
+        public string CreateRelativeXPath(IAttribute attribute)
+        {
+            var a = Wrap.Attribute(attribute);
+            return CfgXPath.Relative(E, a.Owner) + "/@" + a.Name;
+        }
+
+        public string CreateRelativeXPath(IElement element)
+        {
+            return CfgXPath.Relative(E, Wrap.Element(element));
+        }
+
+        public System.Collections.Generic.IEnumerable<IAppendableElementDescription> GetAppendableElementDescriptions(bool resolveAbstractElements)
+        {
+            return Wrap.List(M.Appendables(E.Document, E, resolveAbstractElements, false), Wrap.Appendable);
+        }
+
+        public System.Collections.Generic.IEnumerable<IAppendableElementDescription> GetAppendableElementDescriptions()
+        {
+            return GetAppendableElementDescriptions(true);
+        }
+
+        public System.Collections.Generic.IEnumerable<IAppendableElementDescription> GetAppendableElementDescriptionsWithMinMaxCheck(bool resolveAbstractElements)
+        {
+            return Wrap.List(M.Appendables(E.Document, E, resolveAbstractElements, true), Wrap.Appendable);
+        }
+
+        public System.Collections.Generic.IEnumerable<IAppendableElementDescription> GetAppendableElementDescriptionsWithMinMaxCheck()
+        {
+            return GetAppendableElementDescriptionsWithMinMaxCheck(true);
+        }
+
+        public System.Collections.Generic.IEnumerable<IElementDescription> GetDerivedElementDescriptions()
+        {
+            var description = E.Description;
+            return Wrap.List(description == null ? Enumerable.Empty<CfgElementDescription>() : description.Derived(), Wrap.ElementDescription);
+        }
+
+        public IElement AddElement(IAppendableElementDescription appendableElementDescription, IElement previousSiblingElement)
+        {
+            return Wrap.Element(M.AddElement(E.Document, E, Wrap.Appendable(appendableElementDescription), Wrap.Element(previousSiblingElement), false));
+        }
+
+        public IElement AddElement(IAppendableElementDescription appendableElementDescription)
+        {
+            return Wrap.Element(M.AddElement(E.Document, E, Wrap.Appendable(appendableElementDescription), null, true));
+        }
+
+        public void RemoveElement(IElement element)
+        {
+            var child = Wrap.Element(element);
+            if (child != null && child.Parent == E)
+            {
+                M.RemoveElement(child);
+            }
+        }
+
+        public IElement ReplaceElement(IElement childElement, IElement newChildElement)
+        {
+            return Wrap.Element(M.ReplaceElement(Wrap.Element(childElement), Wrap.Element(newChildElement)));
+        }
+
+        public IElement ReplaceElement(IElement childElement, IAppendableElementDescription appendableElementDescription, bool keepExistingChildElements)
+        {
+            return Wrap.Element(M.ReplaceElement(Wrap.Element(childElement), Wrap.Appendable(appendableElementDescription), keepExistingChildElements));
+        }
+
+        public IElement ReplaceAbstractElement(IElement abstractElement, IElementDescription newElementDescription)
+        {
+            return Wrap.Element(M.ReplaceAbstractElement(Wrap.Element(abstractElement), Wrap.ElementDescription(newElementDescription)));
+        }
+
+        public void MoveElement(IElement moveElement, IElement newPreviousSiblingElement)
+        {
+            M.MoveElement(Wrap.Element(moveElement), Wrap.Element(newPreviousSiblingElement));
+        }
+
+        public IMetaData AddMetaData(string name, string origin)
+        {
+            var e = E;
+            var metaData = new CfgMetaData { Mgr = M, Owner = e, Name = name, Origin = origin };
+            M.EditMetaData(e, metaData, null, () => e.MetaDatas.Add(metaData));
+            return Wrap.MetaData(metaData);
+        }
+
+        public void RemoveMetaData(IMetaData metaData)
+        {
+            var e = E;
+            var m = Wrap.MetaData(metaData);
+            if (m != null && e.MetaDatas.Contains(m))
+            {
+                M.EditMetaData(e, m, null, () => e.MetaDatas.Remove(m));
+            }
+        }
+
+        public System.Collections.Generic.IEnumerable<IElement> Paste(IDocumentPart documentPart, IElement previousSiblingElement)
+        {
+            return Wrap.List(M.Paste(E.Document, E, Wrap.DocumentPart(documentPart), Wrap.Element(previousSiblingElement)), Wrap.Element);
+        }
+
+        public System.Collections.Generic.IEnumerable<IElement> Paste(IDocumentPart documentPart)
+        {
+            return Wrap.List(M.Paste(E.Document, E, Wrap.DocumentPart(documentPart), null), Wrap.Element);
+        }
+
+        public System.Collections.Generic.IEnumerable<string> GetElementDescriptionNamesWithTooManyChildElements()
+        {
+            var description = E.Description;
+            if (description == null)
+            {
+                return new System.Collections.Generic.List<string>();
+            }
+            return description.Children
+                .Where(cd => cd.MaxOccurs != CfgChildElementDescription.Unbounded && E.Children.Count(c => !c.CommentedOut && M.Matches(c, cd)) > cd.MaxOccurs)
+                .Select(cd => cd.Name).ToList();
+        }
+
+        public System.Collections.Generic.IEnumerable<IElement> GetChildElementsForElementDescriptionName(string name)
+        {
+            return Wrap.List(E.Children.Where(c => c.LocalName == name || (c.Description != null && c.Description.IsDerivedFrom(name))), Wrap.Element);
+        }
+
+        public bool HasDocumentChanges
+        {
+            get { return E.Document != null && E.Document.Changes.Any(c => c.Source.OrgXPath == CfgXPath.Absolute(E)); }
+        }
+
+        public System.Collections.Generic.IEnumerable<IDocumentChange> DocumentChanges
+        {
+            get
+            {
+                string path = CfgXPath.Absolute(E);
+                return Wrap.List(E.Document == null ? Enumerable.Empty<CfgDocumentChange>() : E.Document.Changes.Where(c => c.Source.OrgXPath == path), Wrap.DocumentChange);
+            }
         }
         //------------------------------------------------------------------------------
         protected virtual void Dispose(bool fromSourceCode)
@@ -417,6 +840,91 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
             }
         }
         //------------------------------------------------------------------------------
+        private CfgAttributeDescription D
+        {
+            get { unsafe { return Native.Target<CfgAttributeDescription>(_attributeDescriptionRef); } }
+        }
+
+        public string Name { get { return D.Name; } }
+
+        public string DefaultValue { get { return D.Text("DefaultValue"); } }
+
+        public string ValidationExpression { get { return D.Text("ValidationExpression"); } }
+
+        public ValueTypeEnum ValueType
+        {
+            get { return unmanagedValueTypeToManagedValueType((MiveTra.RenneTo.Config.Library.IAttributeDescription.ValueType)(int)D.ValueType); }
+        }
+
+        public ValidationTypeEnum ValidationType
+        {
+            get { return unmanagedValidationTypeToManagedValidationType((MiveTra.RenneTo.Config.Library.IAttributeDescription.ValidationType)((int)D.ValidationType - 1)); }
+        }
+
+        public AttributeTypeEnum AttributeType
+        {
+            get { return unmanagedAttributTypeToManagedAttributeType((MiveTra.RenneTo.Config.Library.IAttributeDescription.AttributeType)(int)D.AttributeType); }
+        }
+
+        public PermissionTypeEnum PermissionType
+        {
+            get { return unmanagedPermissionTypeToManagedPermissionType((MiveTra.RenneTo.Config.Library.IAttributeDescription.PermissionType)(int)D.PermissionType); }
+        }
+
+        public PresentationTypeEnum PresentationType
+        {
+            get
+            {
+                switch (D.PresentationType)
+                {
+                    case PresentationTypeEnum.Default:
+                        return unmanagedPresentationTypeToManagedPresentationType(MiveTra.RenneTo.Config.Library.IAttributeDescription.PresentationType.PRESENTATIONTYPE_DEFAULT);
+                    case PresentationTypeEnum.Invisible:
+                        return unmanagedPresentationTypeToManagedPresentationType(MiveTra.RenneTo.Config.Library.IAttributeDescription.PresentationType.PRESENTATIONTYPE_INVISIBLE);
+                    case PresentationTypeEnum.ReadOnly:
+                        return unmanagedPresentationTypeToManagedPresentationType(MiveTra.RenneTo.Config.Library.IAttributeDescription.PresentationType.PRESENTATIONTYPE_READONLY);
+                    default:
+                        return D.PresentationType;
+                }
+            }
+        }
+
+        public bool Identifier { get { return D.Identifier; } }
+
+        public bool CaseInsensitive { get { return D.CaseInsensitive; } }
+
+        public string DescriptionId { get { return D.Text("DescriptionId"); } }
+
+        public string ResolvedDescriptionId { get { return D.ResolvedDescriptionId; } }
+
+        public string Reference { get { return D.Text("Reference"); } }
+
+        public uint SortId { get { return D.SortId; } }
+
+        public string DllClass { get { return D.Text("DllClass"); } }
+
+        public string DllName { get { return D.Text("DllName"); } }
+
+        public string Info1 { get { return D.Text("Info1"); } }
+
+        public string Info1Description { get { return D.Text("Info1Description"); } }
+
+        public string Info2 { get { return D.Text("Info2"); } }
+
+        public string Info2Description { get { return D.Text("Info2Description"); } }
+
+        public string Info3 { get { return D.Text("Info3"); } }
+
+        public string Info3Description { get { return D.Text("Info3Description"); } }
+
+        public string Info4 { get { return D.Text("Info4"); } }
+
+        public string Info4Description { get { return D.Text("Info4Description"); } }
+
+        public string Info5 { get { return D.Text("Info5"); } }
+
+        public string Info5Description { get { return D.Text("Info5Description"); } }
+        //------------------------------------------------------------------------------
         protected virtual void Dispose(bool fromSourceCode)
         {
             // No managed state to release. The native pointer stays as it was.
@@ -448,6 +956,31 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
         {
 
             return;
+        }
+        //------------------------------------------------------------------------------
+        private CfgValidationInfo I
+        {
+            get { unsafe { return Native.Target<CfgValidationInfo>(_validationInfoRef); } }
+        }
+
+        public int Id
+        {
+            get { return I.Id; }
+        }
+
+        public string RawText
+        {
+            get { return I.RawText; }
+        }
+
+        public string ResolvedText
+        {
+            get { return I.ResolvedText; }
+        }
+
+        public System.Collections.Generic.IEnumerable<string> FillingWords
+        {
+            get { return new System.Collections.Generic.List<string>(I.FillingWords); }
         }
         //------------------------------------------------------------------------------
         protected virtual void Dispose(bool fromSourceCode)
@@ -520,6 +1053,46 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
             }
         }
         //------------------------------------------------------------------------------
+        private CfgDocumentChange C
+        {
+            get { unsafe { return Native.Target<CfgDocumentChange>(_documentChangeRef); } }
+        }
+
+        public uint Id
+        {
+            get { return C.Id; }
+        }
+
+        public string DateTime
+        {
+            get { return C.DateTime; }
+        }
+
+        public DocumentChangeType Type
+        {
+            get { return unmanagedDocumentChangeTypeToDocumentChangeType(C.Type); }
+        }
+
+        public string ResolvedText
+        {
+            get { return C.ResolvedText; }
+        }
+
+        public uint TextId
+        {
+            get { return C.TextId; }
+        }
+
+        public System.Collections.Generic.IEnumerable<string> FillingWords
+        {
+            get { return new System.Collections.Generic.List<string>(C.FillingWords); }
+        }
+
+        public IDocumentChangeSource Source
+        {
+            get { return Wrap.ChangeSource(C.Source); }
+        }
+        //------------------------------------------------------------------------------
         protected virtual void Dispose(bool fromSourceCode)
         {
             return;
@@ -555,6 +1128,21 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
         {
 
             return;
+        }
+        //------------------------------------------------------------------------------
+        private CfgBaseElementDescription D
+        {
+            get { unsafe { return Native.Target<CfgBaseElementDescription>(_baseElementDescriptionRef); } }
+        }
+
+        public string Name
+        {
+            get { return D.Name; }
+        }
+
+        public string NamespacePrefix
+        {
+            get { return D.NamespacePrefix; }
         }
         //------------------------------------------------------------------------------
         protected virtual void Dispose(bool fromSourceCode)
@@ -598,6 +1186,41 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
         //------------------------------------------------------------------------------
         public virtual UInt32 MaxOccursUnbounded { get { return 0xffffffff; } }
         //------------------------------------------------------------------------------
+        private CfgChildElementDescription D
+        {
+            get { unsafe { return Native.Target<CfgChildElementDescription>(_childElementDescriptionRef); } }
+        }
+
+        public string Name
+        {
+            get { return D.Name; }
+        }
+
+        public string NamespacePrefix
+        {
+            get { return D.NamespacePrefix; }
+        }
+
+        public uint MinOccurs
+        {
+            get { return D.MinOccurs; }
+        }
+
+        public uint MaxOccurs
+        {
+            get { return D.MaxOccurs; }
+        }
+
+        public System.Collections.Generic.IEnumerable<IDefaultElementDescription> DefaultElementDescriptions
+        {
+            get { return Wrap.List(D.Defaults, Wrap.DefaultElementDescription); }
+        }
+
+        public System.Collections.Generic.IEnumerable<INamedDefaultElementDescription> NamedDefaultElementDescriptions
+        {
+            get { return Wrap.List(D.NamedDefaults, Wrap.NamedDefaultElementDescription); }
+        }
+        //------------------------------------------------------------------------------
         protected virtual void Dispose(bool fromSourceCode)
         {
             return;
@@ -633,6 +1256,31 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
         {
 
             return;
+        }
+        //------------------------------------------------------------------------------
+        private CfgDefaultElementDescription D
+        {
+            get { unsafe { return Native.Target<CfgDefaultElementDescription>(_defaultElementDescriptionRef); } }
+        }
+
+        public string Name
+        {
+            get { return D.Name; }
+        }
+
+        public uint Amount
+        {
+            get { return D.Amount; }
+        }
+
+        public System.Collections.Generic.IEnumerable<IDefaultElementValueDescription> DefaultElementValueDescriptions
+        {
+            get { return Wrap.List(D.Values, Wrap.DefaultElementValueDescription); }
+        }
+
+        public System.Collections.Generic.IEnumerable<IDefaultElementDescription> DefaultElementDescriptions
+        {
+            get { return Wrap.List(D.Defaults, Wrap.DefaultElementDescription); }
         }
         //------------------------------------------------------------------------------
         protected virtual void Dispose(bool fromSourceCode)

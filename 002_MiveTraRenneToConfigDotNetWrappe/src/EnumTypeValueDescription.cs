@@ -1,4 +1,5 @@
 using System;
+using MiveTra.RenneTo.Config.Library;
 using MiveTra.RenneTo.Config.DotNetWrapper;
 using Module1 = global::DotNetWrapper.Module1;
 
@@ -38,6 +39,31 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
         /// null.
         /// </summary>
         public unsafe Library.IEnumTypeValueDescription* GetEnumTypeValueDescriptionRef() { return _enumTypeValueDescriptionRef; }
+
+        private CfgEnumTypeValueDescription X
+        {
+            get { unsafe { return Native.Target<CfgEnumTypeValueDescription>(_enumTypeValueDescriptionRef); } }
+        }
+
+        public string Value
+        {
+            get { return X.Value; }
+        }
+
+        public string NlsValue
+        {
+            get { return X.NlsValue; }
+        }
+
+        public INlsText ResolvedNlsValue
+        {
+            get { return Wrap.NlsText(X.ResolvedNlsValue); }
+        }
+
+        public string ResolvedNlsValueAsString
+        {
+            get { return X.ResolvedNlsValueAsString; }
+        }
 
         protected virtual void Dispose(bool disposing)
         {

@@ -45,7 +45,7 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
             DocumentManager _documentManager = documentManager as DocumentManager;
             if (_documentManager != null)
             {
-                Module1.LSL_destroyDocMan(_u_home, _documentManager.GetDocumentManagerRef());
+                global::DotNetWrapper.Module1.LSL_destroyDocMan(_u_home, _documentManager.GetDocumentManagerRef());
             }
         }
 

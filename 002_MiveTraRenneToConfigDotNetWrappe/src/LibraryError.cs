@@ -29,6 +29,23 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
         {
         }
 
+		/// <summary>
+		/// Copies the values of an engine error, so the wrapper outlives the native error.
+		/// </summary>
+		internal unsafe LibraryError(HgError* error)
+		{
+			var e = Library.Native.Target<Library.CfgError>(error);
+			_errorCategory = unmanagedErrorCategoryToManagedErrorCategory(e.Category);
+			_id = e.Id;
+			_isUserMessage = e.UserMessage;
+			_function = e.Function;
+			_file = e.File;
+			_line = e.Line;
+			_rawText = e.RawText;
+			_resolvedText = e.ResolvedText;
+			_fillingWords = new List<string>(e.FillingWords);
+		}
+
         private void
 		ReleaseManagedResources()
         {

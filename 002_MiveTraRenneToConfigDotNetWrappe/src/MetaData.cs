@@ -1,4 +1,5 @@
 using System;
+using MiveTra.RenneTo.Config.Library;
 using System.Runtime.InteropServices;
 
 namespace MiveTra.RenneTo.Config.DotNetWrapper
@@ -28,6 +29,48 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
             return _metaDataRef;
         }
         #endregion metaData
+
+        private CfgMetaData X
+        {
+            get { unsafe { return Native.Target<CfgMetaData>(_metaDataRef); } }
+        }
+
+        public string Name
+        {
+            get { return X.Name; }
+            set { var m = X;
+                m.Mgr.EditMetaData(m.Owner, m, null, () => m.Name = value); }
+        }
+
+        public string Origin
+        {
+            get { return X.Origin; }
+            set { var m = X;
+                m.Mgr.EditMetaData(m.Owner, m, null, () => m.Origin = value); }
+        }
+
+        public System.Collections.Generic.IEnumerable<IMetaDataItem> MetaDataItems
+        {
+            get { return Wrap.List(X.Items, Wrap.MetaDataItem); }
+        }
+
+        public IMetaDataItem AddMetaDataItem(string name, string value)
+        {
+            var m = X;
+            var item = new CfgMetaDataItem { Mgr = m.Mgr, Owner = m, Name = name, Value = value };
+            m.Mgr.EditMetaData(m.Owner, m, name, () => m.Items.Add(item));
+            return Wrap.MetaDataItem(item);
+        }
+
+        public void RemoveMetaDataItem(IMetaDataItem metaDataItem)
+        {
+            var m = X;
+            var item = Wrap.MetaDataItem(metaDataItem);
+            if (item != null && m.Items.Contains(item))
+            {
+                m.Mgr.EditMetaData(m.Owner, m, item.Name, () => m.Items.Remove(item));
+            }
+        }
 
         #region dispose
         /// <summary>

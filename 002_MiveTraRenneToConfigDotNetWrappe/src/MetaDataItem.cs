@@ -1,4 +1,5 @@
 using System;
+using MiveTra.RenneTo.Config.Library;
 using MiveTra.RenneTo.Config.DotNetWrapper;
 using Module1 = global::DotNetWrapper.Module1;
 
@@ -31,6 +32,25 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
         public unsafe Library.IMetaDataItem* GetMetaDataItemRef()
         {
             return _metaDataItemRef;
+        }
+
+        private CfgMetaDataItem X
+        {
+            get { unsafe { return Native.Target<CfgMetaDataItem>(_metaDataItemRef); } }
+        }
+
+        public string Name
+        {
+            get { return X.Name; }
+            set { var i = X;
+                i.Mgr.EditMetaData(i.Owner.Owner, i.Owner, i.Name, () => i.Name = value); }
+        }
+
+        public string Value
+        {
+            get { return X.Value; }
+            set { var i = X;
+                i.Mgr.EditMetaData(i.Owner.Owner, i.Owner, i.Name, () => i.Value = value); }
         }
 
         protected virtual void Dispose(bool disposing)

@@ -1,4 +1,5 @@
 using System;
+using MiveTra.RenneTo.Config.Library;
 using MiveTra.RenneTo.Config.DotNetWrapper;
 using Module1 = global::DotNetWrapper.Module1;
 
@@ -33,6 +34,54 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
         }
 
         public unsafe Library.INlsText* GetNlsTextRef() { return _nlsTextRef; }
+
+        private CfgNlsText X
+        {
+            get { unsafe { return Native.Target<CfgNlsText>(_nlsTextRef); } }
+        }
+
+        public string Id
+        {
+            get { return X.Id; }
+        }
+
+        public string Text
+        {
+            get { return X.Text; }
+            set { SetText(X.Nls.ActualLanguage, value); }
+        }
+
+        public string GetText(string language)
+        {
+            return X.Get(language);
+        }
+
+        public void SetText(string language, string text)
+        {
+            X.Mgr.SetText(X.Nls, X, language, X.Id, text);
+        }
+
+        public void SetText(string text)
+        {
+            SetText(X.Nls.ActualLanguage, text);
+        }
+
+        public string Note
+        {
+            get { return X.Note; }
+        }
+
+        public bool Translate
+        {
+            get { return X.Translate; }
+            set { X.Translate = value;
+                X.Mgr.Changed = true; }
+        }
+
+        public INls Nls
+        {
+            get { return Wrap.Nls(X.Nls); }
+        }
 
         protected virtual void Dispose(bool disposing)
         {

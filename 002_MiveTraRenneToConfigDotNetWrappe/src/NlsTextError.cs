@@ -1,4 +1,5 @@
 using System;
+using MiveTra.RenneTo.Config.Library;
 using System.Runtime.InteropServices;
 
 namespace MiveTra.RenneTo.Config.DotNetWrapper
@@ -33,6 +34,21 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
             return _nlsTextErrorRef;
         }
         #endregion metaData
+
+        private CfgNlsTextError X
+        {
+            get { unsafe { return Native.Target<CfgNlsTextError>(_nlsTextErrorRef); } }
+        }
+
+        public string Source
+        {
+            get { return X.Source; }
+        }
+
+        public unsafe IConfigError Error
+        {
+            get { return new LibraryError(Native.P<Library.IError>(X.Error)); }
+        }
 
         #region dispose
         protected virtual void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool s)

@@ -1,4 +1,5 @@
 using System;
+using MiveTra.RenneTo.Config.Library;
 using System.Runtime.InteropServices;
 
 namespace MiveTra.RenneTo.Config.DotNetWrapper
@@ -33,6 +34,51 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
             return _recordingSetRef;
         }
         #endregion metaData
+
+        private CfgRecordingSet X
+        {
+            get { unsafe { return Native.Target<CfgRecordingSet>(_recordingSetRef); } }
+        }
+
+        public void Start()
+        {
+            X.Recording = true;
+        }
+
+        public void Stop()
+        {
+            X.Recording = false;
+        }
+
+        public void Clear()
+        {
+            X.Ops.Clear();
+        }
+
+        public void Play()
+        {
+            X.Mgr.Play(X);
+        }
+
+        public string Filename
+        {
+            set { X.FileName = value; }
+        }
+
+        public void WriteFile()
+        {
+            X.WriteFile();
+        }
+
+        public void ReadFile()
+        {
+            X.ReadFile();
+        }
+
+        public void RemoveFile()
+        {
+            X.RemoveFile();
+        }
 
         #region dispose
         protected virtual void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool s)

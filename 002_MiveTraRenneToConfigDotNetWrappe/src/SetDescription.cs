@@ -1,4 +1,5 @@
 using System;
+using MiveTra.RenneTo.Config.Library;
 using System.Runtime.InteropServices;
 
 namespace MiveTra.RenneTo.Config.DotNetWrapper
@@ -29,6 +30,26 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
         {
         }
         #endregion metaData
+
+        private CfgSetDescription X
+        {
+            get { unsafe { return Native.Target<CfgSetDescription>(_setDescriptionRef); } }
+        }
+
+        public string Name
+        {
+            get { return X.Name; }
+        }
+
+        public string NamespacePrefix
+        {
+            get { return X.NamespacePrefix; }
+        }
+
+        public string EnumName
+        {
+            get { return X.EnumName; }
+        }
 
         #region dispose
         protected virtual void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool s)

@@ -45,6 +45,21 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 
         #endregion
 
+        private CfgChangeSource X
+        {
+            get { unsafe { return Native.Target<CfgChangeSource>(_documentChangeSourceAttributeRef); } }
+        }
+
+        public string OrgXPath
+        {
+            get { return X.OrgXPath; }
+        }
+
+        public string Name
+        {
+            get { return X.Name; }
+        }
+
         #region IDispose
 
         protected virtual void Dispose(bool disposing)

@@ -46,6 +46,16 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 
         #endregion
 
+        private CfgChangeSource X
+        {
+            get { unsafe { return Native.Target<CfgChangeSource>(_documentChangeSourceElementRef); } }
+        }
+
+        public string OrgXPath
+        {
+            get { return X.OrgXPath; }
+        }
+
         #region IDispose
 
         protected virtual void Dispose(bool disposing)

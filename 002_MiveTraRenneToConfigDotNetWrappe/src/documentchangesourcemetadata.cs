@@ -45,6 +45,26 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 
         #endregion
 
+        private CfgChangeSource X
+        {
+            get { unsafe { return Native.Target<CfgChangeSource>(_documentChangeSourceMetaDataRef); } }
+        }
+
+        public string OrgXPath
+        {
+            get { return X.OrgXPath; }
+        }
+
+        public string Name
+        {
+            get { return X.Name; }
+        }
+
+        public string Origin
+        {
+            get { return X.Origin; }
+        }
+
         #region IDispose
 
         protected virtual void Dispose(bool disposing)

@@ -47,6 +47,31 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 
         #endregion
 
+        private CfgChangeSource X
+        {
+            get { unsafe { return Native.Target<CfgChangeSource>(_documentChangeSourceMetaDataItemRef); } }
+        }
+
+        public string OrgXPath
+        {
+            get { return X.OrgXPath; }
+        }
+
+        public string Name
+        {
+            get { return X.Name; }
+        }
+
+        public string Origin
+        {
+            get { return X.Origin; }
+        }
+
+        public string ItemName
+        {
+            get { return X.ItemName; }
+        }
+
         #region IDispose
 
         protected virtual void Dispose(bool disposing)

@@ -47,6 +47,16 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 
         #endregion
 
+        private CfgChangeSource X
+        {
+            get { unsafe { return Native.Target<CfgChangeSource>(_documentChangeSourceNlsTextRef); } }
+        }
+
+        public string Id
+        {
+            get { return X.Id; }
+        }
+
         #region IDispose
 
         protected virtual void Dispose(bool disposing)

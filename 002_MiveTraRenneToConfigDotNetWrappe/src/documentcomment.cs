@@ -40,6 +40,48 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
         }
         #endregion
 
+        private CfgDocumentComment X
+        {
+            get { unsafe { return Native.Target<CfgDocumentComment>(_commentRef); } }
+        }
+
+        public uint Id
+        {
+            get { return X.Id; }
+        }
+
+        public System.Collections.Generic.IEnumerable<uint> ChangeIds
+        {
+            get { return new System.Collections.Generic.List<uint>(X.ChangeIds); }
+        }
+
+        public string User
+        {
+            get { return X.User; }
+        }
+
+        public string Text
+        {
+            get { return X.Text; }
+        }
+
+        public string CreatedDateTime
+        {
+            get { return X.Created; }
+        }
+
+        public string ModifiedDateTime
+        {
+            get { return X.Modified; }
+        }
+
+        public void AddDocumentChangeIds(System.Collections.Generic.IEnumerable<uint> changeIds)
+        {
+            X.ChangeIds.AddRange(changeIds);
+            X.Modified = CfgNs.Now();
+            X.Mgr.Changed = true;
+        }
+
         #region IDispose
 
         protected virtual void Dispose(bool disposing)

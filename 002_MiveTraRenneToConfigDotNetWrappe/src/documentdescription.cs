@@ -56,6 +56,36 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 
         #endregion
 
+        private CfgDocumentDescription X
+        {
+            get { unsafe { return Native.Target<CfgDocumentDescription>(_documentDescriptionRef); } }
+        }
+
+        public unsafe IGlobalDescription GlobalDescription
+        {
+            get { return new GlobalDescription(Native.P<Library.IGlobalDescription>(X.Global)); }
+        }
+
+        public System.Collections.Generic.IEnumerable<IChildElementDescription> ChildElementDescriptions
+        {
+            get { return Wrap.List(X.Children, Wrap.ChildElementDescription); }
+        }
+
+        public System.Collections.Generic.IEnumerable<IElementDescription> ElementDescriptions
+        {
+            get { return Wrap.List(X.Elements, Wrap.ElementDescription); }
+        }
+
+        public System.Collections.Generic.IEnumerable<IEnumTypeDescription> EnumTypeDescriptions
+        {
+            get { return Wrap.List(X.EnumTypes, Wrap.EnumTypeDescription); }
+        }
+
+        public INls Nls
+        {
+            get { return Wrap.Nls(X.Nls); }
+        }
+
         #region IDispose
 
         protected virtual void Dispose(bool disposing)

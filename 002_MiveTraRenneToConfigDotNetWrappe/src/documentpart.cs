@@ -155,6 +155,21 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 
         #endregion
 
+        private CfgDocumentPart X
+        {
+            get { unsafe { return Native.Target<CfgDocumentPart>(_documentPart); } }
+        }
+
+        public void Create(string xmlString)
+        {
+            X.Create(X.Mgr, xmlString);
+        }
+
+        public string ToXml()
+        {
+            return X.ToXml();
+        }
+
         #region IDispose
 
         protected virtual void Dispose(bool disposing)

@@ -67,6 +67,26 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 
         #endregion
 
+        private CfgEnumTypeDescription X
+        {
+            get { unsafe { return Native.Target<CfgEnumTypeDescription>(_enumTypeDescriptionRef); } }
+        }
+
+        public string Name
+        {
+            get { return X.Name; }
+        }
+
+        public EnumType Type
+        {
+            get { return unmanagedEnumTypeToManagedEnumType(X.Type); }
+        }
+
+        public System.Collections.Generic.IEnumerable<IEnumTypeValueDescription> EnumTypeValueDescriptions
+        {
+            get { return Wrap.List(X.Values, Wrap.EnumTypeValueDescription); }
+        }
+
         #region IDispose
 
         protected virtual void Dispose(bool disposing)

@@ -47,6 +47,36 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 
         #endregion
 
+        private CfgGlobalDescription X
+        {
+            get { unsafe { return Native.Target<CfgGlobalDescription>(_globalDescriptionRef); } }
+        }
+
+        public IVersion Version
+        {
+            get { return Wrap.Version(X.Version); }
+        }
+
+        public string NamespaceName
+        {
+            get { return X.NamespaceName; }
+        }
+
+        public string NamespacePrefix
+        {
+            get { return X.NamespacePrefix; }
+        }
+
+        public string RootNode
+        {
+            get { return X.RootNode; }
+        }
+
+        public string NodeName
+        {
+            get { return X.NodeName; }
+        }
+
         #region IDispose
 
         protected virtual void Dispose(bool disposing)

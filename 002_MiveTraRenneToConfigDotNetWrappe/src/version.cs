@@ -48,6 +48,48 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 
         #endregion
 
+        private CfgVersion X
+        {
+            get { unsafe { return Native.Target<CfgVersion>(_versionRef); } }
+        }
+
+        public uint Major
+        {
+            get { return X.Major; }
+            set { X.Major = value; }
+        }
+
+        public uint Minor
+        {
+            get { return X.Minor; }
+            set { X.Minor = value; }
+        }
+
+        public uint Build
+        {
+            get { return X.Build; }
+            set { X.Build = value; }
+        }
+
+        public uint Patch
+        {
+            get { return X.Patch; }
+            set { X.Patch = value; }
+        }
+
+        public void SetVersionFromString(string version)
+        {
+            X.Set(version);
+        }
+
+        /// <summary>
+        /// Major.Minor.Build.Patch, the form SetVersionFromString reads.
+        /// </summary>
+        public override string ToString()
+        {
+            return X.ToString();
+        }
+
         #region IDispose
 
         protected virtual void Dispose(bool disposing)

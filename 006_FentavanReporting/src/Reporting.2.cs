@@ -21,6 +21,7 @@ namespace Fentavan.Reporting
         static Reporting()
         {
             m_staticReporting = new Fentavan.ReportingImpl.Reporting();
+            m_staticReporting.ConfigurationChangedEvent += () => OnConfigurationChanged(null, EventArgs.Empty);
         }
 
         /// <summary>

@@ -121,8 +121,6 @@ namespace RenraTo.MakeST.UI
                     MiveTra.Base.BaseArguments.Arguments.AV = true;
                 }
 
-                string logPath = MiveTra.Base.Path.Log;
-
                 if (MiveTra.Base.BaseArguments.Arguments.AV)
                 {
                     // HGMACHINEPATH is required only in AV mode. A missing value is collected here
@@ -135,6 +133,10 @@ namespace RenraTo.MakeST.UI
                     }
                     lEnvironment = System.Environment.GetEnvironmentVariable("HGMACHINESPATH");
                 }
+
+                // Path is touched after the check, so a missing HGMACHINEPATH is already recorded
+                // for the -2 exit in OnStartup even when Path throws here
+                string logPath = MiveTra.Base.Path.Log;
 
                 lWhere = 4;
                 _Logger = LogManager.GetLogger(typeof(App));

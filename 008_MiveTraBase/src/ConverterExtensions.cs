@@ -46,6 +46,14 @@ namespace MiveTra.Base
     private static readonly Type _StringType = typeof (string);
 
     /// <summary>
+    /// Generic form of TryTo for a value type; null if the value cannot be converted.
+    /// </summary>
+    public static T? TryTo<T>(this string text) where T : struct
+    {
+      return (T?)TryTo(typeof(T), text);
+    }
+
+    /// <summary>
     /// Non-generic entry point for callers that only know the target type at runtime. Returns null
     /// for null text, for text that does not parse and for any type not listed here.
     /// </summary>

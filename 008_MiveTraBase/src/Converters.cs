@@ -31,6 +31,14 @@ namespace MiveTra.Base
 
 
         /// <summary>
+        /// Generic form of TryTo for a value type; null if the value cannot be converted.
+        /// </summary>
+        public static T? TryTo<T>(Object value) where T : struct
+        {
+            return (T?)TryTo(typeof(T), value);
+        }
+
+        /// <summary>
         /// Converts value to destinationType and never throws. It returns null for a null value,
         /// for any failed conversion, and for any unsupported target type. Primitive targets come
         /// back boxed from their Nullable result, so a failure is also null.

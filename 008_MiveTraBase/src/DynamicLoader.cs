@@ -20,7 +20,7 @@ namespace MiveTra.Base
       }
 
       Assembly dll;
-      if (string.IsNullOrWhiteSpace(Path.GetDirectoryName(assembly)))
+      if (string.IsNullOrWhiteSpace(System.IO.Path.GetDirectoryName(assembly)))
       {
         AssemblyName fullName = null;
         try
@@ -35,7 +35,7 @@ namespace MiveTra.Base
         // reduced to its file name and pinned to the neutral culture so that Load can bind it.
         if ((fullName == null) || ((fullName.CultureInfo == null) && string.IsNullOrWhiteSpace(fullName.CodeBase) && (fullName.Version == null)))
         {
-          var assemblyName2 = Path.GetFileNameWithoutExtension(assembly) + ", Culture=\"\"";
+          var assemblyName2 = System.IO.Path.GetFileNameWithoutExtension(assembly) + ", Culture=\"\"";
 
           fullName = new AssemblyName(assemblyName2);
         }

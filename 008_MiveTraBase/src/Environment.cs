@@ -32,7 +32,11 @@ namespace MiveTra.Base
         /// <summary>
         /// The option may be present more than once.
         /// </summary>
-        MultipleUnique = Multiple | Unique
+        MultipleUnique = Multiple | Unique,
+        /// <summary>
+        /// The option is optional; the same as <see cref="AtMostOnce"/>.
+        /// </summary>
+        Optional = AtMostOnce
     }
 
     /// <summary>
@@ -52,7 +56,16 @@ namespace MiveTra.Base
         /// <summary>
         /// The developer environment
         /// </summary>
-        Developer = 2
+        Developer = 2,
+        /// <summary>
+        /// The ADK3 environment (never set by <see cref="Path"/>)
+        /// </summary>
+        ADK3 = 3,
+        /// <summary>
+        /// The production environment (never set by <see cref="Path"/>)
+        /// </summary>
+        [SuppressMessage("Microsoft.Naming", "CA1707:IdentifiersShouldNotContainUnderscores")]
+        X_Production = 4
     }
 
     /// <summary>

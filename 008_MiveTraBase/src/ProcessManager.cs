@@ -44,7 +44,7 @@ namespace MiveTra.Base
 
             // Only rooted paths are checked up front; relative names are left to the system search
             // on start.
-            if (Path.IsPathRooted(startinfo.FileName))
+            if (System.IO.Path.IsPathRooted(startinfo.FileName))
             {
                 if (!File.Exists(startinfo.FileName))
                 {
@@ -166,7 +166,7 @@ namespace MiveTra.Base
 
             // Matches by process name only, so every running process with that name is affected,
             // whatever its path.
-            var exeNameWithoutFileExtension = Path.GetFileNameWithoutExtension(exe);
+            var exeNameWithoutFileExtension = System.IO.Path.GetFileNameWithoutExtension(exe);
 
             var processes = System.Diagnostics.Process.GetProcessesByName(exeNameWithoutFileExtension);
             var allProcesses = new List<System.Diagnostics.Process>();

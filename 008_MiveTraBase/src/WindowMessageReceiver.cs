@@ -214,6 +214,9 @@ namespace MiveTra.Base
 			_SynchronizeInvoke = synchronizeInvoke;
 			_MessagesToListen = new List<int>();
 
+			// Without the Windows message system the receiver stays inert.
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT) return;
+
 			// The first constructor call starts the shared window; later instances reuse it.
 			lock (_InitializeLock)
 			{

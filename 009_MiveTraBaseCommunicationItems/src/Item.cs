@@ -145,6 +145,8 @@ namespace MiveTra.Base.Communication.Items
             }
 
             ItemValueResult result = ProviderItem.Read();
+            if (!result.HasError && Conversion != null)
+                result = new ItemValueResult(Conversion.PhysicalToLogical(result.Value), result.Quality, result.Timestamp, result.Result);
 
             if (!result.HasError)
             {
@@ -177,7 +179,7 @@ namespace MiveTra.Base.Communication.Items
                 return new ItemResult(this, ResultCode.NotConnected, "item not connected");
             }
 
-            return ProviderItem.Write(value);
+            return ProviderItem.Write(Conversion == null ? value : Conversion.LogicalToPhysical(value));
         }
 
         /// <summary>
@@ -413,9 +415,8 @@ namespace MiveTra.Base.Communication.Items
         {
             get
             {
-                // Manager is used without a null check, so reading this property while no manager
-                // is set throws NullReferenceException.
-                if (Manager.Providers.ContainsKey(Address.Provider))
+                // Without a manager there is no provider.
+                if (Manager != null && Manager.Providers.ContainsKey(Address.Provider))
                 {
                     return Manager.Providers[Address.Provider];
                 }

@@ -28,6 +28,10 @@ namespace MiveTra.Base.ListBase
     /// <summary>
     /// Insert one entry, must be identified by its id
     /// </summary>
-    Insert
+    Insert,
+    /// <summary>
+    /// Same as Modify
+    /// </summary>
+    Modifiy = Modify
   }
 }

@@ -58,7 +58,7 @@ namespace MiveTra.Base.ListBase
 			}
 		}
 
-		public Base.Communication.Distributed.IClientInfo LockedBy
+		public IClientInfo LockedBy
 		{
 			get;
 			set;

@@ -30,6 +30,15 @@ namespace MiveTra.Base.ListBase
             get { return _Selections.Select(p => p.Value).ToArray(); }
         }
 
+        /// <summary>
+        /// The key of a value is the TextId of its selection entry, null if none matches.
+        /// </summary>
+        public override string GetLocalizationKeyFromValue(object value)
+        {
+            var entry = _Selections.FirstOrDefault(p => Equals(p.Value, value));
+            return entry != null ? entry.TextId : null;
+        }
+
         public ParameterConfigSelectionEntryCollection<T> Selections
         {
             get { return _Selections; }

@@ -67,5 +67,17 @@ namespace MiveTra.Base.ListBase
 #endif
         }
 
+        /// <summary>
+        /// The key of an enum value is "EnumTypeName.ValueName", e.g. "DayOfWeek.Monday".
+        /// </summary>
+        public override String GetLocalizationKeyFromValue(Object value)
+        {
+            if(value == null)
+            {
+                return null;
+            }
+            return typeof(T).Name + "." + Enum.GetName(typeof(T), value);
+        }
+
     }
 }

@@ -13,6 +13,16 @@ namespace MiveTra.Base.ListBase
     /// <summary>
     /// Pessimistic
     /// </summary>
-    Pessimistic
+    Pessimistic,
+
+    /// <summary>
+    /// The client locks a row before editing it (same as Pessimistic)
+    /// </summary>
+    AllowEdit = Pessimistic,
+
+    /// <summary>
+    /// The client locks rows explicitly (same as Pessimistic)
+    /// </summary>
+    Explicit = Pessimistic
   }
 }

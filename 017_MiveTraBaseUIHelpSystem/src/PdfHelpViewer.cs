@@ -303,7 +303,7 @@ namespace MiveTra.Base.UI.HelpSystem
                     {
                         string message = String.Format(CultureInfo.InvariantCulture, "Failed to show help document {0}", helpDocumentFullFileName);
                         HelpViewer.Logger.Error(message, exFallback);
-                        return true;
+                        return false;
                     }
                 }
                 

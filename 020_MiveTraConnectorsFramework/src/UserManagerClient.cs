@@ -6,7 +6,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.ServiceModel;
 using System.Threading.Tasks;
-using MiveTra.Base.BaseArguments;
+using static MiveTra.Base.BaseArguments;
 using MiveTra.Base.Interfaces;
 using MiveTra.Base.Logging;
 using MiveTra.Base.Services;

@@ -39,6 +39,14 @@ namespace MiveTra.Connectors.Framework.Diagnose
         }
         #endregion
 
+        /// <summary>
+        /// The address of the running host, or null when the server is stopped.
+        /// </summary>
+        internal Uri BaseAddress
+        {
+            get { return _MessageManager.BaseAddress; }
+        }
+
         #region Methoden
 
         /// <summary>

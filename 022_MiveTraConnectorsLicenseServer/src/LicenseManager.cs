@@ -58,7 +58,7 @@ namespace MiveTra.Connectors.LicenseServer
                 _Logger.ErrorFormat("The environment variable 'LICENSE_SERVER' is not set");
                 return false;
             }
-            var moduleFilePath = Path.Combine(path, "LicenseClient.dll");
+            var moduleFilePath = System.IO.Path.Combine(path, "LicenseClient.dll");
             // Result of read. Check if module was installed.
             if (!File.Exists(moduleFilePath))
             {

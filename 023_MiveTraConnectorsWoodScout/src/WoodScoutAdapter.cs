@@ -13,6 +13,7 @@ namespace MiveTra.Connectors.WoodScout
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.IO;
+    using Path = System.IO.Path;
     using System.Linq;
     using System.ServiceModel;
 
@@ -143,7 +144,7 @@ namespace MiveTra.Connectors.WoodScout
             {
                 // Without a display, a default one is created so offline messages always have
                 // somewhere to go.
-                display = new DefaultDiagnoseMessageDisplay(applicationSettings, false);
+                display = CreateDefaultDisplay(applicationSettings);
             }
             _AoInstanceName = aoInstanceName;
             _CurrentLogger = logger ?? _DefaultLogger;
@@ -220,6 +221,15 @@ namespace MiveTra.Connectors.WoodScout
         #endregion Properties
 
         #region Private Methods
+
+        /// <summary>
+        /// Kept apart so that the constructor does not need the WPF types unless this runs.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static IDiagnoseMessageDisplay CreateDefaultDisplay(IApplicationSettings applicationSettings)
+        {
+            return new DefaultDiagnoseMessageDisplay(applicationSettings, false);
+        }
 
         private ConfigConfig GenerateConfigConfig()
         {

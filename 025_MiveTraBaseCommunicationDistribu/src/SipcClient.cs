@@ -8,7 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
-using MiveTra.Base.Communication.Distributed.Castle.DynamicProxy;
+using IInvocation = global::Castle.DynamicProxy.IInvocation;
 using MiveTra.Base.Communication.Distributed.Proxy;
 using MiveTra.Base.Communication.Distributed.Transport;
 using MiveTra.Base.Logging;

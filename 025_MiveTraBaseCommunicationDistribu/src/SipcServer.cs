@@ -8,7 +8,7 @@ namespace MiveTra.Base.Communication.Distributed
     using System.Text;
     using System.Threading.Tasks;
 
-    using MiveTra.Base.Communication.Distributed.Castle.DynamicProxy;
+    using IInvocation = global::Castle.DynamicProxy.IInvocation;
     using MiveTra.Base.Communication.Distributed.Proxy;
     using MiveTra.Base.Communication.Distributed.Transport;
     using MiveTra.Base.Logging;

@@ -7,7 +7,7 @@ namespace dotNETOcci
     /// Pairs a datatype code with a boxed managed value; array and string kinds are tested by bit
     /// masks on the datatype.
     /// </summary>
-    public class OCCI_VALUE : ICloneable
+    public partial class OCCI_VALUE : ICloneable
     {
         private OCCI_DATATYPE _datatype;
         private object _value;

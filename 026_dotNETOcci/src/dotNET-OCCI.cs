@@ -114,6 +114,14 @@ namespace dotNETOcci
         /// No change of the event state
         /// </summary>
         NO_EVENTSTATE = 0,
+        /// <summary>
+        /// Same states under the names the event subscriptions use.
+        /// </summary>
+        OCCI_IO_DIO_EVENTSTATE_NO = NO_EVENTSTATE,
+        OCCI_IO_DIO_EVENTSTATE_ACTIVE = OCCI_ACTIVE,
+        OCCI_IO_DIO_EVENTSTATE_ACKNOWLEDGED = OCCI_ACKNOWLEDGED,
+        OCCI_IO_DIO_EVENTSTATE_TYPE_ACKNOWLEDGED = OCCI_TYPE_ACKNOWLEDGED,
+        OCCI_IO_DIO_EVENTSTATE_ALL_ACKNOWLEDGED = OCCI_ALL_ACKNOWLEDGED,
     }
     /// <summary>
     /// dataitem error codes
@@ -156,6 +164,42 @@ namespace dotNETOcci
         /// ok
         /// </summary>
         OCCI_ITEM_ERR_OK = 0,
+        /// <summary>
+        /// ok (name used by the group calls)
+        /// </summary>
+        OCCI_ERR_SUCCESS = OCCI_ITEM_ERR_OK,
+        /// <summary>
+        /// item id does not exist (name used by the group calls)
+        /// </summary>
+        OCCI_ERR_ITEM_ID_NOT_FOUND = OCCI_ITEM_ERR_NOT_EXIST,
+        /// <summary>
+        /// item id is not well defined
+        /// </summary>
+        OCCI_ERR_ITEM_ID_DEFINITION = 9,
+        /// <summary>
+        /// item cannot be activated
+        /// </summary>
+        OCCI_ERR_ITEM_ACTIVE_NOT_POSSIBLE = 10,
+        /// <summary>
+        /// value has a type the item does not take
+        /// </summary>
+        OCCI_ERR_ITEM_INVALID_valueTYPE = 11,
+        /// <summary>
+        /// item path is not well defined
+        /// </summary>
+        OCCI_ERR_ITEM_PATH_DEFINITION = 12,
+        /// <summary>
+        /// output state does not allow the access
+        /// </summary>
+        OCCI_ERR_ITEM_INVALID_OUTPUT_STATE = 13,
+        /// <summary>
+        /// item cannot be written
+        /// </summary>
+        OCCI_ERR_ITEM_WRITE = 14,
+        /// <summary>
+        /// value format not supported
+        /// </summary>
+        OCCI_ERR_FORMAT_NOT_SUPPORTED = 15,
     }
     /// <summary>
     /// rw flags
@@ -174,6 +218,12 @@ namespace dotNETOcci
         /// read
         /// </summary>
         OCCI_ITEM_READ = 1,
+        /// <summary>
+        /// Same flags under the names the item browser uses.
+        /// </summary>
+        OCCI_READ_ITEM = OCCI_ITEM_READ,
+        OCCI_WRITE_ITEM = OCCI_ITEM_WRITE,
+        OCCI_READWRITE_ITEM = OCCI_ITEM_READ_WRITE,
     }
     /// <summary>
     /// major quality flags
@@ -228,6 +278,10 @@ namespace dotNETOcci
         /// level used for the default policy settings
         /// </summary>
         OCCI_POL_OCCI = 1,
+        /// <summary>
+        /// the policy must be applied, else the call fails
+        /// </summary>
+        OCCI_POLICY_REQUIRED = 5,
     }
     /// <summary>
     /// OCCI server status
@@ -288,5 +342,15 @@ namespace dotNETOcci
         /// event has no severity
         /// </summary>
         NO_SEVERITY = 0,
+        /// <summary>
+        /// Six syslog-like levels; they do not map onto the five levels above, so they take
+        /// values of their own.
+        /// </summary>
+        OCCI_SEVERITY_EMERGENCY = 6,
+        OCCI_SEVERITY_ALERT = 7,
+        OCCI_SEVERITY_CRITICAL = 8,
+        OCCI_SEVERITY_ERROR = 9,
+        OCCI_SEVERITY_WARNING = 10,
+        OCCI_SEVERITY_NOTICE = 11,
     }
 }

@@ -87,7 +87,7 @@ namespace Fentavan.Logging
             {
                 if (context.GetDictionary() is ReadOnlyPropertiesDictionary)
                 {
-                    logger.Debug(context.GetDictionary() as ReadOnlyPropertiesDictionary);
+                    logger.Debug(context);
                 }
                 else
                 {
@@ -155,7 +155,7 @@ namespace Fentavan.Logging
             {
                 if (context.GetDictionary() is ReadOnlyPropertiesDictionary)
                 {
-                    logger.Error(context.GetDictionary() as ReadOnlyPropertiesDictionary);
+                    logger.Error(context);
                 }
                 else
                 {
@@ -219,7 +219,7 @@ namespace Fentavan.Logging
             {
                 if (context.GetDictionary() is ReadOnlyPropertiesDictionary)
                 {
-                    logger.Fatal(context.GetDictionary() as ReadOnlyPropertiesDictionary);
+                    logger.Fatal(context);
                 }
                 else
                 {
@@ -283,7 +283,7 @@ namespace Fentavan.Logging
             {
                 if (context.GetDictionary() is ReadOnlyPropertiesDictionary)
                 {
-                    logger.Info(context.GetDictionary() as ReadOnlyPropertiesDictionary);
+                    logger.Info(context);
                 }
                 else
                 {
@@ -347,7 +347,7 @@ namespace Fentavan.Logging
             {
                 if (context.GetDictionary() is ReadOnlyPropertiesDictionary)
                 {
-                    logger.Trace(context.GetDictionary() as ReadOnlyPropertiesDictionary);
+                    logger.Trace(context);
                 }
                 else
                 {
@@ -410,7 +410,7 @@ namespace Fentavan.Logging
             {
                 if (context.GetDictionary() is ReadOnlyPropertiesDictionary)
                 {
-                    logger.Warn(context.GetDictionary() as ReadOnlyPropertiesDictionary);
+                    logger.Warn(context);
                 }
                 else
                 {

@@ -394,8 +394,8 @@ namespace RenraTo.MakeST.UI.Data
         /// </summary>
         /// <param name="getName">Name of th column(DB-field)/value of the field that shall be translated</param>
         /// <param name="insertDatabaseName">
-        /// <c>True</c> if the Getname shall be translated into the Databasefieldname.
-        /// <c>False</c> if the getname is the Databasename that shall be Translated into the Getname
+        /// <c>True</c> if the getName is the Databasefieldname that shall be translated into the display name.
+        /// <c>False</c> if the getName is the display name that shall be translated into the Databasefieldname
         /// </param>
         /// <returns>
         /// the name of the column/value of the field 

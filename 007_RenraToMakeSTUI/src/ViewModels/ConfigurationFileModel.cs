@@ -278,10 +278,9 @@ namespace RenraTo.MakeST.UI.ViewModels
         private void GenerateToolTip()
         {
             var spText = "";
-            // The procedure name carries the config number, for example config 3 gives
-            // MakeBestandsTable3.
-            var spName = string.Format(CultureInfo.InvariantCulture, "MakeBestandsTable{0}", MainModel.ConfigNumber);
-            var spNameCfg = "create_makebestandstable";
+            // The same procedure and script as the button below runs.
+            var spName = "MakeTempTable";
+            var spNameCfg = "create_maketemptable";
 
             string dirName = Directory.GetCurrentDirectory();
 
@@ -293,8 +292,8 @@ namespace RenraTo.MakeST.UI.ViewModels
                 dirName = MiveTra.Base.Path.Config;
             }
 
-            // The per-config script, for example create_makebestandstable3.sql, takes precedence
-            // over the standard create_makebestandstable.sql.
+            // The per-config script, for example create_maketemptable3.sql, takes precedence
+            // over the standard create_maketemptable.sql.
             string storedProcedureNameConfig = string.Format(CultureInfo.InvariantCulture, "{0}\\{1}{2}.sql", dirName, spNameCfg, MainModel.ConfigNumber);
             string storedProcedureNameStandard = string.Format(CultureInfo.InvariantCulture, "{0}\\{1}.sql", dirName, spNameCfg);
 

@@ -441,12 +441,12 @@ namespace RenraTo.MakeST.UI.ViewModels
                 FileName = strFile
             };
 
-            // The filter only applies to the inventory and report dialogs, and it is skipped
-            // whenever the stock file type index is 3. Input and output dialogs never get a
-            // filter. FilterIndex is 1-based, so the first entry is preselected.
+            // The filter only applies to the inventory and report dialogs; for the inventory
+            // dialog it is skipped when the stock file type index is 3. Input and output dialogs
+            // never get a filter. FilterIndex is 1-based, so the first entry is preselected.
             if (DialogType == DialogType.InventoryFile || DialogType == DialogType.ReportFile)
             {
-                if (this._mainModel.ConfigView.File.SelectedStockFileTypIndex != 3)
+                if (DialogType == DialogType.ReportFile || this._mainModel.ConfigView.File.SelectedStockFileTypIndex != 3)
                 {
                     dialogdata.Filter = Ext;
                     dialogdata.FilterIndex = 1;

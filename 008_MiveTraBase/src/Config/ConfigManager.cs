@@ -402,7 +402,7 @@ namespace MiveTra.Base.Config
 		private void InitWindowsMessageReceiver() {
 			// Only this target environment listens for the change message; elsewhere
 			// _MessageReceiver stays null and MachineEnvironmentChanged is inert.
-			if (Path.TargetEnvironment == TargetMode.AV) {
+			if (MiveTra.Base.Path.TargetEnvironment == TargetMode.AV) {
 				_MessageReceiver = new WindowMessageReceiver(null);
 				_MessageReceiver.RegisterMessage((int)_LegacyIniChangedWindowsMessage);
 			}
@@ -413,7 +413,7 @@ namespace MiveTra.Base.Config
 		/// </summary>
 		public void LoadControlData() {
 			// iControl.ini, clConstants, clMaschine, Berechnungskonstanten einlesen
-			Path.InitControlData();
+			MiveTra.Base.Path.InitControlData();
 
 			// ReadAgain runs for every provider after control data is reinitialized, so providers
 			// see the new values.

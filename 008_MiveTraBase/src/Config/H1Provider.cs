@@ -9,6 +9,8 @@ using System.Reflection;
 
 namespace MiveTra.Base.Config
 {
+    using Path = System.IO.Path;
+
     /// <summary>
     /// Turns a line-based configuration file into XML and caches the result before and after the
     /// XSLT step. Each data line between a dashed begin line and an END line becomes one element

@@ -7,6 +7,8 @@ using MiveTra.Base.Logging;
 
 namespace MiveTra.Base.Config
 {
+    using Path = System.IO.Path;
+
     /// <summary>
     /// Reads an INI file through IniFile.ConvertIni2Xml and caches the XML before and after the
     /// XSLT step, the same way H1Provider does.

@@ -24,7 +24,7 @@ namespace MiveTra.Base.Config
 		/// <summary>
 		/// Cache files are kept per Windows user and per application title.
 		/// </summary>
-		private readonly string _ConfigCacheFolder = System.IO.Path.Combine(Path.SettingsWindowsUser, "ConfigCache", ApplicationName.Title);
+		private readonly string _ConfigCacheFolder = System.IO.Path.Combine(MiveTra.Base.Path.SettingsWindowsUser, "ConfigCache", ApplicationName.Title);
 
 		/// <summary>
 		///		 Initializes a new instance of the <see cref="ProviderBase"/> class.
@@ -234,7 +234,7 @@ namespace MiveTra.Base.Config
 		/// <param name="additionalDependency">An optional <see cref="Assembly"/> which should be tested against.</param>
 		/// <exception cref="ArgumentNullException"><paramref name="doc"/> is a null reference.</exception>
 		[SuppressMessage("Microsoft.Design", "CA1059:MembersShouldNotExposeCertainConcreteTypes", MessageId = "System.Xml.XmlNode")]
-		protected internal virtual void SaveResultAsCacheFile(string cachedFileName, string configFileName, XmlDocument doc, bool afterXsltProcess, Assembly additionalDependency) {
+		protected internal virtual void SaveResultAsCacheFile(string cachedFileName, string configFileName, XmlDocument doc, bool afterXsltProcess, Assembly additionalDependency = null) {
 			if (doc == null) {
 				throw new ArgumentNullException("doc");
 			}

@@ -11,6 +11,8 @@ using Home = MiveTra.RenneTo.Config.DotNetWrapper.Home;
 
 namespace MiveTra.Base.Config
 {
+    using Path = System.IO.Path;
+
     /// <summary>
     /// Provides a configuration document and caches it twice, as read (before XSLT) and after
     /// transforming, in the cache folder.

@@ -522,6 +522,14 @@ namespace MiveTra.Base.Logging
                 _Logger.Debug(message, exception);
             }
 
+            public void Debug(params object[] messageParts)
+            {
+                if (_Logger.IsDebugEnabled() && messageParts != null)
+                {
+                    _Logger.Debug(string.Join(" ", messageParts));
+                }
+            }
+
             /// <summary>
             /// Writes a formatted debug message to the log file.
             /// </summary>

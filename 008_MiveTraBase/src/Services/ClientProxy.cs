@@ -216,6 +216,9 @@ namespace MiveTra.Base.Services
         case ReconnectTimer.Long:
           _TimerRefreshTimeoutInMs = 1000 * 60;
           break;
+        case ReconnectTimer.None:
+          _TimerRefreshTimeoutInMs = Timeout.Infinite;
+          break;
         default:
           throw new ArgumentOutOfRangeException("reconnectTimer", string.Format("{0} is a unknown value", reconnectTimer));
       }
@@ -537,7 +540,6 @@ namespace MiveTra.Base.Services
         _Logger.WarnFormat("ClientProxy<{0}>: Session: {1}", _InterfaceName, channel.SessionId);
         channel.Faulted -= ChannelFaulted;
         channel.Abort();
-        channel.Dispose();
         _Proxy = default(T);
       }
     }

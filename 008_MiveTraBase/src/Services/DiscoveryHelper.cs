@@ -104,6 +104,9 @@ namespace MiveTra.Base.Services
         throw new ArgumentNullException("serviceHost");
       }
 
+      // Server-side discovery cannot run under Mono; there clients connect by known address.
+      if (Type.GetType("Mono.Runtime") != null) return;
+
       // This runs first, so the UDP discovery endpoint it adds is also in Description.Endpoints
       // and gets a discovery behavior in the loop below.
       AddDiscovery(serviceHost);

@@ -284,7 +284,7 @@ namespace MiveTra.Base.Services {
 			return _InstanceScope + instanceId;
 		}
 
-		private static bool IsLocalHost(string hostName)
+		internal static bool IsLocalHost(string hostName)
 		{
 			if (string.IsNullOrEmpty(hostName))
 				throw new ArgumentNullException("hostName");

@@ -23,7 +23,37 @@ namespace MiveTra.Base.Services
         /// <summary>
         /// The search for the service will be started immediately and run in the background, but once the service could be found, no further searches will take place
         /// </summary>
-        Background
+        Background,
+
+        /// <summary>
+        /// No search at initialization; the service is searched on the first use, and neither a reconnect nor a timer follows
+        /// </summary>
+        Never,
+
+        /// <summary>
+        /// Same as <see cref="Always"/>: the service is found whenever it appears
+        /// </summary>
+        IdleForever = Always,
+
+        /// <summary>
+        /// Same as <see cref="Always"/>; the locality comes from MetadataSearchOptions.OnlyLocal
+        /// </summary>
+        LocalOnly = Always,
+
+        /// <summary>
+        /// Same as <see cref="Always"/>
+        /// </summary>
+        Metadata = Always,
+
+        /// <summary>
+        /// Same as <see cref="OnDemand"/>
+        /// </summary>
+        MetadataExchange = OnDemand,
+
+        /// <summary>
+        /// Same as <see cref="Always"/>
+        /// </summary>
+        SearchOnly = Always
     }
 
     /// <summary>
@@ -44,7 +74,32 @@ namespace MiveTra.Base.Services
         /// <summary>
         /// 60 Seconds
         /// </summary>
-        Long
+        Long,
+
+        /// <summary>
+        /// No reconnect timer
+        /// </summary>
+        None,
+
+        /// <summary>
+        /// Same as <see cref="None"/>
+        /// </summary>
+        No = None,
+
+        /// <summary>
+        /// Same as <see cref="Short"/>, for a local service
+        /// </summary>
+        Local = Short,
+
+        /// <summary>
+        /// Same as <see cref="Medium"/>
+        /// </summary>
+        On = Medium,
+
+        /// <summary>
+        /// Same as <see cref="Short"/>
+        /// </summary>
+        Seconds = Short
     }
 
     /// <summary>

@@ -180,7 +180,7 @@ namespace MiveTra.Base.Services {
 			if (timeouts == null)
 				timeouts = new BindingTimeouts();
 
-			if (timeouts.InactivityTimeout != TimeSpan.Zero)
+			if (timeouts.InactivityTimeout != TimeSpan.Zero && binding.ReliableSession != null)
 				binding.ReliableSession.InactivityTimeout = timeouts.InactivityTimeout;
 
 			if (timeouts.OpenTimeout != TimeSpan.Zero)
@@ -194,7 +194,8 @@ namespace MiveTra.Base.Services {
 
 			binding.ReceiveTimeout = TimeSpan.MaxValue;
 			// set OrderedDelivery to true because we must ensure order of messages
-			binding.ReliableSession.Ordered = true;
+			if (binding.ReliableSession != null)
+				binding.ReliableSession.Ordered = true;
 		}
 
 		private static void SetHighQuotas(NetTcpBinding netTcpBinding)

@@ -7,7 +7,7 @@ namespace MiveTra.Base.Settings
     /// Represents a custom application setting.
     /// </summary>
     [Serializable]
-    public class CustomSetting
+    public class CustomSetting : ISettingObject
     {
         /// <summary>
         /// Gets or sets the structure path of the setting.

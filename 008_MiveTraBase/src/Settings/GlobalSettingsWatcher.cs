@@ -8,6 +8,8 @@ using MiveTra.Base.Logging;
 
 namespace MiveTra.Base.Settings
 {
+    using Path = System.IO.Path;
+
     /// <summary>
     /// Keeps one FileSystemWatcher per Scope and raises UpdateGlobalSettings when that scope's
     /// settings file is created, changed or deleted.
@@ -30,6 +32,7 @@ namespace MiveTra.Base.Settings
             // _Watchers.
             foreach (var scope in Enum.GetValues(typeof(Scope)))
             {
+                if (_Watchers.ContainsKey((Scope)scope)) continue;
                 FileSystemWatcher fileSystemWatcher = null;
 
                 var settingFilePath = SettingsHelper.GetFilePath((Scope)scope, null, null, currentFrameworkUser);

@@ -21,7 +21,15 @@ namespace MiveTra.Base.Settings
         /// <summary>
         /// Setting is only applicable to the current logged on operating system user.
         /// </summary>
-        CurrentOperatingSystemUser = 0x00000002
+        CurrentOperatingSystemUser = 0x00000002,
+        /// <summary>
+        /// Same as <see cref="LocalMachine"/>.
+        /// </summary>
+        Machine = LocalMachine,
+        /// <summary>
+        /// Same as <see cref="CurrentFrameworkUser"/>.
+        /// </summary>
+        User = CurrentFrameworkUser
     }
 
     /// <summary>

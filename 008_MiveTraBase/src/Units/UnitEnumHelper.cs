@@ -123,7 +123,7 @@ namespace MiveTra.Base.Units
         /// </summary>
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity", Justification = "Kann nichts dafür das es ein Enum mit so vielen Werten ist :)")]
         [SuppressMessage("Microsoft.Maintainability", "CA1505:AvoidUnmaintainableCode", Justification = "Kann nichts dafür das es ein Enum mit so vielen Werten ist :)")]
-        public static IUnit ToIUnit(Unit unit, int? decimalPlaces, string displayMappingName = null)
+        public static IUnit ToIUnit(Unit unit, int? decimalPlaces = null, string displayMappingName = null)
         {
             // Every value present in the symbol table has a case here. Any value without a case
             // reaches the default branch and throws.

@@ -38,9 +38,10 @@ namespace MiveTra.Base.Communication.Items.Config {
             using (XmlNodeReader reader = new XmlNodeReader(doc)) {
                 XmlSerializer ser = new XmlSerializer(typeof(ItemManagerConfig));
                 ItemManagerConfig tempItemManagerConfig = ser.Deserialize(reader) as ItemManagerConfig;
-                // Only conversions, mappings and providers are copied from the deserialized
-                // instance; event groups keep the empty default from the field initializer.
+                // Conversions, mappings, providers and event groups are taken from the
+                // deserialized instance.
                 _Conversions = tempItemManagerConfig._Conversions;
+                _OcciEventGroups = tempItemManagerConfig._OcciEventGroups;
                 _ItemConfigDictionary = tempItemManagerConfig._ItemConfigDictionary;
                 _ItemMappings = tempItemManagerConfig._ItemMappings;
 #pragma warning disable 612

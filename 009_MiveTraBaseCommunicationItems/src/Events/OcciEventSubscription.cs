@@ -11,6 +11,7 @@ using MiveTra.Base.Communication.Items.Config;
 
 namespace MiveTra.Base.Communication.Items.Events
 {
+    using Events = dotNETOcci.Dio.Ev.Events;
     public sealed class OcciEventSubscription : IOcciEventSubscription
     {
         private static readonly ILogger _Logger = LogManager.GetLogger(typeof(OcciEventSubscription));

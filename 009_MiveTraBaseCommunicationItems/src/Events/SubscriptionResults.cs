@@ -24,6 +24,13 @@ namespace MiveTra.Base.Communication.Items.Events {
         }
 
         /// <summary>
+        /// Results given one by one.
+        /// </summary>
+        public SubscriptionResults(params SubscriptionResult[] results)
+            : this((IEnumerable<SubscriptionResult>)results) {
+        }
+
+        /// <summary>
         /// The single results
         /// </summary>
         public ReadOnlyCollection<SubscriptionResult> Results {

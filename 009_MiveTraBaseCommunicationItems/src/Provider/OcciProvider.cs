@@ -1042,8 +1042,8 @@ namespace MiveTra.Base.Communication.Items.Provider
 				{
 					DisposeSession();
 				}
-				// Passes true only when the server's byte order is known and big-endian.
-				return new OcciItemBrowser(itemDescriptions, itemProperties, entryNode, _ByteOrder.GetValueOrDefault() == OCCI_BYTE_ORDER.OCCI_BO_BIG && _ByteOrder != null);
+				// Passes false only when the server's byte order is known and big-endian.
+				return new OcciItemBrowser(itemDescriptions, itemProperties, entryNode, _ByteOrder != OCCI_BYTE_ORDER.OCCI_BO_BIG);
 			}
 			catch( OcciException ex )
 			{

@@ -974,7 +974,8 @@ namespace MiveTra.Base.Communication.Items.Provider
 					 // context.
 					 RegFreeCall(_ActivationContext, () => _Pif.ShutdownPlcItem());
 
-					 RegFreeCall(_ActivationContext, () => Marshal.ReleaseComObject(_Pif)); //needs threadaffinity
+					 if (Marshal.IsComObject(_Pif))
+						 RegFreeCall(_ActivationContext, () => Marshal.ReleaseComObject(_Pif)); //needs threadaffinity
 					}
 				 if (_ActivationContext != null)
 					{

@@ -39,6 +39,7 @@ namespace MiveTra.Base.Communication.Items.Provider
             _UserItem = userItem;
             _Item = plcItem;
             _ActivationContext = activationContext;
+            PlcItemFactory.RegFreeCall(_ActivationContext, () => _Item.DataChange += PlcItemDataChange);
             // Items start disconnected. The first good data change or an Online provider state
             // flips this and raises the Connected notification.
             _Connected = false;
@@ -48,7 +49,7 @@ namespace MiveTra.Base.Communication.Items.Provider
             {
                 // Update is requested only for a positive update rate. A zero or negative rate
                 // leaves the item without update registration.
-                PlcItemFactory.RegFreeCall(_ActivationContext, () => _Item.update((int)_UserItem.Address.ToAddress()));
+                PlcItemFactory.RegFreeCall(_ActivationContext, () => _Item.update(_UserItem.UpdateRateInMilliseconds));
             }
         }
 
@@ -342,7 +343,10 @@ namespace MiveTra.Base.Communication.Items.Provider
                     // COM object is released.
                     PlcItemFactory.RegFreeCall(_ActivationContext, () => _Item.reset());
                 }
-                PlcItemFactory.RegFreeCall(_ActivationContext, ()=> Marshal.ReleaseComObject(_Item));
+                if (Marshal.IsComObject(_Item))
+                {
+                    PlcItemFactory.RegFreeCall(_ActivationContext, ()=> Marshal.ReleaseComObject(_Item));
+                }
             }
             catch (Exception e)
             {

@@ -7,7 +7,6 @@ using MiveTra.Base.Communication.Distributed;
 using MiveTra.Base.Logging;
 using MiveTra.Base.ListBase.Contracts;
 using MiveTra.Base.Services;
-using MiveTra.Base.Entities;
 
 namespace MiveTra.Base.ListBase.Client
 {

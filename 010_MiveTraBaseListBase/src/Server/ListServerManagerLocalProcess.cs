@@ -31,6 +31,7 @@ namespace MiveTra.Base.ListBase.Server
          // The config is sent outside the lock, after registration, so the lock is not held during
          // the send.
          this.SendConfigToClient(clientManager);
+         ClientChanged(clientManager, true);
       }
 
       internal void RemoveClient(ListClientManagerLocalProcess clientManager)

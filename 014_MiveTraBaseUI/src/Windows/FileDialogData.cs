@@ -64,6 +64,7 @@ namespace MiveTra.Base.UI.Windows
             CanShowPreview = 0x8,
             ShowPreviewOpen = 0x10,
             CanShowInfo = 0x20,
+            PreserveCurrentDirectory = 0x40,
             All = 4096
         }
 

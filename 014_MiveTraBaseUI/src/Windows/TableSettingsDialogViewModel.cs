@@ -419,7 +419,7 @@ namespace MiveTra.Base.UI.Windows
             // becomes "121"; non-numeric widths such as Auto are left as they are.
             ColumnSettings.ToList().ForEach(o =>
                                                 {
-                                                    var width = MiveTra.Base.UI.Converter.Converters.TryToDouble(o.Width);
+                                                    var width = MiveTra.Base.Converters.TryToDouble(o.Width);
                                                     if(width.HasValue)
                                                         o.Width = Math.Round(width.Value).ToString(CultureInfo.InvariantCulture);
                                                 });

@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using System.Diagnostics.CodeAnalysis;
 
 using MiveTra.Base.Services;
-using MiveTra.Base.DataManagement.DataTypes;
 
 namespace MiveTra.Connectors.Framework.Contracts
 {

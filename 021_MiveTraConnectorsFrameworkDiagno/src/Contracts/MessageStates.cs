@@ -22,6 +22,11 @@ namespace MiveTra.Connectors.Framework.Diagnose.Contracts {
     Unacknowledged = 2,
 
     /// <summary>
+    /// The acknowledge bit; the same flag as <see cref="Unacknowledged"/>.
+    /// </summary>
+    Acknowledge = Unacknowledged,
+
+    /// <summary>
     /// The message was disabled.
     /// </summary>
     Disabled = 4,

@@ -5,10 +5,11 @@ using System.Linq;
 using System.Security;
 using System.Security.Cryptography;
 using MiveTra.Base.Logging;
-using MiveTra.Connectors.Framework.Diagnose.Contracts;
 
 namespace MiveTra.Connectors.Framework.Diagnose.Services
 {
+  using MiveTra.Connectors.Framework.Diagnose.Contracts;
+
   internal static class DataHelper
   {
     private static readonly ILogger _Logger = LogManager.GetLogger(typeof(DataHelper));

@@ -36,6 +36,14 @@ namespace MiveTra.Connectors.Framework.Diagnose.Services
 			_Logger.Debug("Open");
 		}
 
+		/// <summary>
+		/// The address the host listens on (discovery announces it elsewhere).
+		/// </summary>
+		internal Uri BaseAddress
+		{
+			get { return _ServiceHost.BaseAddresses[0]; }
+		}
+
 		internal void Close()
 		{
 			_Logger.Debug("Close");

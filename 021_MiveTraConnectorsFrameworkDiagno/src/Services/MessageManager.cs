@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
 using MiveTra.Connectors.Framework.Diagnose.Contracts;
-using MiveTra.Connectors.Framework.Diagnose.Contracts.Interface;
 using System.ServiceModel;
 
 namespace MiveTra.Connectors.Framework.Diagnose.Services
@@ -42,6 +41,18 @@ namespace MiveTra.Connectors.Framework.Diagnose.Services
             get
             {
                 return _ServerInstance;
+            }
+        }
+
+        /// <summary>
+        /// The address of the running host, or null when the server is stopped.
+        /// </summary>
+        internal Uri BaseAddress
+        {
+            get
+            {
+                var host = _Host;
+                return host == null ? null : host.BaseAddress;
             }
         }
 
@@ -550,7 +561,7 @@ namespace MiveTra.Connectors.Framework.Diagnose.Services
             // This is a lazy query that is enumerated twice. The foreach reruns the same filter in
             // the same order, so index lines up with localizedTexts. Writing Value does not change
             // Type, so the filter result stays the same.
-            var localizableParameters= parameters.Where(m => m.Type == ParameterType.LocalizableText);
+            var localizableParameters= parameters.Where(m => m.Type == Contracts.ParameterType.LocalizableText);
             var locParams = localizableParameters.Select(m => m.TextId).ToList();
             // When nothing is localizable, the cache is not asked at all.
             if(locParams.Count()>0)

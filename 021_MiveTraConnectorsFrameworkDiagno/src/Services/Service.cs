@@ -240,7 +240,7 @@ namespace MiveTra.Connectors.Framework.Diagnose.Services
             return c;
         }
 
-        void IDiagnose.EditCauses(CauseModifier modifier, IEnumerable<string> messageIds, IEnumerable<Contracts.Cause> causes)
+        void IDiagnose.EditCauses(Contracts.CauseModifier modifier, IEnumerable<string> messageIds, IEnumerable<Contracts.Cause> causes)
         {
             if (_Logger.IsDebugEnabled) _Logger.Debug("EditCauses", OperationContext.Current.SessionId, modifier, messageIds, causes);
             MessageManagerInstance.ServerInstance.OnEditCauses(Cause.ConvertCauseModifier(modifier), MessageManagerInstance.GetHostCultureAbbreviation(_CurrentCulture), messageIds.ToArray(), Cause.ConvertReverseCauses(causes));

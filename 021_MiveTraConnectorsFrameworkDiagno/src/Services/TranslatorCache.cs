@@ -61,8 +61,9 @@ namespace MiveTra.Connectors.Framework.Diagnose.Services {
           this._MessageManager.GetHostCultureAbbreviation(language);
         // The lock is released during the server call, so two callers may fetch the same ids at
         // once.
-        var texts = _Server.OnGetLocalizedText(
-          hostLanguage, typeToTranslate, newTexts.ToArray()).ToArray();
+        // Without an answer from the application the ids themselves are shown.
+        var texts = (_Server.OnGetLocalizedText(
+          hostLanguage, typeToTranslate, newTexts.ToArray()) ?? newTexts.ToArray()).ToArray();
         int txt = 0;
         lock (langCol) {
           for (int i = 0; i < textIds.Count; i++) {

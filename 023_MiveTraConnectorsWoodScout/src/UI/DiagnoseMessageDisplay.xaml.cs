@@ -10,13 +10,8 @@ using MiveTra.Base.UI.Windows;
 
 namespace MiveTra.Connectors.WoodScout.UI
 {
-  [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-  internal class DiagnoseMessageDisplay : Dialog, IComponentConnector
+  internal partial class DiagnoseMessageDisplay : Dialog
   {
-    #region Fields
-    private bool _contentLoaded;
-    #endregion
-
     #region ctor
     internal DiagnoseMessageDisplay()
     {
@@ -51,36 +46,5 @@ namespace MiveTra.Connectors.WoodScout.UI
     }
 
     internal bool IsClosing { get; private set; }
-
-    [DebuggerNonUserCode]
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    public void InitializeComponent()
-    {
-        if (_contentLoaded)
-        {
-            return;
-        }
-        _contentLoaded = true;
-        var resourcePath = new Uri("/MiveTra.Connectors.WoodScout;component/ui/diagnosemessagedisplay.xaml", UriKind.Relative);
-        Application.LoadComponent(this, resourcePath);
-    }
-
-    [SuppressMessage("Microsoft.Design", "CA1033:InterfaceMethodsShouldBeCallableByChildTypes")]
-    [EditorBrowsable(EditorBrowsableState.Never)]
-    [DebuggerNonUserCode]
-    [SuppressMessage("Microsoft.Performance", "CA1800:DoNotCastUnnecessarily")]
-    [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
-    void IComponentConnector.Connect(int connectionId, object target)
-    {
-      switch (connectionId)
-      {
-        case 1:
-          ((DiagnoseMessageDisplay)(target)).Closing += WindowClosing;
-          return;
-        default:
-          _contentLoaded = true;
-          return;
-      }
-    }
   }
 }

@@ -1,4 +1,5 @@
 using log4net.Core;
+using log4net.Util;
 using log4net.Layout;
 using log4net.Repository.Hierarchy;
 using System;

@@ -288,7 +288,7 @@ namespace log4net.Appender
                         {
                             // Without fallback appenders there is nowhere to keep events, so they
                             // are dropped with an error while disconnected.
-                            this._SinkObj.LogEvents(events);
+                            this._SinkObj.LogEvents(eventsOutbound);
                         }
                         else  //Anbindung nicht vorhanden
                         {
@@ -303,8 +303,8 @@ namespace log4net.Appender
                         {
                             // Events stored by the fallback appenders are placed in front of the
                             // current ones before sending.
-                            this.ImportFile(ref events);
-                            this._SinkObj.LogEvents(events);
+                            this.ImportFile(ref eventsOutbound);
+                            this._SinkObj.LogEvents(eventsOutbound);
                         }
                         else //Anbindung nicht vorhanden
                         {

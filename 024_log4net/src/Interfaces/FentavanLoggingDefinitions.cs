@@ -5,6 +5,7 @@ using System.Security.Principal;
 using Microsoft.Win32;
 using log4net;
 using log4net.Util;
+using InstallationTarget = log4net.Util.ConstantDefinitions.InstallationTarget;
 
 namespace log4net.Interfaces
 {

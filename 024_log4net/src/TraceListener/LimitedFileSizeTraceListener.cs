@@ -267,7 +267,7 @@ namespace log4net.TraceListener
                         FileInfo check = new FileInfo(basePath);
                         // A file already at or over the limit is truncated by FileMode.Create
                         // instead of being reopened.
-                        FileMode mode = check.Exists == true && check.Length < MaxLogFileSize ? FileMode.OpenOrCreate : FileMode.Create;
+                        FileMode mode = check.Exists == true && check.Length < MaxLogFileSize ? FileMode.Append : FileMode.Create;
                         // FileShare.ReadWrite lets other processes keep reading or writing the log
                         // while it is open.
                         _Stream = File.Open(basePath, mode, FileAccess.Write, FileShare.ReadWrite);

@@ -4,6 +4,7 @@ using Microsoft.Win32;
 using log4net.Config;
 using log4net.Repository;
 using log4net.Interfaces;
+using InstallationTarget = log4net.Util.ConstantDefinitions.InstallationTarget;
 
 namespace log4net.Util
 {

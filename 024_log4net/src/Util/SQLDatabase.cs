@@ -215,7 +215,8 @@ namespace log4net.Util
                                 // Creation through the script route is tried first; any exception
                                 // from it falls back to running the SQL resources directly on this
                                 // connection.
-                                CreateOSTableWithPS.Execute(dataSource, dataBase, bufferTable, false, GetUserNameFromConnectionString(ConnectionString), GetPasswordFromConnectionString(ConnectionString), !patchHsphTaken);
+                                if (!CreateOSTableWithPS.Execute(dataSource, dataBase, bufferTable, false, GetUserNameFromConnectionString(ConnectionString), GetPasswordFromConnectionString(ConnectionString), !patchHsphTaken))
+                                    throw new NotSupportedException("OS table script failed");
                             }
                             catch (Exception psException)
                             {
@@ -235,14 +236,14 @@ namespace log4net.Util
                                         // Resources are split on the text "GO" because ADO.NET
                                         // cannot run batch separators; any "GO" inside an
                                         // identifier or string would also split the batch.
-                                        commandS = Resources.Sql_Create_HSPH.Split(new string[] { "GO" }, StringSplitOptions.RemoveEmptyEntries);
+                                        commandS = Properties.Resources.Sql_Create_HSPH.Split(new string[] { "GO" }, StringSplitOptions.RemoveEmptyEntries);
                                         for (int i = 0; i < commandS.Length; i++)
                                         {
                                             dbCommand.CommandText = commandS[i];
                                             dbCommand.ExecuteNonQuery();
                                         }
 
-                                        commandS = Resources.Sql_Create_OS.Split(new string[] { "GO" }, StringSplitOptions.RemoveEmptyEntries);
+                                        commandS = Properties.Resources.Sql_Create_OS.Split(new string[] { "GO" }, StringSplitOptions.RemoveEmptyEntries);
                                         for (int i = 0; i < commandS.Length; i++)
                                         {
                                             dbCommand.CommandText = commandS[i];
@@ -324,7 +325,7 @@ namespace log4net.Util
                 using (SqlCommand sc = connection.CreateCommand())
                 {
                     sc.Transaction = tran;
-                    string[] commandS = Resources.Sql_Create_HSPH_Patch.Split(new string[] { "GO" }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] commandS = Properties.Resources.Sql_Create_HSPH_Patch.Split(new string[] { "GO" }, StringSplitOptions.RemoveEmptyEntries);
                     for (int i = 0; i < commandS.Length; i++)
                     {
                         sc.CommandText = commandS[i];

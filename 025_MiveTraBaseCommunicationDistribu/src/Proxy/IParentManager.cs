@@ -1,6 +1,6 @@
 namespace MiveTra.Base.Communication.Distributed.Proxy
 {
-    using MiveTra.Base.Communication.Distributed.Castle.DynamicProxy;
+    using IInvocation = global::Castle.DynamicProxy.IInvocation;
 
     internal interface IParentManager
     {

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 
-using MiveTra.Base.Communication.Distributed.Castle.DynamicProxy;
+using IInvocation = global::Castle.DynamicProxy.IInvocation;
 using MiveTra.Base.Communication.Distributed.Server;
 using MiveTra.Base.Logging;
 

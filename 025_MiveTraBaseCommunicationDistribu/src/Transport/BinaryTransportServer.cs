@@ -4,9 +4,8 @@ namespace MiveTra.Base.Communication.Distributed.Transport
     using System.Globalization;
     using System.Linq;
 
-    using MiveTra.Base.Communication.Distributed.Castle.DynamicProxy;
-    using MiveTra.Base.Communication.Distributed.SipcServer;
-    using MiveTra.Base.Communication.Distributed.SipcServer.EventCallbackInfo;
+    using IInvocation = global::Castle.DynamicProxy.IInvocation;
+    using MyEventInvocation = MiveTra.Base.Communication.Distributed.SipcServer.EventCallbackInfo.MyEventInvocation;
     using MiveTra.Base.Logging;
 
     /// <summary>

@@ -1,7 +1,7 @@
 namespace MiveTra.Base.Communication.Distributed.Transport
 {
     using System;
-    using MiveTra.Base.Communication.Distributed.Castle.DynamicProxy;
+    using IInvocation = global::Castle.DynamicProxy.IInvocation;
 
     /// <summary>
     /// Provides the methods needed to establish an inter process communication as client.

@@ -1,7 +1,7 @@
 namespace MiveTra.Base.Communication.Distributed.Transport
 {
     using System;
-    using MiveTra.Base.Communication.Distributed.Castle.DynamicProxy;
+    using IInvocation = global::Castle.DynamicProxy.IInvocation;
     using System.Collections.Generic;
 
     /// <summary>

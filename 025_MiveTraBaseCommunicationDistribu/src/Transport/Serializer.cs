@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using MiveTra.Base.Communication.Distributed.Castle.DynamicProxy;
+using IInvocation = global::Castle.DynamicProxy.IInvocation;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using System.Xml.Serialization;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MiveTra.Base.Communication.Distributed.Castle.DynamicProxy;
+using IInvocation = global::Castle.DynamicProxy.IInvocation;
 using MiveTra.Base.Communication.Distributed.Proxy;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml.Serialization;

@@ -1,3 +1,4 @@
+using log4net.Filter;
 using log4net.Core;
 using log4net.Util;
 

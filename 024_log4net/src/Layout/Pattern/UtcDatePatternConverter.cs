@@ -4,6 +4,7 @@ namespace log4net.Layout.Pattern
     using System.IO;
 
     using log4net.Core;
+    using log4net.DateFormatter;
     using log4net.Util;
 
     /// <summary>
@@ -14,8 +15,13 @@ namespace log4net.Layout.Pattern
     /// The date is looked up in the event properties under the name given by the
     /// option and written in UTC.
     /// </remarks>
-    internal class UtcDatePatternConverter : DatePatternConverter
+    internal class UtcDatePatternConverter : PatternLayoutConverter
     {
+        /// <summary>
+        /// ISO8601 formatter (the package's DatePatternConverter keeps its formatter internal).
+        /// </summary>
+        private readonly IDateFormatter m_dateFormatter = new Iso8601DateFormatter();
+
         /// <summary>
         /// Write the event date using the <see cref="DatePatternConverter.Option"/> specified format to UTC time.
         /// </summary>

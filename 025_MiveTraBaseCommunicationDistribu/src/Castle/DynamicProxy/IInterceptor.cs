@@ -1,5 +1,6 @@
 namespace MiveTra.Base.Communication.Distributed.Castle.DynamicProxy
 {
+	using global::Castle.DynamicProxy;
 	public interface IInterceptor
 	{
 		/// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MiveTra.Base.Communication.Distributed.Transport.Wcf.Contracts;
-using MiveTra.Base.Communication.Distributed.Transport.Wcf.ServiceHandling;
 using MiveTra.Base.Logging;
 using MiveTra.Base.Services;
 

@@ -1,5 +1,6 @@
 namespace MiveTra.Base.Communication.Distributed.Castle.Core.Logging
 {
+    using global::Castle.Core.Logging;
     /// <summary>
     /// Extends the <see cref="ILogger"/> interface.
     /// </summary>

@@ -1,5 +1,7 @@
 namespace MiveTra.Base.Communication.Distributed.Castle.DynamicProxy.Contributors
 {
+	using global::Castle.DynamicProxy.Generators.Emitters;
+	using global::Castle.DynamicProxy.Generators.Emitters.SimpleAST;
 	using System.Reflection;
 
 	using MiveTra.Base.Communication.Distributed.Castle.DynamicProxy.Generators.Emitters;

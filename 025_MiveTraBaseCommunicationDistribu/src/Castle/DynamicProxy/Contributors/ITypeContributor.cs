@@ -1,5 +1,8 @@
 namespace MiveTra.Base.Communication.Distributed.Castle.DynamicProxy.Contributors
 {
+	using global::Castle.DynamicProxy;
+	using global::Castle.DynamicProxy.Generators;
+	using global::Castle.DynamicProxy.Generators.Emitters;
 	using MiveTra.Base.Communication.Distributed.Castle.DynamicProxy.Generators;
 	using MiveTra.Base.Communication.Distributed.Castle.DynamicProxy.Generators.Emitters;
 

@@ -1,5 +1,6 @@
 namespace MiveTra.Base.Communication.Distributed.Castle.DynamicProxy.Contributors
 {
+	using global::Castle.DynamicProxy.Generators.Emitters;
 	using System.Reflection;
 
 	using MiveTra.Base.Communication.Distributed.Castle.DynamicProxy.Generators.Emitters;

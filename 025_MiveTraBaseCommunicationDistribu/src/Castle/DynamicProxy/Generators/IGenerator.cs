@@ -1,5 +1,7 @@
 namespace MiveTra.Base.Communication.Distributed.Castle.DynamicProxy.Generators
 {
+	using global::Castle.DynamicProxy;
+	using global::Castle.DynamicProxy.Generators.Emitters;
 	using MiveTra.Base.Communication.Distributed.Castle.DynamicProxy.Generators.Emitters;
 
 	internal interface IGenerator<T>

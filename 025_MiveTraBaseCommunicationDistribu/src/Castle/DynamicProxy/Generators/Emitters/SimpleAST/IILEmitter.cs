@@ -1,5 +1,6 @@
 namespace MiveTra.Base.Communication.Distributed.Castle.DynamicProxy.Generators.Emitters.SimpleAST
 {
+	using global::Castle.DynamicProxy.Generators.Emitters;
 	using System.Reflection.Emit;
 
 	using MiveTra.Base.Communication.Distributed.Castle.DynamicProxy.Generators.Emitters;

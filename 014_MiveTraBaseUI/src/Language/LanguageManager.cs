@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Resources;
+using System.Threading;
+
+using MiveTra.Base.Interfaces;
+
+namespace MiveTra.Base.UI.Language
+{
+    /// <summary>
+    /// Looks up texts in resource managers for the current culture. Its culture is the UI culture
+    /// of the thread; SetCulture changes it and raises CultureChanged.
+    /// </summary>
+    public class LanguageManager : ILanguageManager
+    {
+        private readonly List<ResourceManager> _ResourceManagers = new List<ResourceManager>();
+
+        /// <summary>
+        /// Registers the new manager as UIAdjustments.CurrentThreadLanguageManager.
+        /// </summary>
+        public LanguageManager()
+        {
+            _ResourceManagers.Add(Properties.Resources.ResourceManager);
+            UIAdjustments.CurrentThreadLanguageManager = this;
+        }
+
+        public event EventHandler CultureChanged;
+
+        public virtual CultureInfo CurrentCulture
+        {
+            get { return Thread.CurrentThread.CurrentUICulture; }
+        }
+
+        /// <summary>
+        /// The resource managers searched when no resource manager is given.
+        /// </summary>
+        public IList<ResourceManager> ResourceManagers
+        {
+            get { return _ResourceManagers; }
+        }
+
+        /// <summary>
+        /// The text shown for a key that no resource holds: the key in brackets, e.g. "[Title]".
+        /// </summary>
+        public static string NotFoundKey(string key)
+        {
+            return "[" + key + "]";
+        }
+
+        /// <summary>
+        /// Sets the thread's culture and UI culture and raises CultureChanged.
+        /// </summary>
+        public virtual void SetCulture(CultureInfo culture)
+        {
+            if (culture == null)
+            {
+                throw new ArgumentNullException("culture");
+            }
+            Thread.CurrentThread.CurrentCulture = culture;
+            Thread.CurrentThread.CurrentUICulture = culture;
+            OnCultureChanged();
+        }
+
+        protected void OnCultureChanged()
+        {
+            var handler = CultureChanged;
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// The text of the key in the given resource manager, or, without one, in the first of
+        /// ResourceManagers that holds it; null when none does. A null culture means CurrentCulture.
+        /// </summary>
+        public virtual string GetString(ResourceManager resource, string key, CultureInfo culture)
+        {
+            return GetValue(resource, key, culture) as string;
+        }
+
+        /// <summary>
+        /// As GetString, for any resource object.
+        /// </summary>
+        public virtual object GetValue(ResourceManager resource, string key, CultureInfo culture)
+        {
+            if (key == null)
+            {
+                return null;
+            }
+            culture = culture ?? CurrentCulture;
+            if (resource != null)
+            {
+                return resource.GetObject(key, culture);
+            }
+            foreach (ResourceManager manager in _ResourceManagers)
+            {
+                object value = manager.GetObject(key, culture);
+                if (value != null)
+                {
+                    return value;
+                }
+            }
+            return null;
+        }
+    }
+
+    /// <summary>
+    /// A language manager whose culture can be set for this application alone: a local culture,
+    /// when set, overrides the thread's UI culture, and SetCulture changes only that local culture
+    /// (the thread's cultures stay as they are) before it raises CultureChanged.
+    /// </summary>
+    public class LanguageManagerWithLocalOverride : LanguageManager
+    {
+        private CultureInfo _LocalCulture;
+
+        /// <param name="localCulture">the local culture; null follows the thread's UI culture</param>
+        public LanguageManagerWithLocalOverride(CultureInfo localCulture)
+        {
+            _LocalCulture = localCulture;
+        }
+
+        public override CultureInfo CurrentCulture
+        {
+            get { return _LocalCulture ?? base.CurrentCulture; }
+        }
+
+        public override void SetCulture(CultureInfo culture)
+        {
+            if (culture == null)
+            {
+                throw new ArgumentNullException("culture");
+            }
+            _LocalCulture = culture;
+            OnCultureChanged();
+        }
+    }
+}

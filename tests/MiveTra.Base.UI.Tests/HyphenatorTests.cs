@@ -1,0 +1,60 @@
+using System.Globalization;
+
+using MiveTra.Base.UI.Language;
+
+using Xunit;
+
+namespace MiveTra.Base.UI.Tests
+{
+    /// <summary>
+    /// U6: soft hyphens from the embedded dictionaries (through stubs/NHunspell).
+    /// </summary>
+    public class HyphenatorTests
+    {
+        private const char SoftHyphen = '\u00AD';
+
+        [Theory]
+        [InlineData("de-DE", "Silbentrennung", "Sil\u00ADben\u00ADtren\u00ADnung")]
+        [InlineData("de-CH", "Donaudampfschiff", "Do\u00ADnau\u00ADdampf\u00ADschiff")]
+        [InlineData("en-US", "hyphenation", "hy\u00ADphen\u00ADation")]
+        public void GetString_PutsSoftHyphensAtTheBreaksOfTheLanguage(string culture, string word, string expected)
+        {
+            using (var hyphenator = new Hyphenator())
+            {
+                Assert.Equal(expected, hyphenator.GetString(word, new CultureInfo(culture)));
+            }
+        }
+
+        [Fact]
+        public void GetString_KeepsEqualSignsAndPunctuationAndReplacesOldSoftHyphens()
+        {
+            using (var hyphenator = new Hyphenator())
+            {
+                string result = hyphenator.GetString("a=b, Sil\u00ADbentrennung!", new CultureInfo("de-DE"));
+
+                Assert.Equal("a=b, Sil\u00ADben\u00ADtren\u00ADnung!", result);
+            }
+        }
+
+        [Fact]
+        public void GetString_WithoutDictionaryOrCultureReturnsTheText()
+        {
+            using (var hyphenator = new Hyphenator())
+            {
+                Assert.Equal("Silbentrennung", hyphenator.GetString("Silbentrennung", new CultureInfo("fr-FR")));
+                Assert.Equal("Silbentrennung", hyphenator.GetString("Silbentrennung", null));
+            }
+        }
+
+        [Fact]
+        public void GetString_SwitchingLanguagesLoadsTheOtherDictionary()
+        {
+            using (var hyphenator = new Hyphenator())
+            {
+                Assert.Contains(SoftHyphen, hyphenator.GetString("Silbentrennung", new CultureInfo("de-DE")));
+                Assert.Equal("hy\u00ADphen\u00ADation", hyphenator.GetString("hyphenation", new CultureInfo("en-GB")));
+                Assert.Contains(SoftHyphen, hyphenator.GetString("Silbentrennung", new CultureInfo("de-AT")));
+            }
+        }
+    }
+}

@@ -1,0 +1,273 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.ServiceModel;
+using MiveTra.Base.Services;
+using Xunit;
+using C = MiveTra.Connectors.Framework.Diagnose.Contracts;
+
+namespace MiveTra.Connectors.Framework.Diagnose.Tests
+{
+    /// <summary>
+    /// The diagnose server on loopback, reached by a framework viewer through its known address.
+    /// </summary>
+    public class DiagnoseServerTests
+    {
+        [CallbackBehavior(UseSynchronizationContext = false, ConcurrencyMode = ConcurrencyMode.Multiple)]
+        private sealed class Viewer : C.IDiagnoseCallback, C.IJournalCallback
+        {
+            private readonly BlockingCollection<C.Message[]> _Changes = new BlockingCollection<C.Message[]>();
+            private readonly BlockingCollection<C.Message[]> _Journal = new BlockingCollection<C.Message[]>();
+
+            public void MessageChanges(IEnumerable<C.Message> changes) { _Changes.Add(changes.ToArray()); }
+            public void NewStatusMessages(IEnumerable<C.Message> newMessages) { _Journal.Add(newMessages.ToArray()); }
+
+            public C.Message[] NextChange() { return Take(_Changes); }
+            public C.Message[] NextJournal() { return Take(_Journal); }
+
+            private static C.Message[] Take(BlockingCollection<C.Message[]> lQueue)
+            {
+                C.Message[] lMessages;
+                Assert.True(lQueue.TryTake(out lMessages, 10000), "no callback");
+                return lMessages;
+            }
+        }
+
+        private static T Connect<T>(DiagnoseServer lServer, object lViewer, string lEndpoint)
+        {
+            // discovery does not run here: the viewer knows the address (the host's name swapped for loopback)
+            var lBase = new UriBuilder(lServer.BaseAddress) { Host = "localhost" }.Uri.ToString().TrimEnd('/');
+            var lFactory = new DuplexChannelFactory<T>(new InstanceContext(lViewer),
+                ServiceHostHelper.DefaultBindingHighQuotas(BindingTimeouts.HostTimeouts), new EndpointAddress(lBase + "/" + lEndpoint));
+            return lFactory.CreateChannel();
+        }
+
+        private static void Abort(object lChannel)
+        {
+            ((ICommunicationObject)lChannel).Abort();
+        }
+
+        private static Message Alarm(string lId, MessageState lState = MessageState.ActiveUnacknowledged)
+        {
+            return new Message { Id = lId, TextId = "T" + lId, ClassId = "C1", ClassCategory = MessageClassCategory.Error, State = lState, Priority = 1, SourceId = "S1" };
+        }
+
+        private static DiagnoseServer Translating(string lAppName)
+        {
+            var lServer = new DiagnoseServer(lAppName);
+            lServer.GetLocalizedText += (s, e) => e.LocalizedText = e.TextIds.Select(id => e.Locale + ":" + id).ToArray();
+            return lServer;
+        }
+
+        [Fact]
+        public void HostPublishesMessagesToARegisteredViewer()
+        {
+            var lViewer = new Viewer();
+            using (var lServer = Translating("DiagHostTest"))
+            {
+                Assert.Null(lServer.BaseAddress);
+                lServer.SetMessage(Alarm("m0"));
+                lServer.StartServer(false);
+                Assert.Throws<ArgumentException>(() => lServer.StartServer(false));
+                var lDiagnose = Connect<C.IDiagnose>(lServer, lViewer, "Diagnose");
+                try
+                {
+                    Assert.Equal("de", lDiagnose.CurrentCulture());
+                    lDiagnose.RegisterCallback();
+                    // the start reset every earlier message
+                    Assert.Empty(lViewer.NextChange());
+
+                    lServer.SetMessages(new[] { Alarm("m1"), Alarm("m2", MessageState.ActiveAcknowledged) });
+                    var lNew = lViewer.NextChange();
+                    Assert.Equal(new[] { "m1", "m2" }, lNew.Select(m => m.Id));
+                    Assert.Equal("de:Tm1", lNew[0].Text);
+                    Assert.Equal(C.MessageStates.Active | C.MessageStates.Unacknowledged, lNew[0].State);
+                    Assert.Equal(C.MessageStates.Active, lNew[1].State);
+
+                    // a changed text and priority of a known message
+                    var lChanged = Alarm("m1");
+                    lChanged.TextId = "Tx";
+                    lChanged.Priority = 5;
+                    lServer.SetMessage(lChanged);
+                    var lUpdate = lViewer.NextChange().Single();
+                    Assert.Equal("de:Tx", lUpdate.Text);
+                    Assert.Equal(5, lUpdate.Priority);
+
+                    lServer.ChangeState("m1", MessageState.ActiveAcknowledged);
+                    Assert.Equal(C.MessageStates.Active, lViewer.NextChange().Single().State);
+                    // unchanged states are not reported: the next change is the culture's
+                    lServer.ChangeStates(new[] { "m1", "m2" }, new[] { MessageState.ActiveAcknowledged, MessageState.ActiveAcknowledged });
+
+                    Assert.True(lDiagnose.ChangeCulture("en"));
+                    Assert.False(lDiagnose.ChangeCulture("en"));
+                    Assert.All(lViewer.NextChange(), m => { Assert.StartsWith("en:", m.Text); Assert.Equal(C.MessageStateChanges.Text, m.StateChanges); });
+                    Assert.Equal(new[] { "m1", "m2" }, lDiagnose.ActiveMessages().Select(m => m.Id));
+
+                    lServer.Reset("m2");
+                    var lGone = lViewer.NextChange().Single();
+                    Assert.Equal("m2", lGone.Id);
+                    Assert.Equal(C.MessageStates.None, lGone.State);
+                    Assert.Equal(C.MessageStateChanges.Active, lGone.StateChanges);
+                    lServer.ResetCategory(MessageClassCategory.Warning);
+                    Assert.Empty(lViewer.NextChange());
+                    lServer.ResetAll();
+                    Assert.Equal(C.MessageStateChanges.Disabled, lViewer.NextChange().Single().StateChanges);
+                    Assert.Empty(lDiagnose.ActiveMessages());
+                }
+                finally
+                {
+                    Abort(lDiagnose);
+                }
+
+                lServer.StopServer();
+                Assert.Null(lServer.BaseAddress);
+                // a stopped server starts again
+                lServer.StartServer(false, "DiagHostTest2");
+                Assert.EndsWith("/DiagHostTest2", lServer.BaseAddress.ToString().TrimEnd('/'));
+            }
+        }
+
+        [Fact]
+        public void UntranslatedMessagesShowTheirTextIds()
+        {
+            var lViewer = new Viewer();
+            using (var lServer = new DiagnoseServer("DiagNoTextTest"))
+            {
+                lServer.StartServer(false);
+                lServer.SetMessage(Alarm("m1"));
+                var lDiagnose = Connect<C.IDiagnose>(lServer, lViewer, "Diagnose");
+                try
+                {
+                    Assert.Equal("Tm1", lDiagnose.ActiveMessages().Single().Text);
+                }
+                finally
+                {
+                    Abort(lDiagnose);
+                }
+            }
+        }
+
+        [Fact]
+        public void ViewerRequestsAreAnsweredThroughTheServerEvents()
+        {
+            var lDataPath = Path.Combine(Path.GetTempPath(), "DiagTest" + Guid.NewGuid().ToString("N"));
+            var lOldDataPath = Environment.GetEnvironmentVariable("HGPRODDATAPATH");
+            Environment.SetEnvironmentVariable("HGPRODDATAPATH", lDataPath);
+            var lViewer = new Viewer();
+            var lEvents = new BlockingCollection<string>();
+            using (var lServer = Translating("DiagEventTest"))
+            {
+                int lSourceReads = 0;
+                lServer.GetSources += (s, e) =>
+                    {
+                        lSourceReads++;
+                        var lRoot = new Source { Id = "S0", TextId = "TS0", SourceClassId = "SC" };
+                        lRoot.Childs.Add(new Source { Id = "S1", TextId = "TS1", SourceClassId = "SC" });
+                        e.Sources = new[] { lRoot };
+                    };
+                lServer.GetSourceClasses += (s, e) => e.SourceClasses = new[] { new SourceClass { Id = "SC", TextId = "TSC" } };
+                lServer.AcknowledgmentSelected += (s, e) => lEvents.Add("ack " + string.Join(",", e.MessageIds) + " " + e.AcknowledgmentId);
+                lServer.GetMessageClasses += (s, e) => { foreach (var lClass in e.MessageClasses) lClass.ClassCategory = MessageClassCategory.Warning; };
+                lServer.Causes += (s, e) =>
+                    {
+                        lEvents.Add(e.Modifier + " " + e.Locale + " " + string.Join(",", e.MessageIds) + " " + (e.CauseCollection == null ? "-" : e.CauseCollection.Single().Name));
+                        e.CauseCollection = new[] { new Cause { Id = "c1", Name = "worn blade", RelatedMessageIds = e.MessageIds } };
+                    };
+                lServer.ModifyAdditionalParameters += (s, e) =>
+                    {
+                        var lImage = e.Parameters.Single();
+                        lEvents.Add("modify " + e.MessageId + " " + File.ReadAllBytes((string)lImage.ValueParameter).Length);
+                        e.ModifiesSuccessfully = new[] { true };
+                    };
+                lServer.ReadJournal += (s, e) =>
+                    {
+                        e.Handle = 7;
+                        e.Messages = new[] { Alarm("j1") };
+                        e.LocalizedText = new[] { "journal " + e.Locale + " " + e.BatchSize };
+                    };
+                lServer.ReadJournalNext += (s, e) => { e.Messages = new Message[0]; e.LocalizedText = new string[0]; };
+                lServer.ReadJournalClose += (s, e) => lEvents.Add("close " + e.Handle);
+
+                lServer.StartServer(false);
+                lServer.SetMessage(Alarm("m1"));
+                var lDiagnose = Connect<C.IDiagnose>(lServer, lViewer, "Diagnose");
+                var lJournal = Connect<C.IJournal>(lServer, lViewer, "Journal");
+                try
+                {
+                    lDiagnose.UserAcknowledge(new C.UserAcknowledgeRequest { MessageIds = new[] { "m1" }, AcknowledgmentId = "a1", UserName = "anna", Comment = "done" });
+                    Assert.Equal("ack m1 a1", Take(lEvents));
+                    var lActive = lDiagnose.ActiveMessages().Single();
+                    Assert.Equal("anna", lActive.AcknowledgingOperator);
+                    Assert.Equal("done", lActive.LastAcknowledgingOperatorComment);
+
+                    Assert.Equal(C.MessageClassCategory.Warning, lDiagnose.GetMessageClasses(new[] { "C1" }).Single().ClassCategory);
+
+                    var lTree = lDiagnose.GetSourceTree();
+                    Assert.Equal(new[] { "de:TS0", "de:TS1" }, lTree.Sources.Select(x => x.Name));
+                    Assert.Equal("de:TSC", lTree.SourceClasses.Single().Name);
+                    Assert.Equal(new[] { "S1" }, lDiagnose.GetSourceTreeData(new[] { "m1", "unknown" }).Select(x => x.Id));
+                    Assert.Equal(1, lSourceReads);
+
+                    Assert.Equal("worn blade", lDiagnose.GetCauses(new[] { "m1" }).Single().Name);
+                    Assert.Equal("Get de m1 -", Take(lEvents));
+                    lDiagnose.EditCauses(C.CauseModifier.Create, new[] { "m1" }, new[] { new C.Cause { Id = "c2", Name = "dust", RelatedMessageIds = new[] { "m1" }, Parameters = new C.Parameter[0] } });
+                    Assert.Equal("Create de m1 dust", Take(lEvents));
+
+                    var lResponse = lDiagnose.ModifyParameters(new[]
+                        {
+                            new C.ParameterList { MessageId = "m1", Parameters = new[] { new C.Parameter { Id = "p1", Type = C.ParameterType.Image, Value = "scan.png", Data = new byte[] { 1, 2, 3, 4 } } } }
+                        });
+                    Assert.True(lResponse.Single().ChangedSuccessful.Single());
+                    Assert.Equal("modify m1 4", Take(lEvents));
+                    Assert.True(File.Exists(Path.Combine(lDataPath, "GenericConnector", "scan.png")));
+
+                    lJournal.RegisterCallback();
+                    var lRead = lJournal.ReadJournal(new C.ReadJournalRequest { BatchSize = 20 }).Single();
+                    Assert.Equal("journal de 20", lRead.Text);
+                    Assert.Empty(lJournal.ReadJournalNext());
+                    lJournal.ReadJournalClose();
+                    Assert.Equal("close 7", Take(lEvents));
+
+                    lServer.NewJournalMessages(new[] { Alarm("j2") });
+                    Assert.Equal("de:Tj2", lViewer.NextJournal().Single().Text);
+
+                    // a journal read left open is closed after 10 s without a request
+                    lJournal.ReadJournal(new C.ReadJournalRequest());
+                    Assert.Equal("close 7", Take(lEvents, 20000));
+                }
+                finally
+                {
+                    Abort(lDiagnose);
+                    Abort(lJournal);
+                    Environment.SetEnvironmentVariable("HGPRODDATAPATH", lOldDataPath);
+                    if (Directory.Exists(lDataPath))
+                        Directory.Delete(lDataPath, true);
+                }
+            }
+        }
+
+        private static string Take(BlockingCollection<string> lEvents, int lTimeout = 10000)
+        {
+            string lEvent;
+            Assert.True(lEvents.TryTake(out lEvent, lTimeout), "no event");
+            return lEvent;
+        }
+
+        [Fact]
+        public void AcknowledgeFlagCrossesTheWire()
+        {
+            var lSerializer = new DataContractSerializer(typeof(C.Message));
+            using (var lStream = new MemoryStream())
+            {
+                lSerializer.WriteObject(lStream, new C.Message { Id = "m1", State = C.MessageStates.Active | C.MessageStates.Acknowledge, StateChanges = C.MessageStateChanges.Acknowledge });
+                lStream.Position = 0;
+                var lMessage = (C.Message)lSerializer.ReadObject(lStream);
+                Assert.Equal(C.MessageStates.Active | C.MessageStates.Unacknowledged, lMessage.State);
+                Assert.Equal(C.MessageStateChanges.Acknowledge, lMessage.StateChanges);
+            }
+        }
+    }
+}

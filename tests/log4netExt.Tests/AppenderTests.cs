@@ -1,0 +1,122 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
+using System.Runtime.Serialization.Formatters;
+using System.Threading;
+using log4net;
+using log4net.Appender;
+using log4net.Core;
+using log4net.Plugin;
+using log4net.Repository.Hierarchy;
+using log4net.Util;
+using Xunit;
+
+namespace log4netExt.Tests
+{
+    public class AppenderTests
+    {
+        private static string RollingXml(string file, bool monitored, string locking) =>
+            "<appender name='roll' type='log4net.Appender.FentavanRollingFileAppender'>" +
+            "<file value='" + file + "' /><useFentavanLogPath value='true' /><monitored value='" + monitored + "' />" +
+            "<lockingModel type='log4net.Appender.FileAppender+" + locking + "' />" +
+            "<layout type='log4net.Layout.PatternLayout'><conversionPattern value='%level %message%newline' /></layout></appender>" +
+            "<root><level value='ALL' /><appender-ref ref='roll' /></root>";
+
+        // L5: rolling file written (no Fentavan log folder on this machine: File is kept); Monitored drops writes under ExclusiveLock
+        [Fact]
+        public void RollingFile_WritesUnlessMonitoredUnderExclusiveLock()
+        {
+            string file = Repo.TempFile(".log");
+            FentavanHierarchy hierarchy = Repo.Create(RollingXml(file, false, "MinimalLock"));
+            FentavanLogManager.GetLogger(hierarchy.Name, "roll").Info("written");
+            hierarchy.Shutdown();
+            Assert.Equal("INFO written", File.ReadAllText(file).Trim());
+
+            string monitoredFile = Repo.TempFile(".log");
+            FentavanHierarchy monitored = Repo.Create(RollingXml(monitoredFile, true, "ExclusiveLock"));
+            FentavanLogManager.GetLogger(monitored.Name, "roll").Info("dropped");
+            monitored.Shutdown();
+            Assert.False(File.Exists(monitoredFile) && File.ReadAllText(monitoredFile).Length > 0);
+        }
+
+        // L6: events written as XML are read back (with level and properties) and the file is emptied
+        [Fact]
+        public void XmlReadableAppender_ReadsEventsBackAndEmptiesFile()
+        {
+            string file = Repo.TempFile(".xml");
+            FentavanHierarchy hierarchy = Repo.Create(
+                "<appender name='xml' type='log4net.Appender.XmlReadableAppender'><file value='" + file + "' /></appender>" +
+                "<root><level value='ALL' /><appender-ref ref='xml' /></root>");
+            PropertiesDictionary bag = new PropertiesDictionary();
+            bag["ORDER"] = "4711";
+            LoggerExtended log = FentavanLogManager.GetLoggerExtended(hierarchy.Name, "xml.reader");
+            log.Warn(bag, "first", null);
+            ReportLogManager.GetLogger(hierarchy.Name, "xml.reader").Report(bag);
+
+            ReadableAppenderAttachedImpl attached = new ReadableAppenderAttachedImpl();
+            attached.AddAppender(hierarchy.GetAppenders().OfType<XmlReadableAppender>().Single());
+            LoggingEvent[] events = attached.ReadEvents();
+
+            Assert.Equal(2, events.Length);
+            Assert.Equal("first", events[0].RenderedMessage);
+            Assert.Equal(Level.Warn, events[0].Level);
+            Assert.Equal("XML.READER", events[0].LoggerName);
+            Assert.Equal("4711", events[0].Properties["ORDER"]);
+            Assert.Equal("REPORT", events[1].Level.Name);
+            Assert.Empty(attached.ReadEvents());
+            hierarchy.Shutdown();
+        }
+
+        // L7: events go through a .NET Remoting sink on 127.0.0.1 into the server's repository, filtered properties stripped
+        [Fact]
+        public void Remoting_SendsFilteredEventsToServerRepository()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            IDictionary channelProperties = new Hashtable { ["port"] = port, ["bindTo"] = "127.0.0.1", ["machineName"] = "127.0.0.1", ["name"] = "l4nx" + port };
+            TcpChannel channel = new TcpChannel(channelProperties, new BinaryClientFormatterSinkProvider(),
+                new BinaryServerFormatterSinkProvider { TypeFilterLevel = TypeFilterLevel.Full });
+            ChannelServices.RegisterChannel(channel, false);
+            try
+            {
+                FentavanHierarchy server = Repo.Create(Repo.MemoryRoot);
+                string sinkName = "sink" + port;
+                server.PluginMap.Add(new FentavanRemoteLoggingServerPlugin(sinkName));
+
+                FentavanHierarchy client = Repo.Create(
+                    "<appender name='remote' type='log4net.Appender.FentavanRemotingAppender'>" +
+                    "<sink value='tcp://127.0.0.1:" + port + "/" + sinkName + "' /><bufferSize value='1' />" +
+                    "<propertyBlacklist><property value='TMP' /></propertyBlacklist></appender>" +
+                    "<root><level value='ALL' /><appender-ref ref='remote' /></root>");
+                PropertiesDictionary bag = new PropertiesDictionary();
+                bag["TMP"] = "x";
+                bag["KEEP"] = "y";
+                FentavanLogManager.GetLoggerExtended(client.Name, "remote.logger").Error(bag, "over the wire", null);
+
+                MemoryAppender memory = Repo.Memory(server);
+                for (int i = 0; i < 100 && memory.GetEvents().Length == 0; i++)
+                    Thread.Sleep(100);
+                LoggingEvent received = memory.GetEvents().Single();
+                Assert.Equal("over the wire", received.RenderedMessage);
+                Assert.Equal("REMOTE.LOGGER", received.LoggerName);
+                Assert.Equal("y", received.Properties["KEEP"]);
+                Assert.Null(received.Properties["TMP"]);
+                Assert.StartsWith("[" + SystemInfo.HostName + "]", received.Properties["loggingPath"].ToString());
+                Assert.Contains("REMOTE.LOGGER", server.RegisteredLogger.ToArray());
+                client.Shutdown();
+                server.Shutdown();
+            }
+            finally
+            {
+                ChannelServices.UnregisterChannel(channel);
+            }
+        }
+    }
+}
