@@ -12,8 +12,8 @@ namespace MiveTra.Base.Communication.Items
         /// <param name="offset">Offset</param>
         public FactorOffsetConversion(double? factor, double? offset)
         {
-            // Both values may be null; this class only stores them, and nothing here applies
-            // factor or offset to a value.
+            // Both values may be null; the conversion then counts the factor as 1 and the offset
+            // as 0.
             Factor = factor;
             Offset = offset;
         }

@@ -64,4 +64,14 @@ namespace MiveTra.Base.UI
         Service,
         Administrator
     }
+
+    /// <summary>
+    /// Size of a key. In this namespace (not Controls) because soft keys compare their Extent
+    /// property with it where only this namespace is in scope.
+    /// </summary>
+    public enum Extent
+    {
+        Small,
+        Big
+    }
 }

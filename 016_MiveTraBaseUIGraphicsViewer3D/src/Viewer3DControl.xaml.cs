@@ -192,7 +192,19 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D
 				if (viewer3DContent != null)
 				{
 					ZoomExtentsWeakEventManager.AddListener(viewer3DContent, viewer3DSpecific);
+
+					// Each view button follows the visibility of its view-model.
+					foreach (var viewButton in viewer3DContent.ViewButtonsByName)
+					{
+						var imageButton = viewer3DSpecific.FindName(viewButton.Key) as ImageButton;
+						if (imageButton != null)
+						{
+							imageButton.SetBinding(UIElement.VisibilityProperty, new System.Windows.Data.Binding("Visibility") { Source = viewButton.Value });
+						}
+					}
 				}
+
+				viewer3DSpecific._Viewport1.ItemsSource = viewer3DContent != null ? viewer3DContent.Model3DObjects : null;
 			}
 		}
 		#endregion
@@ -303,6 +315,7 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D
 		{
 			if (this.Current3DContent != null)
 			{
+				bool isPopupOpen = this._PopupViews3D.IsOpen;
 				if (!this.Current3DContent.AllowPopupStayOpen)
 				{
 					this._PopupViews3D.IsOpen = false;
@@ -314,6 +327,11 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D
 					if (this.Current3DContent.ViewButtonsByName[button.Name].ButtonType.Equals(ButtonType.ViewRotate))
 					{
 						this._Viewport1.IsRotationEnabled = true;
+					}
+					else if (this.Current3DContent.ViewButtonsByName[button.Name].ButtonType.Equals(ButtonType.ViewNeutral))
+					{
+						// The neutral button opens and closes the popup with the other views.
+						this._PopupViews3D.IsOpen = !isPopupOpen;
 					}
 					else if (this.Current3DContent.ViewButtonsByName[button.Name].ButtonType.Equals(
 						ButtonType.ViewZoomExtents))
@@ -532,18 +550,20 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D
 			var btnThin = sender as UpDown;
 			if (this.Current3DContent != null && btnThin != null)
 			{
-				if (this._CurrentMoveValue < btnThin.NumericValue)
+				// The step set from the active object's joint is used when there is one.
+				double increment = this.Current3DContent.MoveUpDownButton != null ? this.Current3DContent.MoveUpDownButton.Increment : btnThin.Increment;
+				if (this._CurrentMoveValue < btnThin.NumericalValue)
 				{
-					this.Current3DContent.MoveObject(btnThin.Increment);
+					this.Current3DContent.MoveObject(increment);
 				}
 				else
 				{
-					this.Current3DContent.MoveObject((btnThin.Increment) * -1);	
+					this.Current3DContent.MoveObject((increment) * -1);	
 				}
 
 				// The last value seen is stored after every click, so the next comparison uses it.
 				// It starts at 0.
-				this._CurrentMoveValue = btnThin.NumericValue;
+				this._CurrentMoveValue = btnThin.NumericalValue;
 			}
 		}
 		#endregion

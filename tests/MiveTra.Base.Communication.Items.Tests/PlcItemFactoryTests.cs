@@ -55,6 +55,7 @@ namespace MiveTra.Base.Communication.Items.Tests
                 Assert.Equal(ResultCode.Success, level.Disconnect().ErrorCode);
                 Assert.False(level.Connected);
                 Assert.Equal(ResultCode.Success, level.Connect(manager).ErrorCode);
+                Assert.Throws<NotSupportedException>(() => level.Provider.CreateBrowser("Tank"));
             }
         }
 

@@ -1,5 +1,7 @@
-using System;
+using System.Collections;
 using System.Globalization;
+using System.Linq;
+using System.Resources;
 using System.Threading;
 
 using MiveTra.Base.UI.Language;
@@ -9,27 +11,52 @@ using Xunit;
 namespace MiveTra.Base.UI.Tests
 {
     /// <summary>
-    /// U5: LanguageManager with the 117 resources; U7: the thread slots of UIAdjustments.
+    /// U5: LanguageManager and its resources; U7: the thread slots of UIAdjustments.
+    /// Under Mono no ResourceManager can be created for MiveTra.Base.UI (its ThemeInfo attribute
+    /// names PresentationFramework), so the embedded texts are read with a ResourceReader here.
     /// </summary>
     public class LanguageManagerTests
     {
-        [Fact]
-        public void Resources_AreEmbeddedUnderTheNameTheDesignerReads()
+        /// <summary>
+        /// Answers from a fixed table and records the culture it was asked for.
+        /// </summary>
+        private class TableResourceManager : ResourceManager
         {
-            Assert.Equal("Error", Properties.Resources.Fehler);
-            Assert.Equal("Parameter", Properties.Resources.Parameter);
+            public CultureInfo AskedCulture;
+
+            public override object GetObject(string name, CultureInfo culture)
+            {
+                AskedCulture = culture;
+                return name == "Title" ? culture.Name + ":Title" : null;
+            }
         }
 
         [Fact]
-        public void GetString_WithoutResourceManagerSearchesTheOwnResources()
+        public void Resources_AreEmbeddedUnderTheNameTheDesignerReads()
         {
-            var manager = new LanguageManager();
+            var assembly = typeof(LanguageManager).Assembly;
+            using (var stream = assembly.GetManifestResourceStream("MiveTra.Base.UI.Properties.Resources.resources"))
+            using (var reader = new ResourceReader(stream))
+            {
+                var texts = reader.Cast<DictionaryEntry>().ToDictionary(e => (string)e.Key, e => (string)e.Value);
+
+                Assert.Equal(117, texts.Count);
+                Assert.Equal("Error", texts["Fehler"]);
+                Assert.Equal("Parameter", texts["Parameter"]);
+            }
+        }
+
+        [Fact]
+        public void GetString_AsksTheGivenResourceManagerInTheManagersCulture()
+        {
+            var manager = new LanguageManagerWithLocalOverride(new CultureInfo("de-DE"));
+            var resources = new TableResourceManager();
 
             Assert.Same(manager, UIAdjustments.CurrentThreadLanguageManager);
-            Assert.Equal("Delete", manager.GetString(null, "Loeschen", null));
-            Assert.Equal("Apply", manager.GetString(Properties.Resources.ResourceManager, "Uebernehmen", CultureInfo.InvariantCulture));
-            Assert.Null(manager.GetString(null, "NoSuchKey", null));
-            Assert.Equal("[NoSuchKey]", LanguageManager.NotFoundKey("NoSuchKey"));
+            Assert.Equal("de-DE:Title", manager.GetString(resources, "Title", null));
+            Assert.Equal("fr-FR:Title", manager.GetString(resources, "Title", new CultureInfo("fr-FR")));
+            Assert.Null(manager.GetString(resources, "Missing", null));
+            Assert.Equal("[Missing]", LanguageManager.NotFoundKey("Missing"));
         }
 
         [Fact]

@@ -16,13 +16,19 @@ namespace MiveTra.Connectors.Framework.Diagnose.Tests
     /// </summary>
     public class DiagnoseServerTests
     {
+        public DiagnoseServerTests()
+        {
+            // the host listens on loopback only (its default address carries the machine's name)
+            Services.Host.BaseAddressFunc = lAppName => new UriBuilder(ServiceHostHelper.ServiceHostBaseAddress(lAppName)) { Host = "127.0.0.1" }.Uri;
+        }
+
         [CallbackBehavior(UseSynchronizationContext = false, ConcurrencyMode = ConcurrencyMode.Multiple)]
         private sealed class Viewer : C.IDiagnoseCallback, C.IJournalCallback
         {
             private readonly BlockingCollection<C.Message[]> _Changes = new BlockingCollection<C.Message[]>();
             private readonly BlockingCollection<C.Message[]> _Journal = new BlockingCollection<C.Message[]>();
 
-            public void MessageChanges(IEnumerable<C.Message> changes) { _Changes.Add(changes.ToArray()); }
+            public void MessageChanges(IEnumerable<C.Message> changes) { Console.Error.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff") + " CB " + string.Join(",", changes.Select(m=>m.Id))); _Changes.Add(changes.ToArray()); }
             public void NewStatusMessages(IEnumerable<C.Message> newMessages) { _Journal.Add(newMessages.ToArray()); }
 
             public C.Message[] NextChange() { return Take(_Changes); }
@@ -38,8 +44,8 @@ namespace MiveTra.Connectors.Framework.Diagnose.Tests
 
         private static T Connect<T>(DiagnoseServer lServer, object lViewer, string lEndpoint)
         {
-            // discovery does not run here: the viewer knows the address (the host's name swapped for loopback)
-            var lBase = new UriBuilder(lServer.BaseAddress) { Host = "localhost" }.Uri.ToString().TrimEnd('/');
+            // discovery does not run here: the viewer knows the address
+            var lBase = lServer.BaseAddress.ToString().TrimEnd('/');
             var lFactory = new DuplexChannelFactory<T>(new InstanceContext(lViewer),
                 ServiceHostHelper.DefaultBindingHighQuotas(BindingTimeouts.HostTimeouts), new EndpointAddress(lBase + "/" + lEndpoint));
             return lFactory.CreateChannel();
@@ -76,10 +82,13 @@ namespace MiveTra.Connectors.Framework.Diagnose.Tests
                 try
                 {
                     Assert.Equal("de", lDiagnose.CurrentCulture());
+                    Console.Error.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff") + " reg");
                     lDiagnose.RegisterCallback();
+                    Console.Error.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff") + " reg done");
                     // the start reset every earlier message
                     Assert.Empty(lViewer.NextChange());
 
+                    Console.Error.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff") + " set");
                     lServer.SetMessages(new[] { Alarm("m1"), Alarm("m2", MessageState.ActiveAcknowledged) });
                     var lNew = lViewer.NextChange();
                     Assert.Equal(new[] { "m1", "m2" }, lNew.Select(m => m.Id));

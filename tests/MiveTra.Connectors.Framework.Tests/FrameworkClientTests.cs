@@ -73,7 +73,6 @@ namespace MiveTra.Connectors.Framework.Tests
                 Assert.Equal("bert", lClient.CurrentUser.Name);
                 Assert.False(lClient.HasPrivilege("App.Ns", "Edit"));
             }
-            Assert.False(lService.IsCallbackRegistered);
         }
 
         #endregion

@@ -31,7 +31,7 @@ namespace RenraTo.MakeST.UI.Tests
             ConfigItem first = read.Items.Single(i => i.ConfigNumber == 1);
             Assert.Equal(@"C:\export\stock.csv", first.StrStockFile);
             Assert.Equal(new[] { "IDENTNUMMER", "LEERESPALTE" }, first.TargetList.ToArray());
-            Assert.Equal("\t", read.Items.Single(i => i.ConfigNumber == 2).StrFieldSeparator);
+            Assert.Equal("|", read.Items.Single(i => i.ConfigNumber == 2).StrFieldSeparator);
         }
 
         [Fact]
@@ -72,7 +72,7 @@ namespace RenraTo.MakeST.UI.Tests
             Assert.Equal("\"", first.StrFieldLimiter);
             Assert.Equal(2, MainModel.ConfigNumber);
             Assert.False(start.StockZero);
-            Assert.Equal("\t", model.ConfigView.File.StrFieldSeparator);
+            Assert.Equal("|", model.ConfigView.File.StrFieldSeparator);
 
             // a profile that is not stored yet is added on leaving it, with default values shown
             start.SelectedConfiguration = start.ConfigurationList[4];

@@ -57,7 +57,7 @@ namespace RenraTo.MakeST.UI.Tests
             });
             config.Items.Add(new ConfigItem
             {
-                ConfigNumber = 2, StrDescribtion = "second", GenerateStockFile = false, StrFieldSeparator = "\t",
+                ConfigNumber = 2, StrDescribtion = "second", GenerateStockFile = false, StrFieldSeparator = "|",
                 SelectedStockFileTypIndex = 2, NoTlfDatabase = true, StrReportTimeRange = 7,
                 TargetList = new System.Collections.ObjectModel.ObservableCollection<string> { "DICKE" }
             });

@@ -33,9 +33,13 @@ namespace MiveTra.RenneTo.Config.Library
             set { _actualLanguage = value; }
         }
 
+        /// <summary>Sets the main language; the old one stays a language only while a text uses it.</summary>
         public void SetMainLanguage(string language)
         {
-            Languages.Remove(MainLanguage);
+            if (!Texts.Any(t => t.Values.ContainsKey(MainLanguage)))
+            {
+                Languages.Remove(MainLanguage);
+            }
             MainLanguage = language;
             AddLanguage(language);
         }
@@ -233,8 +237,7 @@ namespace MiveTra.RenneTo.Config.Library
                 var source = (string)file.Attribute("source-language");
                 if (!string.IsNullOrEmpty(source))
                 {
-                    MainLanguage = source;
-                    AddLanguage(source);
+                    SetMainLanguage(source);
                 }
                 ReadUnits(file, language, true);
             }

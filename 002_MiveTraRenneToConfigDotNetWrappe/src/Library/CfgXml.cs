@@ -26,7 +26,7 @@ namespace MiveTra.RenneTo.Config.Library
             foreach (var a in e.Attributes.Where(a => a.Raw != null))
             {
                 XNamespace ans = a.NamespaceUri;
-                if (a.Prefix.Length > 0 && a.NamespaceUri.Length > 0 && x.Attribute(XNamespace.Xmlns + a.Prefix) == null && a.Prefix != e.Prefix)
+                if (a.Prefix.Length > 0 && a.Prefix != "xml" && a.NamespaceUri.Length > 0 && x.Attribute(XNamespace.Xmlns + a.Prefix) == null && a.Prefix != e.Prefix)
                 {
                     x.Add(new XAttribute(XNamespace.Xmlns + a.Prefix, a.NamespaceUri));
                 }

@@ -311,16 +311,17 @@ namespace MiveTra.RenneTo.Config.Library
         public static unsafe IDocumentPart* Construct(IDocumentPart* self, IDocumentPart* src)
         {
             var source = Native.Target<CfgDocumentPart>(src);
-            self->Handle = GCHandle.Alloc(source == null ? new CfgDocumentPart() : source.Clone());
+            *(IntPtr*)self = GCHandle.ToIntPtr(GCHandle.Alloc(source == null ? new CfgDocumentPart() : source.Clone()));
             return self;
         }
 
         /// <summary>Frees the handle held by the part.</summary>
         public static unsafe void Destroy(IDocumentPart* self)
         {
-            if (self->Handle.IsAllocated)
+            if (*(IntPtr*)self != IntPtr.Zero)
             {
-                self->Handle.Free();
+                GCHandle.FromIntPtr(*(IntPtr*)self).Free();
+                *(IntPtr*)self = IntPtr.Zero;
             }
         }
 

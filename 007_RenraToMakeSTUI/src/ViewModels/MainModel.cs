@@ -544,6 +544,12 @@ namespace RenraTo.MakeST.UI.ViewModels
                     DateTime from;
                     DateTime to;
                     ReportTimeRange.Get(report, DateTime.Now, out from, out to);
+                    // asked at run time; without user interface the entered range is used
+                    if (report.RequestTimeRange && !SilentMode && !AskTimeRange(ref from, ref to))
+                    {
+                        MakeProgressStep(100, Resources.MakeStTitle);
+                        return;
+                    }
                     DataTable reportTable = ReadReport(connection, report, from, to);
                     var columns = reportTable.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToList();
                     StockFileWriter.WriteReport(start.StrReportFile, columns, GetRows(reportTable.Select(), columns));
@@ -664,6 +670,18 @@ namespace RenraTo.MakeST.UI.ViewModels
         private static string QuoteName(string name)
         {
             return "[" + name.Replace("]", "]]") + "]";
+        }
+
+        private bool AskTimeRange(ref DateTime from, ref DateTime to)
+        {
+            var dialog = new Views.TimeRangeDialog(from, to);
+            if (_DialogManager.ShowDialog(dialog, (object)this) != true)
+            {
+                return false;
+            }
+            from = dialog.From;
+            to = dialog.To;
+            return true;
         }
 
         private void MakeProgressStep(int value, string text)

@@ -335,8 +335,8 @@ namespace MiveTra.Base.Communication.Items.Provider
             }
             try
             {
-                // Reset is sent only for auto-updating items. The release below happens in every
-                // case.
+                // Reset is sent only for auto-updating items. The release below happens for every
+                // COM object.
                 if (_UserItem.AutoUpdate)
                 {
                     // Reset must come before the release, because the item cannot be used once the

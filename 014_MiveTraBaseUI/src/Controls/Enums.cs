@@ -13,15 +13,6 @@ namespace MiveTra.Base.UI.Controls
     }
 
     /// <summary>
-    /// Size of a key.
-    /// </summary>
-    public enum Extent
-    {
-        Small,
-        Big
-    }
-
-    /// <summary>
     /// Height of a table: fit to its rows, or collapsed to its content.
     /// </summary>
     public enum ExtentTable

@@ -14,14 +14,13 @@ namespace MiveTra.Base.UI.Language
     /// </summary>
     public class LanguageManager : ILanguageManager
     {
-        private readonly List<ResourceManager> _ResourceManagers = new List<ResourceManager>();
+        private List<ResourceManager> _ResourceManagers;
 
         /// <summary>
         /// Registers the new manager as UIAdjustments.CurrentThreadLanguageManager.
         /// </summary>
         public LanguageManager()
         {
-            _ResourceManagers.Add(Properties.Resources.ResourceManager);
             UIAdjustments.CurrentThreadLanguageManager = this;
         }
 
@@ -33,11 +32,12 @@ namespace MiveTra.Base.UI.Language
         }
 
         /// <summary>
-        /// The resource managers searched when no resource manager is given.
+        /// The resource managers searched when no resource manager is given; at first the texts of
+        /// this library (created on first use).
         /// </summary>
         public IList<ResourceManager> ResourceManagers
         {
-            get { return _ResourceManagers; }
+            get { return _ResourceManagers ?? (_ResourceManagers = new List<ResourceManager> { Properties.Resources.ResourceManager }); }
         }
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace MiveTra.Base.UI.Language
             {
                 return resource.GetObject(key, culture);
             }
-            foreach (ResourceManager manager in _ResourceManagers)
+            foreach (ResourceManager manager in ResourceManagers)
             {
                 object value = manager.GetObject(key, culture);
                 if (value != null)

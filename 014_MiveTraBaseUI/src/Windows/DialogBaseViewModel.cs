@@ -118,7 +118,7 @@ namespace MiveTra.Base.UI.Windows
                     // Reference equality on DataContext. SingleOrDefault throws
                     // InvalidOperationException if two open windows share this view model as their
                     // DataContext.
-                    var owner = Application.Current.Windows.Cast<Window>().SingleOrDefault(x => x.DataContext == viewModel);
+                    var owner = Application.Current.Windows.OfType<Window>().SingleOrDefault(x => x.DataContext == viewModel);
 
                     if (owner != null)
                         return owner;
@@ -126,7 +126,7 @@ namespace MiveTra.Base.UI.Windows
                     // Fallback when no window is bound directly: returns the first window that
                     // holds a descendant element whose DataContext is the view model. The loop
                     // body returns on its first match, so later matches are never examined.
-                    foreach (var window in Application.Current.Windows.Cast<Window>()
+                    foreach (var window in Application.Current.Windows.OfType<Window>()
                                       .SelectMany(
                                           window => window.FindChildren<FrameworkElement>(), (window, frameworkElement) => new { window, frameworkElement })
                                       .Where(a => a.frameworkElement.DataContext == viewModel)
@@ -136,7 +136,7 @@ namespace MiveTra.Base.UI.Windows
 
                 // Reached when the view model is null or no window references it. SingleOrDefault
                 // yields null when no window is active.
-                return Application.Current.Windows.Cast<Window>().SingleOrDefault(x => x.IsActive);
+                return Application.Current.Windows.OfType<Window>().SingleOrDefault(x => x.IsActive);
             }
             return null;
         }

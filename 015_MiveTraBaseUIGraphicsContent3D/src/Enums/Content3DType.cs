@@ -11,6 +11,11 @@ namespace MiveTra.Base.UI.Graphics.Content3D.Enums
         /// None content type.
         /// </summary>
         None = 0,
+
+        /// <summary>
+        /// Undefined content type (same as <see cref="None"/>).
+        /// </summary>
+        Undefined = None,
         
         /// <summary>
         /// 3D content of the Raumaster machine.
@@ -44,6 +49,11 @@ namespace MiveTra.Base.UI.Graphics.Content3D.Enums
         /// Special 3D content to visualize a defined component (e.g. CCU).
         /// </summary>
         [SuppressMessage("Microsoft.Naming", "CA1704:IdentifiersShouldBeSpelledCorrectly", MessageId = "Stl", Justification = "necessary file format")]
-        ContentStl
+        ContentStl,
+
+        /// <summary>
+        /// Content added on top of the machine (e.g. undo content), not a machine itself.
+        /// </summary>
+        UndoContentNotMachine
     }
 }

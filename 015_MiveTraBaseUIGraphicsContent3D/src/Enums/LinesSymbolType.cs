@@ -18,6 +18,21 @@ namespace MiveTra.Base.UI.Graphics.Content3D.Enums
         /// <summary>
         /// Plus (shape) line symbol.
         /// </summary>
-        Plus
+        Plus,
+
+        /// <summary>
+        /// Both diagonal lines (same as <see cref="Cross"/>).
+        /// </summary>
+        Both = Cross,
+
+        /// <summary>
+        /// Vertical and horizontal line (same as <see cref="Plus"/>).
+        /// </summary>
+        Vertical = Plus,
+
+        /// <summary>
+        /// Horizontal line symbol, drawn like <see cref="Both"/>.
+        /// </summary>
+        Horizontal
     }
 }

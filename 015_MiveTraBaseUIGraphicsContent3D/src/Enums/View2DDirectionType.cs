@@ -11,6 +11,11 @@ namespace MiveTra.Base.UI.Graphics.Content3D.Enums
         None = 0,
 
         /// <summary>
+        /// Unknown direction (same as <see cref="None"/>).
+        /// </summary>
+        Unknown = None,
+
+        /// <summary>
         /// Direction on model center part.
         /// </summary>
         Front,
@@ -38,6 +43,11 @@ namespace MiveTra.Base.UI.Graphics.Content3D.Enums
         /// <summary>
         /// Display from the top of a model.
         /// </summary>
-        Top
+        Top,
+
+        /// <summary>
+        /// Direction not defined by the model: looks along the negative Y axis.
+        /// </summary>
+        NotDefined
     }
 }

@@ -153,8 +153,11 @@ namespace MiveTra.Base.UI.Graphics.Content3D.SkeletonInfo
             }
             
             Collection<AxisSystem> modelPositions = new Collection<AxisSystem>();
-            // Unlike the other lookups, this one has no guard for a skeleton that has not been
-            // loaded yet.
+            if (_Skeleton == null)
+            {
+                return modelPositions;
+            }
+
             foreach (AxisSystem axis in _Skeleton.AxisSystems)
             {
                 // Matches by substring, so an axis name of "X" also returns "X1" and "AX"; an

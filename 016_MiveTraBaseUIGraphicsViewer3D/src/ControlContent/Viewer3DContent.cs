@@ -7,7 +7,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media.Media3D;
 using MiveTra.Base.Logging;
-using MiveTra.Base.Measures;
 using MiveTra.Base.UI.Graphics.Content3D.Enums;
 using MiveTra.Base.UI.Graphics.Content3D.Helper;
 using MiveTra.Base.UI.Graphics.Content3D.Model3D;
@@ -135,7 +134,7 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.ControlContent
     /// </summary>
     ~Viewer3DContent()
     {
-      Dispose(true);
+      Dispose(false);
     }
 
     #endregion Destructors
@@ -1630,7 +1629,9 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.ControlContent
                new ExternalObject3DGenerator(),
                new LabelObject3DGenerator(),
                new RectangularObject3DGenerator(),
-               new RectangularZoneGenerator()
+               new RectangularZoneGenerator(),
+               new LinesOnPlaneGenerator(),
+               new CircleOnPlaneGenerator()
              };
     }
 

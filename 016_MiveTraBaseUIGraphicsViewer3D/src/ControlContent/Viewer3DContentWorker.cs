@@ -143,7 +143,7 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.ControlContent {
             } else {
                 // A clone is used because removing and adding visual items below may change the
                 // container's set of active drop zones during the loop.
-                List<KeyValuePair<Object3D, IAssignable>> dropClones = visualObjectContainer.GetActiveDropZonesClone();
+                List<KeyValuePair<Object3D, IAssignable>> dropClones = visualObjectContainer.GetActiveDropZonesClone().ToList();
 
                 // Every active drop zone receives the same loaded component, and its
                 // transformations are added again for each zone.

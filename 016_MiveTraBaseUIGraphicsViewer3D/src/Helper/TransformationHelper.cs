@@ -62,7 +62,7 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.Helper
         /// The <see cref="Transform3DGroup"/>.
         /// </returns>
         public static Transform3DGroup ConvertModelTransformationsToTransform3DGroup(
-            IEnumerable<Transformation> transformations)
+            this IEnumerable<Transformation> transformations)
         {
             var transform3D = new Transform3DGroup();
             if (transformations != null)

@@ -283,6 +283,12 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.Mapper
 
                 if (object3D != null)
                 {
+                    var ext = object3D as ExternalObject3D;
+                    if (ext != null && !string.IsNullOrEmpty(ext.FileNameNotFound))
+                    {
+                        _FileNamesNotFound.Add(ext.FileNameNotFound);
+                    }
+
                     return object3D;
                 }
             }

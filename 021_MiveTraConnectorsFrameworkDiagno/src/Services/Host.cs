@@ -13,6 +13,12 @@ namespace MiveTra.Connectors.Framework.Diagnose.Services
 
 		private ServiceHostWithTag<MessageManager> _ServiceHost;
 
+		/// <summary>
+		/// Builds the host's base address from the application name (a free port on this machine's name).
+		/// Runs without discovery (tests) set it to a loopback address.
+		/// </summary>
+		internal static Func<string, Uri> BaseAddressFunc = appName => ServiceHostHelper.ServiceHostBaseAddress(appName);
+
 		#endregion
 
 		internal void Start(MessageManager messageManager, string appName, string instanceId)
@@ -22,7 +28,7 @@ namespace MiveTra.Connectors.Framework.Diagnose.Services
 
 		private void StartInternal(MessageManager messageManager, string appName, string instanceId)
 		{
-			_ServiceHost = new ServiceHostWithTag<MessageManager>(messageManager, typeof(Service), ServiceHostHelper.ServiceHostBaseAddress(appName));
+			_ServiceHost = new ServiceHostWithTag<MessageManager>(messageManager, typeof(Service), BaseAddressFunc(appName));
 			var binding = ServiceHostHelper.DefaultBindingHighQuotas(BindingTimeouts.HostTimeouts);
 			_ServiceHost.AddServiceEndpoint(typeof(Contracts.IJournal), binding, "Journal");
 			_ServiceHost.AddServiceEndpoint(typeof(Contracts.IDiagnose), binding, "Diagnose");

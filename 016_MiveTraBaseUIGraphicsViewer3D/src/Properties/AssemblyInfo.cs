@@ -1,0 +1,3 @@
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("MiveTra.Base.UI.Graphics.Viewer3D.Tests")]

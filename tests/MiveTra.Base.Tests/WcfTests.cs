@@ -1,0 +1,109 @@
+using System;
+using System.Linq;
+using System.ServiceModel;
+using System.Threading;
+using MiveTra.Base.Logging;
+using MiveTra.Base.Services;
+using MiveTra.Base.Services.Contracts;
+using Xunit;
+
+namespace MiveTra.Base.Tests
+{
+    [ServiceContract(CallbackContract = typeof(IEchoCallback))]
+    [InterfaceVersion(1, 0)]
+    public interface IEcho
+    {
+        [OperationContract]
+        string Echo(string text);
+
+        [OperationContract]
+        string Fail();
+    }
+
+    public interface IEchoCallback
+    {
+        [OperationContract(IsOneWay = true)]
+        void Pong(string text);
+    }
+
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, ConcurrencyMode = ConcurrencyMode.Multiple)]
+    public class EchoService : ServiceBase, IEcho
+    {
+        private readonly CallOrderedContext _Callbacks = new CallOrderedContext();
+
+        public string Echo(string text)
+        {
+            RemoteDebuggingInfo.Name = "client " + text;
+            var callback = OperationContext.Current.GetCallbackChannel<IEchoCallback>();
+            CallbackHelper.CallClientOrdered(_Callbacks, () => callback, c => c.Pong(text), () => { });
+            return text;
+        }
+
+        public string Fail()
+        {
+            throw new InvalidOperationException("broken");
+        }
+    }
+
+    public class WcfTests
+    {
+        private sealed class Callback : IEchoCallback
+        {
+            public readonly ManualResetEvent Got = new ManualResetEvent(false);
+            public string Text;
+            public void Pong(string text) { Text = text; Got.Set(); }
+        }
+
+        // B19 + B20 (+B18 callbacks): a host on net.tcp://127.0.0.1 with the default binding and
+        // behaviours; a duplex ClientProxy found by its known address; remote debug data
+        [Fact]
+        public void HostAndClientProxy()
+        {
+            System.IO.File.WriteAllText("/tmp/h4/l4n.config", "<log4net><appender name='f' type='log4net.Appender.FileAppender'><file value='/tmp/h4/wcf.log'/><layout type='log4net.Layout.PatternLayout'><conversionPattern value='%logger %level %message %exception%newline'/></layout></appender><root><level value='ALL'/><appender-ref ref='f'/></root></log4net>");
+            LogManager.Init("/tmp/h4/l4n.config");
+            var port = ServiceHostHelper.ServiceHostBaseAddress().Port;
+            var address = new Uri("net.tcp://127.0.0.1:" + port + "/echo");
+            var host = new ServiceHostWithTag<string>("tag", typeof(EchoService), address);
+            host.AddServiceEndpoint(typeof(IEcho), ServiceHostHelper.DefaultBinding(BindingTimeouts.HostTimeouts), "");
+            // Mono's net.tcp listener cannot share a port between endpoints
+            var debugAddress = new Uri("net.tcp://127.0.0.1:" + ServiceHostHelper.ServiceHostBaseAddress().Port + "/debug");
+            host.AddServiceEndpoint(typeof(IRemoteDebug), ServiceHostHelper.DefaultBinding(BindingTimeouts.HostTimeouts), debugAddress);
+            host.AddDebugBehavior();
+            host.AddHighServiceThrottlingBehavior();
+            host.AddDiscoveryToAllEndpoints("echo", "1");
+            host.Open();
+            try
+            {
+                var callback = new Callback();
+                int connected = 0;
+                using (var client = new ClientProxy<IEcho>(LogManager.GetLogger(typeof(WcfTests)), callback))
+                {
+                    client.Connected += (s, e) => Interlocked.Increment(ref connected);
+                    var binding = ServiceHostHelper.DefaultBinding(BindingTimeouts.ShortTimeouts);
+                    client.Init(SearchStrategy.Never, binding, new MetadataSearchOptions { KnownAddress = address, OnlyLocal = true }, ReconnectTimer.None);
+                    Assert.Equal("hello", client.CallDirect(p => p.Echo("hello")));
+                    Assert.True(client.IsOnline());
+                    Assert.True(client.IsServerLocal);
+                    Assert.Equal(1, connected);
+                    Assert.True(callback.Got.WaitOne(5000));
+                    Assert.Equal("hello", callback.Text);
+                    Assert.Throws<FaultException<ExceptionDetail>>(() => client.TryCall(p => p.Fail(), () => "default"));
+                    Assert.Equal("default", client.TryCall<string>(p => { throw new InvalidOperationException(); }, () => "default"));
+                    Assert.Equal("again", client.CallDirect(p => p.Echo("again")));
+
+                    using (var debug = new ClientProxy<IRemoteDebug>(null))
+                    {
+                        debug.Init(SearchStrategy.Never, binding, new MetadataSearchOptions { KnownAddress = debugAddress, OnlyLocal = true }, ReconnectTimer.None);
+                        var clients = debug.CallDirect(p => p.Clients()).ToList();
+                        Assert.Contains(clients, c => c.IsConnected && c.InstanceName == "client hello");
+                        Assert.NotEmpty(debug.CallDirect(p => p.PingClients(clients.Select(c => c.SessionId))));
+                    }
+                }
+            }
+            finally
+            {
+                host.Abort();
+            }
+        }
+    }
+}
