@@ -25,6 +25,7 @@ using MessageBox = MiveTra.Base.UI.Windows.MessageBox;
 using GridViewCheckBoxColumn = MiveTra.Base.UI.Controls.GridViewCheckBoxColumn;
 using GridViewComboBoxColumn = MiveTra.Base.UI.Controls.GridViewComboBoxColumn;
 using GridViewDataColumn = MiveTra.Base.UI.Controls.GridViewDataColumn;
+using ListChangedEventArgs = MiveTra.Base.ListBase.Client.ListChangedEventArgs;
 
 namespace MiveTra.Base.ListBase.UI
 {

@@ -149,12 +149,30 @@ namespace MiveTra.Base.UI
         private static void OnScaleWindowChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var window = d as System.Windows.Window;
-            var element = (window != null ? window.Content : d) as FrameworkElement;
+            if (window != null)
+            {
+                // a window takes no LayoutTransform itself, so its content is scaled, once it has one
+                window.Loaded -= OnScaledWindowLoaded;
+                window.Loaded += OnScaledWindowLoaded;
+                ApplyScale(window.Content as FrameworkElement, (bool)e.NewValue);
+                return;
+            }
+            ApplyScale(d as FrameworkElement, (bool)e.NewValue);
+        }
+
+        private static void OnScaledWindowLoaded(object sender, RoutedEventArgs e)
+        {
+            var window = (System.Windows.Window)sender;
+            ApplyScale(window.Content as FrameworkElement, GetScaleWindow(window));
+        }
+
+        private static void ApplyScale(FrameworkElement element, bool scale)
+        {
             if (element == null)
             {
                 return;
             }
-            element.LayoutTransform = (bool)e.NewValue
+            element.LayoutTransform = scale
                 ? new ScaleTransform(ScreenScaling.ScaleFactorHorizontal, ScreenScaling.ScaleFactorVertical)
                 : Transform.Identity;
         }

@@ -104,13 +104,12 @@ namespace MiveTra.Base.UserGuidedSystem.UI
                 }
             }
 
-            // A null from CreateRowFactory (construction failed) is still added under the key, so
-            // later calls for the same column count find null, retry creation and then Add throws
-            // on the duplicate key.
+            // A null from CreateRowFactory (construction failed) is stored under the key as well,
+            // so later calls for the same column count find null and retry creation.
             if (dynamicFactory == null)
             {
                 dynamicFactory = CreateRowFactory(maxNeededParameterColumns);
-                _RowClassesCache.Add(classKey, dynamicFactory);
+                _RowClassesCache[classKey] = dynamicFactory;
             }
             return dynamicFactory;
         }

@@ -72,7 +72,7 @@ namespace Telerik.Windows.Controls
 
         public DataTemplateSelector CellTemplateSelector { get; set; }
 
-        public DataTemplate CellEditTemplate { get; set; }
+        public virtual DataTemplate CellEditTemplate { get; set; }
 
         public DataTemplateSelector CellEditTemplateSelector { get; set; }
     }

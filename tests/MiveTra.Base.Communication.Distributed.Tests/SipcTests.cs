@@ -101,9 +101,10 @@ namespace MiveTra.Base.Communication.Distributed.Tests
                 server.Start(transport);
                 using (var client = new SipcClient(transport, true))
                 {
-                    var proxy = client.CreateProxy<ICalc>();
+                    var proxy = client.CreateProxy<ICalc>(false);
                     var connected = new ManualResetEvent(false);
                     proxy.ConnectedChanged += (s, e) => { if (e.Connected) connected.Set(); };
+                    proxy.Start();
                     Assert.True(proxy.WaitConnected(Timeout));
                     Assert.True(connected.WaitOne(Timeout));
                     Assert.True(proxy.IsConnected);

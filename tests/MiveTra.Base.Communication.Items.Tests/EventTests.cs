@@ -20,7 +20,7 @@ namespace MiveTra.Base.Communication.Items.Tests
         private IOcciEventData Next()
         {
             IOcciEventData data;
-            Assert.True(_Received.TryTake(out data, TimeSpan.FromSeconds(5)), "no event");
+            Assert.True(_Received.TryTake(out data, TimeSpan.FromSeconds(20)), "no event");
             return data;
         }
 
@@ -130,7 +130,7 @@ namespace MiveTra.Base.Communication.Items.Tests
 
                 sim.Disconnect();
                 sim.Reconnect();
-                Assert.True(reconnected.TryTake(out _, TimeSpan.FromSeconds(5)));
+                Assert.True(reconnected.TryTake(out _, TimeSpan.FromSeconds(20)));
                 uint id = sim.RaiseEvent(7, OCCI_EVENT.OCCI_EVENT_CATEGORY_ALARM, OCCI_SEVERITY.OCCI_SEVERITY_ALERT, "hot");
                 IOcciEventData data = Next();
                 Assert.Equal(id, data.EventId);

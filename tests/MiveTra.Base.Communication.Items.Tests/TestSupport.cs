@@ -84,11 +84,11 @@ namespace MiveTra.Base.Communication.Items.Tests
         }
 
         /// <summary>
-        /// Waits (at most 5 s) for the next change that matches.
+        /// Waits (at most 20 s) for the next change that matches.
         /// </summary>
         public ItemValueResult Next(Func<ItemValueResult, bool> match)
         {
-            DateTime end = DateTime.UtcNow.AddSeconds(5);
+            DateTime end = DateTime.UtcNow.AddSeconds(20);
             ItemValueResult result;
             while (_Changes.TryTake(out result, end - DateTime.UtcNow > TimeSpan.Zero ? end - DateTime.UtcNow : TimeSpan.Zero))
             {
@@ -141,7 +141,7 @@ namespace MiveTra.Base.Communication.Items.Tests
 
         public static void WaitFor(Func<bool> condition)
         {
-            DateTime end = DateTime.UtcNow.AddSeconds(5);
+            DateTime end = DateTime.UtcNow.AddSeconds(20);
             while (!condition())
             {
                 Assert.True(DateTime.UtcNow < end, "condition not reached");

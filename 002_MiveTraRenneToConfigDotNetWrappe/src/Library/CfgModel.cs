@@ -295,6 +295,9 @@ namespace MiveTra.RenneTo.Config.Library
         public readonly List<CfgMetaData> MetaDatas = new List<CfgMetaData>();
         public bool CommentedOut;
 
+        /// <summary>xsi:* attributes (xsi:type, xsi:nil): no config attributes, but written back so that typed XmlSerializer content survives.</summary>
+        public readonly List<System.Xml.Linq.XAttribute> XsiAttributes = new List<System.Xml.Linq.XAttribute>();
+
         /// <summary>Text content of the element (null when it has none); kept so that text-valued elements survive a round trip.</summary>
         public string Text;
 

@@ -32,6 +32,14 @@ namespace MiveTra.RenneTo.Config.Library
                 }
                 x.Add(new XAttribute(ans + a.LocalName, a.Raw));
             }
+            foreach (var a in e.XsiAttributes)
+            {
+                if (x.Attribute(XNamespace.Xmlns + "xsi") == null)
+                {
+                    x.Add(new XAttribute(XNamespace.Xmlns + "xsi", CfgNs.Xsi));
+                }
+                x.Add(new XAttribute(a));
+            }
             if (e.CommentedOut)
             {
                 x.Add(new XAttribute(_Pd + "CommentedOut", "true"));
@@ -87,8 +95,13 @@ namespace MiveTra.RenneTo.Config.Library
             }
             foreach (var a in x.Attributes())
             {
-                if (a.IsNamespaceDeclaration || a.Name.NamespaceName == CfgNs.Xsi)
+                if (a.IsNamespaceDeclaration)
                 {
+                    continue;
+                }
+                if (a.Name.NamespaceName == CfgNs.Xsi)
+                {
+                    e.XsiAttributes.Add(new XAttribute(a));
                     continue;
                 }
                 if (a.Name == _Pd + "CommentedOut")

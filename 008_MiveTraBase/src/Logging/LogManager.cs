@@ -526,7 +526,7 @@ namespace MiveTra.Base.Logging
             {
                 if (_Logger.IsDebugEnabled() && messageParts != null)
                 {
-                    _Logger.Debug(string.Join(" ", messageParts));
+                    _Logger.Debug(string.Join(" ", (IEnumerable<object>)messageParts));
                 }
             }
 

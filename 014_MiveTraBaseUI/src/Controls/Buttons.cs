@@ -196,9 +196,21 @@ namespace MiveTra.Base.UI.Controls
     /// </summary>
     public class InputField : System.Windows.Controls.TextBox
     {
+        public static readonly DependencyProperty LabelProperty =
+            DependencyProperty.Register("Label", typeof(string), typeof(InputField), new FrameworkPropertyMetadata(null));
+
         static InputField()
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(InputField), new FrameworkPropertyMetadata(typeof(InputField)));
+        }
+
+        /// <summary>
+        /// Text shown above the field.
+        /// </summary>
+        public string Label
+        {
+            get { return (string)GetValue(LabelProperty); }
+            set { SetValue(LabelProperty, value); }
         }
     }
 

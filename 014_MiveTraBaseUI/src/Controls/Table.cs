@@ -249,6 +249,27 @@ namespace MiveTra.Base.UI.Controls
     /// </summary>
     public class GridViewDataColumn : GridViewBoundColumnBase
     {
+        /// <summary>
+        /// Without a template of its own, the column edits its member in an InputField labelled
+        /// with the header.
+        /// </summary>
+        public override DataTemplate CellEditTemplate
+        {
+            get { return base.CellEditTemplate ?? CreateInputFieldTemplate(); }
+            set { base.CellEditTemplate = value; }
+        }
+
+        private DataTemplate CreateInputFieldTemplate()
+        {
+            if (DataMemberBinding == null)
+            {
+                return null;
+            }
+            var inputField = new FrameworkElementFactory(typeof(InputField));
+            inputField.SetValue(InputField.LabelProperty, System.Convert.ToString(Header, System.Globalization.CultureInfo.CurrentCulture));
+            inputField.SetBinding(TextBox.TextProperty, DataMemberBinding.CloneBinding(!IsReadOnly));
+            return new DataTemplate { VisualTree = inputField };
+        }
     }
 
     /// <summary>

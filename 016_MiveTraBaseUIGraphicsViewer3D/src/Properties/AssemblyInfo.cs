@@ -1,3 +1,4 @@
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("MiveTra.Base.UI.Graphics.Viewer3D.Tests")]
+[assembly: InternalsVisibleTo("Examples")]

@@ -11,7 +11,7 @@ using MiveTra.Base.UI.SoftKeys.Dialogs;
 namespace MiveTra.Base.UI.SoftKeys.Controls
 {
     [TemplatePart(Name = "PART_SoftKeyBaseControl", Type = typeof(SoftKeyBaseControl))]
-    [TemplatePart(Name = "PART_PopupNFold", Type = typeof(Popup))]
+    [TemplatePart(Name = "PART_PopupNFoldItem", Type = typeof(Popup))]
     public class SoftKeyNFoldItemSwitch : SoftKeyButtonBase
     {
         /// <summary>

@@ -15,7 +15,7 @@ namespace MiveTra.Base.UI.SoftKeys.Dialogs {
 	[TemplatePart(Name = "PART_Scale1", Type = typeof(Controls.TransformLine))]
 	[TemplatePart(Name = "PART_Scale5", Type = typeof(Controls.TransformLine))]
 	[TemplatePart(Name = "PART_Scale6", Type = typeof(Controls.TransformLine))]
-    [TemplatePart(Name = "PART_InnerArrow", Type = typeof(MiveTra.Base.Path))]
+    [TemplatePart(Name = "PART_InnerArrow", Type = typeof(System.Windows.Shapes.Path))]
 	[TemplatePart(Name = "PART_Scale3", Type = typeof(Controls.TransformLine))]
 	[TemplatePart(Name = "PART_Button0", Type = typeof(Button))]
 	[TemplatePart(Name = "PART_Button1", Type = typeof(Button))]
@@ -302,7 +302,8 @@ namespace MiveTra.Base.UI.SoftKeys.Dialogs {
 			}
 			else {
 				bool handled = false;
-				foreach (int index in _ButtonList) {
+				// Without a ButtonList no digit matches, but Escape and Enter still work.
+				foreach (int index in _ButtonList ?? new List<int>()) {
 					string theId = "PART_Button" + index;
 					var theButton = this.FindName(theId) as Button;
 

@@ -47,7 +47,7 @@ namespace MiveTra.Base.UserGuidedSystem.UI.DataClasses
             if (parent.ColumnList != null)
               return parent.ColumnList;
 
-            parent = Parent.Parent;
+            parent = parent.Parent;
           }
 
           _ColumnList = new ColumnList();
