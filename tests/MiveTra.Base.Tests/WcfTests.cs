@@ -47,6 +47,15 @@ namespace MiveTra.Base.Tests
 
     public class WcfTests
     {
+        private static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
         private sealed class Callback : IEchoCallback
         {
             public readonly ManualResetEvent Got = new ManualResetEvent(false);
@@ -59,12 +68,12 @@ namespace MiveTra.Base.Tests
         [Fact]
         public void HostAndClientProxy()
         {
-            var port = ServiceHostHelper.ServiceHostBaseAddress().Port;
+            var port = FreePort();
             var address = new Uri("net.tcp://127.0.0.1:" + port + "/echo");
             var host = new ServiceHostWithTag<string>("tag", typeof(EchoService), address);
             host.AddServiceEndpoint(typeof(IEcho), ServiceHostHelper.DefaultBinding(BindingTimeouts.HostTimeouts), "");
             // Mono's net.tcp listener cannot share a port between endpoints
-            var debugAddress = new Uri("net.tcp://127.0.0.1:" + ServiceHostHelper.ServiceHostBaseAddress().Port + "/debug");
+            var debugAddress = new Uri("net.tcp://127.0.0.1:" + FreePort() + "/debug");
             host.AddServiceEndpoint(typeof(IRemoteDebug), ServiceHostHelper.DefaultBinding(BindingTimeouts.HostTimeouts), debugAddress);
             host.AddDebugBehavior();
             host.AddHighServiceThrottlingBehavior();
