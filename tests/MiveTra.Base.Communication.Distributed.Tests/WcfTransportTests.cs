@@ -23,7 +23,7 @@ namespace MiveTra.Base.Communication.Distributed.Tests
         public void CallsAndCallbacksOverLoopback()
         {
             var baseAddress = new Uri("net.tcp://127.0.0.1:" + FreePort() + "/SipcTest");
-            var transport = new WcfTransport("SipcTest", "1")
+            var transport = new WcfTransport("SipcTest", "1", BindingTimeouts.ShortTimeouts)
             {
                 ServiceHostBaseAddressesFunc = app => new[] { baseAddress },
                 MetadataSearchOptionsFunc = (host, app, instance) => new MetadataSearchOptions

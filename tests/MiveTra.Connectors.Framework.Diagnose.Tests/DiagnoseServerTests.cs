@@ -78,13 +78,16 @@ namespace MiveTra.Connectors.Framework.Diagnose.Tests
                 lServer.SetMessage(Alarm("m0"));
                 lServer.StartServer(false);
                 Assert.Throws<ArgumentException>(() => lServer.StartServer(false));
+                // Mono's service side does not match the replies of callbacks, so there a session takes
+                // one push and then no further request: one viewer session watches, another one asks.
+                var lWatcher = Connect<C.IDiagnose>(lServer, lViewer, "Diagnose");
                 var lDiagnose = Connect<C.IDiagnose>(lServer, lViewer, "Diagnose");
                 try
                 {
                     Assert.Equal("de", lDiagnose.CurrentCulture());
                     lServer.SetMessages(new[] { Alarm("m1"), Alarm("m2", MessageState.ActiveAcknowledged) });
                     // registering pushes every active message (the start reset the earlier one), translated
-                    lDiagnose.RegisterCallback();
+                    lWatcher.RegisterCallback();
                     var lNew = lViewer.NextChange();
                     Assert.Equal(new[] { "m1", "m2" }, lNew.Select(m => m.Id));
                     Assert.Equal("de:Tm1", lNew[0].Text);
@@ -92,9 +95,6 @@ namespace MiveTra.Connectors.Framework.Diagnose.Tests
                     Assert.Equal(C.MessageStates.Active, lNew[1].State);
                     Assert.All(lNew, m => Assert.Equal(C.MessageStateChanges.Active, m.StateChanges));
 
-                    // Mono's service side does not match the replies of callbacks, so a session takes one
-                    // push there: the viewer unregisters and reads the rest back through ActiveMessages.
-                    lDiagnose.UnregisterCallback();
                     var lChanged = Alarm("m1");
                     lChanged.TextId = "Tx";
                     lChanged.Priority = 5;
@@ -118,6 +118,7 @@ namespace MiveTra.Connectors.Framework.Diagnose.Tests
                 }
                 finally
                 {
+                    Abort(lWatcher);
                     Abort(lDiagnose);
                 }
 
@@ -223,19 +224,20 @@ namespace MiveTra.Connectors.Framework.Diagnose.Tests
                     Assert.Equal("modify m1 4", Take(lEvents));
                     Assert.True(File.Exists(Path.Combine(lDataPath, "GenericConnector", "scan.png")));
 
-                    lJournal.RegisterCallback();
                     var lRead = lJournal.ReadJournal(new C.ReadJournalRequest { BatchSize = 20 }).Single();
                     Assert.Equal("journal de 20", lRead.Text);
                     Assert.Empty(lJournal.ReadJournalNext());
                     lJournal.ReadJournalClose();
                     Assert.Equal("close 7", Take(lEvents));
 
-                    lServer.NewJournalMessages(new[] { Alarm("j2") });
-                    Assert.Equal("de:Tj2", lViewer.NextJournal().Single().Text);
-
                     // a journal read left open is closed after 10 s without a request
                     lJournal.ReadJournal(new C.ReadJournalRequest());
                     Assert.Equal("close 7", Take(lEvents, 20000));
+
+                    // new journal entries are pushed to a registered journal viewer (its last request here)
+                    lJournal.RegisterCallback();
+                    lServer.NewJournalMessages(new[] { Alarm("j2") });
+                    Assert.Equal("de:Tj2", lViewer.NextJournal().Single().Text);
                 }
                 finally
                 {
