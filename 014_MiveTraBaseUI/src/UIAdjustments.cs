@@ -27,7 +27,7 @@ namespace MiveTra.Base.UI
         /// <summary>
         /// Configuration value that holds the screen diagonal (in inches) for ScreenScaling.
         /// </summary>
-        public const string ScreenDiagonalConfigPath = "Config/Software/Base/Screen/@Diagonal";
+        public const string ScreenDiagonalConfigPath = "/Config/Software/Base/Screen/@Diagonal";
 
         private static readonly ILogger _Logger = LogManager.GetLogger(typeof(UIAdjustments));
 

@@ -42,14 +42,14 @@ namespace MiveTra.Base.Communication.Distributed.Tests
                 using (var client = new SipcClient(transport, true))
                 {
                     var proxy = client.CreateProxy<ICalc, ICalcCallback>(callback);
-                    System.IO.File.AppendAllText("/tmp/wcft.log", DateTime.Now+" a\n");Assert.True(proxy.WaitConnected(20000));System.IO.File.AppendAllText("/tmp/wcft.log", DateTime.Now+" b\n");
+                    Assert.True(proxy.WaitConnected(20000));
                     Assert.Equal(7, proxy.ServerObject.Add(3, 4));
 
                     callbackProxy.Clients.All.Notify("wcf");
                     Assert.True(callback.Signal.WaitOne(20000));
-                    Assert.Contains("wcf", callback.Received);System.IO.File.AppendAllText("/tmp/wcft.log", DateTime.Now+" c\n");
+                    Assert.Contains("wcf", callback.Received);
                 }
-                System.IO.File.AppendAllText("/tmp/wcft.log", DateTime.Now+" d\n");server.Terminate();System.IO.File.AppendAllText("/tmp/wcft.log", DateTime.Now+" e\n");
+                server.Terminate();
             }
         }
     }
