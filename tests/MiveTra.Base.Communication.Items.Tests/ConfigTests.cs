@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using MiveTra.Base.Communication.Items.Config;
+using MiveTra.Base.Config;
 using Xunit;
 
 namespace MiveTra.Base.Communication.Items.Tests
@@ -31,7 +32,13 @@ namespace MiveTra.Base.Communication.Items.Tests
         [Fact]
         public void I1_LoadBuildsFlatItemTreeWithProviderPrefixAndExpandsArrays()
         {
-            ItemManagerConfig config = ItemManagerConfig.Load(new TestConfigManager(_Xml));
+            // the item config file as a program mounts it: an XmlProvider in the ConfigManager's tree
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "items_" + Guid.NewGuid().ToString("N") + ".xml");
+            System.IO.File.WriteAllText(file, _Xml);
+            ConfigConfig configConfig = new ConfigConfig();
+            configConfig.Providers.Add(new XmlProviderConfig { LogicalRootNode = "/Config", ConfigFileName = file });
+            ItemManagerConfig config = new ItemManagerConfig(new ConfigManager(configConfig));
+            System.IO.File.Delete(file);
 
             Assert.Equal(3, config.Providers.Count);
             Assert.Equal("PLC.Speed", config.ItemConfigDictionary["machine.speed"].Address);

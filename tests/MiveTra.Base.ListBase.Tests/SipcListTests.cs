@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using MiveTra.Base.Communication.Distributed;
+using MiveTra.Base.ListBase.Client;
+using MiveTra.Base.ListBase.Server;
+using Xunit;
+
+namespace MiveTra.Base.ListBase.Tests
+{
+    public class SipcListTests
+    {
+        private static ListClientBase<Tool> Register(ListClientManagerBase manager)
+        {
+            var client = new ListClientBase<Tool>("Tools");
+            var syncs = 0;
+            client.ListChanged += (s, e) => { if (e.Data.ChangeType == EntryDataChangeType.Sync) Interlocked.Increment(ref syncs); };
+            Assert.True(Wait.For(() => manager.IsConnected));
+            Assert.True(Wait.For(() => { try { manager.RegisterList(client); return true; } catch (InvalidOperationException) { return false; } }));
+            Assert.True(Wait.For(() => syncs >= 2));
+            return client;
+        }
+
+        // S13: lists over SIPC on one in-process transport, a client manager with its own SIPC client
+        // and one on an assigned client; modifications reach the other client batched.
+        [Fact]
+        public void ListsOverSipcWithBatching()
+        {
+            var transport = new InProcessTransport();
+            var list = new ToolList();
+            list.AddOnServer(new Tool { Name = "a" });
+            using (var server = new ListServerManagerSipc())
+            {
+                server.RegisterList(list);
+                server.MillisecondsToQueueModifications = 300;
+                server.Start(transport);
+
+                using (var first = new ListClientManagerSipc())
+                using (var sipcClient = new SipcClient(transport, false))
+                using (var second = new ListClientManagerSipc())
+                {
+                    var connected = new ManualResetEvent(false);
+                    first.ListsConnected += (s, e) => connected.Set();
+                    first.StartConnect(transport);
+                    Assert.True(connected.WaitOne(Wait.Timeout));
+                    var firstList = Register(first);
+
+                    second.AssignSipcClient(sipcClient);
+                    sipcClient.Start();
+                    var secondList = Register(second);
+                    Assert.Equal(new[] { "a" }, Wait.Names(secondList));
+
+                    var adds = new List<int>();
+                    secondList.ListChanged += (s, e) => { if (e.Data.ChangeType == EntryDataChangeType.Add) lock (adds) adds.Add(e.Data.Entries.Count()); };
+                    firstList.ServerListTryAdd(new Tool { Name = "b" });
+                    firstList.ServerListTryAdd(new Tool { Name = "c" });
+                    firstList.ServerListTryAdd(new Tool { Name = "d" });
+                    Assert.True(Wait.For(() => Wait.Names(secondList).Length == 4));
+                    Assert.Equal(new[] { "a", "b", "c", "d" }, Wait.Names(secondList));
+                    Assert.Equal(new[] { 3 }, adds.ToArray());
+
+                    var error = Assert.Throws<ServerException>(() => secondList.ServerListTryRemoveRange(null));
+                    Assert.IsType<ArgumentNullException>(error.InnerException);
+                }
+            }
+        }
+    }
+}
