@@ -68,15 +68,12 @@ namespace MiveTra.Base.ListBase
         }
 
         /// <summary>
-        /// The key of an enum value is "EnumTypeName.ValueName", e.g. "DayOfWeek.Monday".
+        /// The key of an enum value is "EnumTypeName.ValueName", e.g. "DayOfWeek.Monday"; null for an undefined value.
         /// </summary>
         public override String GetLocalizationKeyFromValue(Object value)
         {
-            if(value == null)
-            {
-                return null;
-            }
-            return typeof(T).Name + "." + Enum.GetName(typeof(T), value);
+            var name = value != null ? Enum.GetName(typeof(T), value) : null;
+            return name != null ? typeof(T).Name + "." + name : null;
         }
 
     }

@@ -11,13 +11,16 @@ namespace MiveTra.Base.ListBase.Tests
 {
     public class SipcListTests
     {
-        private static ListClientBase<Tool> Register(ListClientManagerBase manager)
+        private static ListClientBase<Tool> Connect(ListClientManagerBase manager, Action start)
         {
+            var connected = new ManualResetEvent(false);
+            manager.ListsConnected += (s, e) => connected.Set();
+            start();
+            Assert.True(connected.WaitOne(Wait.Timeout));
             var client = new ListClientBase<Tool>("Tools");
             var syncs = 0;
             client.ListChanged += (s, e) => { if (e.Data.ChangeType == EntryDataChangeType.Sync) Interlocked.Increment(ref syncs); };
-            Assert.True(Wait.For(() => manager.IsConnected));
-            Assert.True(Wait.For(() => { try { manager.RegisterList(client); return true; } catch (InvalidOperationException) { return false; } }));
+            manager.RegisterList(client);
             Assert.True(Wait.For(() => syncs >= 2));
             return client;
         }
@@ -40,15 +43,9 @@ namespace MiveTra.Base.ListBase.Tests
                 using (var sipcClient = new SipcClient(transport, false))
                 using (var second = new ListClientManagerSipc())
                 {
-                    var connected = new ManualResetEvent(false);
-                    first.ListsConnected += (s, e) => connected.Set();
-                    first.StartConnect(transport);
-                    Assert.True(connected.WaitOne(Wait.Timeout));
-                    var firstList = Register(first);
-
+                    var firstList = Connect(first, () => first.StartConnect(transport));
                     second.AssignSipcClient(sipcClient);
-                    sipcClient.Start();
-                    var secondList = Register(second);
+                    var secondList = Connect(second, sipcClient.Start);
                     Assert.Equal(new[] { "a" }, Wait.Names(secondList));
 
                     var adds = new List<int>();
@@ -60,8 +57,9 @@ namespace MiveTra.Base.ListBase.Tests
                     Assert.Equal(new[] { "a", "b", "c", "d" }, Wait.Names(secondList));
                     Assert.Equal(new[] { 3 }, adds.ToArray());
 
-                    var error = Assert.Throws<ServerException>(() => secondList.ServerListTryRemoveRange(null));
-                    Assert.IsType<ArgumentNullException>(error.InnerException);
+                    var unknown = new Tool();
+                    var error = Assert.Throws<ServerException>(() => secondList.ServerListTryModify(unknown.Id, unknown));
+                    Assert.IsType<ArgumentException>(error.InnerException);
                 }
             }
         }
