@@ -48,7 +48,10 @@ namespace MiveTra.Connectors.Framework.Diagnose.Tests
             var lBase = lServer.BaseAddress.ToString().TrimEnd('/');
             var lFactory = new DuplexChannelFactory<T>(new InstanceContext(lViewer),
                 ServiceHostHelper.DefaultBindingHighQuotas(BindingTimeouts.HostTimeouts), new EndpointAddress(lBase + "/" + lEndpoint));
-            return lFactory.CreateChannel();
+            var lChannel = lFactory.CreateChannel();
+            // Mono's listener takes one connection after the other: each is opened before the next
+            ((ICommunicationObject)lChannel).Open();
+            return lChannel;
         }
 
         private static void Abort(object lChannel)
