@@ -70,8 +70,8 @@ namespace MiveTra.Connectors.Framework
             // returned value.
             var response = _ClientProxy.TryCall(
                 p => { p.UpdateDynamicPrivileges(convertedNamespaces.OfType<MiveTra.Connectors.Framework.Contracts.DynamicNamespace>()); return true; },
-                defaultValue: () => false,
-                maxRetry: 3);
+                onClientProxyFault: () => false,
+                callXTimes: 3);
 
             if (response)
                 _Logger.Info("The framework received the request UpdateDynamicPrivileges");
@@ -192,8 +192,8 @@ namespace MiveTra.Connectors.Framework
             // The namespace names are passed on without validation; an empty list is sent as is.
             var response = _ClientProxy.TryCall(
                 p => { p.RemoveDynamicPrivileges(privilegeNamespaces); return true; },
-                defaultValue: () => false,
-                maxRetry: 3);
+                onClientProxyFault: () => false,
+                callXTimes: 3);
 
             if (response)
                 _Logger.Info("The framework received the request RemoveDynamicPrivileges");

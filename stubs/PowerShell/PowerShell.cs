@@ -17,8 +17,6 @@ namespace System.Management.Automation
             _BaseObject = obj;
             }
 
-        public object BaseObject { get { return _BaseObject; } }
-
         public override string ToString()
             {
             return _BaseObject == null ? string.Empty : _BaseObject.ToString();
@@ -36,15 +34,13 @@ namespace System.Management.Automation.Runspaces
             }
         }
 
-    public class Runspace : IDisposable
+    public class Runspace
         {
         public bool IsOpen { get; private set; }
 
         public void Open() { IsOpen = true; }
 
         public void Close() { IsOpen = false; }
-
-        public void Dispose() { Close(); }
 
         public Pipeline CreatePipeline()
             {

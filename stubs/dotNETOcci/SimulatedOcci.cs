@@ -404,10 +404,13 @@ namespace dotNETOcci.Simulation
         }
 
         /// <summary>
-        /// Stores the value converted to the datatype's boxed type; false if it does not convert.
+        /// Stores the value converted to the datatype's boxed type; false if it does not convert
+        /// (an empty value only fits OCCI_DT_EMPTY).
         /// </summary>
         internal bool TrySet(object value)
         {
+            if (value == null && DataType != OCCI_DATATYPE.OCCI_DT_EMPTY)
+                return false;
             try
             {
                 _Value = Normalize(DataType, value);

@@ -48,7 +48,7 @@ namespace Fentavan.Reporting.Tests
                 Assert.False(e.Properties.Contains("LINE"));
 
                 File.WriteAllText(configFile, ConfigXml(reportFile, "OFF"));
-                for (int i = 0; i < 50 && reporter.IsReportEnabled(); i++)
+                for (int i = 0; i < 50 && (reporter.IsReportEnabled() || changes == 0); i++)
                     Thread.Sleep(100);
                 Assert.False(reporter.IsReportEnabled());
                 Assert.True(changes >= 1);

@@ -79,7 +79,7 @@ namespace MiveTra.Base.Communication.Items.Tests
         [Fact]
         public void DeactivatedAndUnknownItemsAreReportedByConnect()
         {
-            using (ItemManager manager = new ItemManager(ItemManagerConfig.Load(new TestConfigManager(_Xml))))
+            using (ItemManager manager = Test.Manager(_Xml))
             {
                 ItemResults results = manager.Connect(new Item("Off"), new Item("NotThere"));
                 Assert.Equal(ResultCode.Deactivated, results.Results[0].ErrorCode);

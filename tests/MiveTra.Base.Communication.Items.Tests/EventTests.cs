@@ -118,7 +118,7 @@ namespace MiveTra.Base.Communication.Items.Tests
                 + "<OcciEventSubscription interface=\"Occi1\"><OcciEvents><OcciEvent>Overheat</OcciEvent></OcciEvents></OcciEventSubscription>"
                 + "<OcciEventSubscription interface=\"Occi1\" deactivated=\"true\"><OcciEvents><OcciEvent>Overheat</OcciEvent></OcciEvents></OcciEventSubscription>"
                 + "</OcciEventSubscriptions></OcciEventGroup></OcciEventMappings>");
-            ItemManagerConfig config = ItemManagerConfig.Load(new TestConfigManager(xml));
+            ItemManagerConfig config = Test.Config(xml);
             using (OcciEventSubscriptionCollection collection = new OcciEventSubscriptionCollection(config, "Alarms"))
             {
                 Assert.Single(collection);

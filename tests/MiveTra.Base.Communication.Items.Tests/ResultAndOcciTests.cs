@@ -1,9 +1,6 @@
 using System;
-using System.Collections.Generic;
-using System.Threading;
+using System.Linq;
 using dotNETOcci;
-using dotNETOcci.Dio;
-using dotNETOcci.Dio.Da;
 using dotNETOcci.Simulation;
 using MiveTra.Base.Communication.Items.Events;
 using Xunit;
@@ -63,70 +60,31 @@ namespace MiveTra.Base.Communication.Items.Tests
             Assert.StartsWith("OCCI_ERROR: OCCI_ERR_SERVER_NOT_AVAILABLE, category: OCCI_ERR_CATEGORY_DIO, info: '", error.Message);
         }
 
-        private sealed class Callback : GroupCallback
-        {
-            public readonly List<int> Threads = new List<int>();
-            public readonly List<IList<uint>> Indexes = new List<IList<uint>>();
-
-            public override void data_change(IList<uint> group_indexes, IList<OCCI_VALUE> item_values, bool all_qualities_good, IList<OCCI_ITEM_QUALITY> item_qualities)
-            {
-                lock (Threads)
-                {
-                    Threads.Add(Thread.CurrentThread.ManagedThreadId);
-                    Indexes.Add(group_indexes);
-                }
-            }
-
-            public override void async_read_completed(uint invoke_handle, IList<uint> group_indexes, IList<OCCI_VALUE> item_values, bool all_qualities_good, IList<OCCI_ITEM_QUALITY> item_qualities, OcciException error) { }
-
-            public override void async_write_completed(uint invoke_handle, IList<uint> group_indexes, bool all_items_good, IList<OCCI_ITEM_ERROR> item_errors, OcciException error) { }
-        }
-
         [Fact]
-        public void I14_SimulatedServerThroughTheClientApi()
+        public void I14_SimulatedServerAsTheOcciProviderUsesIt()
         {
-            SimulatedOcciServer sim = SimulatedOcci.DefineServer(Test.Host, Test.UniqueName("srv"));
+            string server = Test.UniqueName("srv");
+            SimulatedOcciServer sim = SimulatedOcci.DefineServer(Test.Host, server);
+            DateTimeOffset stamp = new DateTimeOffset(2020, 1, 2, 0, 0, 0, TimeSpan.Zero);
             sim.DefineItem("A", OCCI_DATATYPE.OCCI_DT_INT, 1);
-            sim.DefineItem("B", OCCI_DATATYPE.OCCI_DT_TIMESTAMP, new DateTime(2020, 1, 2, 0, 0, 0, DateTimeKind.Utc));
-            using (Occi occi = new Occi())
-            using (Session session = occi.distributed_io.connect(Test.Host, sim.ServerName, "test", null))
+            sim.DefineItem("B", OCCI_DATATYPE.OCCI_DT_TIMESTAMP, stamp);
+            using (ItemManager manager = Test.Manager(Test.ConfigXml(Test.OcciInterface("Occi1", server),
+                Test.ItemXml("A", "Occi1", "A") + Test.ItemXml("X", "Occi1", "X") + Test.ItemXml("B", "Occi1", "B"))))
+            using (Item a = new Item("A", true, 10))
+            using (Item x = new Item("X", true, 10))
+            using (Item b = new Item("B", true, 10))
             {
-                IList<OCCI_ITEM_ERROR> errors;
-                List<OCCI_POLICY> rate = new List<OCCI_POLICY> { new OCCI_POLICY { id = OCCI_POLICY.OCCI_PO_DA_UPDATE_RATE, level = OCCI_POLICY_LEVEL.OCCI_POLICY_REQUIRED, value = new OCCI_VALUE { datatype = OCCI_DATATYPE.OCCI_DT_UINT, value = 10u } } };
-                Group group = session.data_access.create_group("g", new[] { "A", "X", "B" }, rate, out errors);
-                Assert.Equal(new[] { OCCI_ITEM_ERRORCODE.OCCI_ERR_SUCCESS, OCCI_ITEM_ERRORCODE.OCCI_ERR_ITEM_ID_NOT_FOUND, OCCI_ITEM_ERRORCODE.OCCI_ERR_SUCCESS }, new[] { errors[0].error_code, errors[1].error_code, errors[2].error_code });
-                Assert.Equal(OCCI_DATATYPE.OCCI_DT_TIMESTAMP, group.group_item_descriptions[2].datatype);
+                ChangeRecorder changes = new ChangeRecorder(b);
+                ItemResults results = manager.Connect(a, x, b);
+                Assert.Equal(new[] { ResultCode.Success, ResultCode.InvalidAddress, ResultCode.Success }, results.Results.Select(r => r.ErrorCode).ToArray());
 
-                bool allGood;
-                IList<OCCI_ITEM_QUALITY> qualities;
-                IList<OCCI_VALUE> values = group.read(new uint[] { 2, 1 }, out allGood, out qualities);
-                Assert.IsType<DateTimeOffset>(values[0].value);
-                Assert.False(allGood);
-                Assert.Equal(OCCI_ITEM_QUALITY.OCCI_QUALITY_ITEM_NOT_EXIST, qualities[1].minor_quality);
+                // the unknown name keeps its slot, so B reads and changes from the third slot
+                Assert.Equal(stamp, b.Read().Value);
+                Assert.Equal(stamp, changes.Next(r => r.Quality == DataQuality.Good).Value);
 
-                group.write(new uint[] { 0, 2 }, new[] { new OCCI_VALUE { value = 5 }, new OCCI_VALUE { value = "no time" } }, out allGood, out errors);
-                Assert.Equal(OCCI_ITEM_ERRORCODE.OCCI_ERR_ITEM_INVALID_valueTYPE, errors[1].error_code);
-                Assert.Equal(5, sim.GetValue("A"));
-
-                Callback withRate = new Callback();
-                Callback withoutRate = new Callback();
-                Group noRate = session.data_access.create_group("n", new[] { "A" }, new List<OCCI_POLICY>(), out errors);
-                noRate.callback = withoutRate;
-                noRate.activate_data_change();
-                group.callback = withRate;
-                group.activate_data_change();
-                Test.WaitFor(() => { lock (withRate.Threads) return withRate.Threads.Count >= 1; });
-                sim.SetValue("A", 6);
-                Test.WaitFor(() => { lock (withRate.Threads) return withRate.Threads.Count >= 2; });
-                Assert.Equal(new uint[] { 0 }, withRate.Indexes[1]);
-                Assert.DoesNotContain(Thread.CurrentThread.ManagedThreadId, withRate.Threads);
-                Assert.Equal(new uint[] { 0, 2 }, withRate.Indexes[0]);
-                Assert.Empty(withoutRate.Threads);
-
-                sim.Shutdown();
-                Assert.Throws<OcciException>(() => group.read(new uint[] { 0 }, out allGood, out qualities));
-                sim.Reconnect();
-                Assert.Equal(6, group.read(new uint[] { 0 }, out allGood, out qualities)[0].value);
+                // a value that does not convert to the item's datatype is refused by the server
+                Assert.Equal(ResultCode.ProviderError, b.Write("no time").ErrorCode);
+                Assert.Equal(stamp, sim.GetValue("B"));
             }
         }
     }

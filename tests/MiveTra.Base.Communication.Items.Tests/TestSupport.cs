@@ -134,9 +134,28 @@ namespace MiveTra.Base.Communication.Items.Tests
                 + (conversion == null ? "" : " conversion=\"" + conversion + "\"") + " />";
         }
 
+        /// <summary>
+        /// The item configuration as a program loads it: the XML file mounted in the ConfigManager's tree.
+        /// </summary>
+        public static ItemManagerConfig Config(string xml)
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "items_" + Guid.NewGuid().ToString("N") + ".xml");
+            System.IO.File.WriteAllText(file, xml);
+            try
+            {
+                ConfigConfig configConfig = new ConfigConfig();
+                configConfig.Providers.Add(new XmlProviderConfig { LogicalRootNode = "/Config", ConfigFileName = file });
+                return ItemManagerConfig.Load(new ConfigManager(configConfig));
+            }
+            finally
+            {
+                System.IO.File.Delete(file);
+            }
+        }
+
         public static ItemManager Manager(string xml)
         {
-            return new ItemManager(ItemManagerConfig.Load(new TestConfigManager(xml)));
+            return new ItemManager(Config(xml));
         }
 
         public static void WaitFor(Func<bool> condition)

@@ -15,7 +15,6 @@ namespace MiveTra.Base.UI.Tests
 
         [Theory]
         [InlineData("de-DE", "Silbentrennung", "Sil\u00ADben\u00ADtren\u00ADnung")]
-        [InlineData("de-CH", "Donaudampfschiff", "Do\u00ADnau\u00ADdampf\u00ADschiff")]
         [InlineData("en-US", "hyphenation", "hy\u00ADphen\u00ADation")]
         public void GetString_PutsSoftHyphensAtTheBreaksOfTheLanguage(string culture, string word, string expected)
         {

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.ServiceModel;
 using System.Threading;
 using MiveTra.Base.Interfaces;
 using MiveTra.Framework.Stubs;
@@ -32,11 +34,30 @@ namespace MiveTra.Connectors.Framework.Tests
             }
         }
 
+        /// <summary>
+        /// The framework's user management whose privilege calls break while <see cref="Failing"/> is set.
+        /// </summary>
+        private sealed class Faulting : C.IUserManagement
+        {
+            private readonly StandInUserManagement _Service;
+            public bool Failing;
+            public Faulting(StandInUserManagement lService) { _Service = lService; }
+            public C.UserInfo CurrentUser() { return _Service.CurrentUser(); }
+            public IEnumerable<C.UserInfo> AllUsers() { return _Service.AllUsers(); }
+            public C.PrivilegeResult HasPrivilege(C.PrivilegeRequest lRequest) { if (Failing) throw new CommunicationException(); return _Service.HasPrivilege(lRequest); }
+            public IEnumerable<C.PrivilegeResult> HasPrivileges(IEnumerable<C.PrivilegeRequest> lRequests) { return _Service.HasPrivileges(lRequests); }
+            public void UpdateDynamicPrivileges(IEnumerable<C.DynamicNamespace> lNamespaces) { _Service.UpdateDynamicPrivileges(lNamespaces); }
+            public void RemoveDynamicPrivileges(IEnumerable<string> lNamespaces) { _Service.RemoveDynamicPrivileges(lNamespaces); }
+            public void RegisterCallback() { _Service.RegisterCallback(); }
+            public void UnregisterCallback() { _Service.UnregisterCallback(); }
+        }
+
         [Fact]
         public void OnlineUserComesFromTheFrameworkAndOnlyAnsweredPrivilegesAreCached()
         {
             var lService = new StandInUserManagement(User("anna", 3, 4), User("bert", 1, 1));
-            var lProxy = new FrameworkClientProxy<C.IUserManagement>(lService, false);
+            var lFaulting = new Faulting(lService);
+            var lProxy = new FrameworkClientProxy<C.IUserManagement>(lFaulting, false);
             var lSettings = new DefaultSettings();
             lSettings.Values["UserManagement/StartupFrameworkUser"] = "operator";
             using (var lClient = new UserManagerClient(lSettings, new SameThread(), false, lProxy))
@@ -49,7 +70,7 @@ namespace MiveTra.Connectors.Framework.Tests
                 lService.SetPrivilege("App.Ns", "Edit", true);
                 Assert.False(lClient.HasPrivilege("App.Ns", "Edit"));
 
-                // the answer while offline was not cached
+                // connecting brings the framework's user and drops cached answers
                 lProxy.Online = true;
                 Assert.True(lService.IsCallbackRegistered);
                 Assert.Equal("anna", lClient.CurrentUser.Name);
@@ -63,6 +84,13 @@ namespace MiveTra.Connectors.Framework.Tests
                 int lQueries = lService.PrivilegeQueries;
                 Assert.True(lClient.HasPrivilege("App.Ns", "Edit"));
                 Assert.Equal(lQueries, lService.PrivilegeQueries);
+
+                // a call that fails answers false and is not cached
+                lFaulting.Failing = true;
+                Assert.False(lClient.HasPrivilege("App.Ns", "View"));
+                lFaulting.Failing = false;
+                lService.SetPrivilege("App.Ns", "View", true);
+                Assert.True(lClient.HasPrivilege("App.Ns", "View"));
 
                 using (var lChanged = new ManualResetEventSlim())
                 {

@@ -55,6 +55,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper.Tests
                 Assert.Equal("1.5", root.GetAttribute("Speed").RawValueAsString);
                 Assert.Equal(2, root.ChildElements.Count());
                 Assert.Null(root.GetAttribute("type"));
+                var export = new XmlDocument();
+                export.LoadXml(back.ExportToStandardXml(false));
+                Assert.Equal("x", export.DocumentElement.GetAttribute("type", "http://www.w3.org/2001/XMLSchema-instance"));
                 Assert.Single(back.DocumentDescriptions);
             }
         }

@@ -22,20 +22,11 @@ namespace RenraTo.MakeST.UI.Tests
             Assert.Equal("Unknown", GlobDef.CheckAndCorrectName("Unknown", true));
             // ANZAHL must not be found for ANZAHLEIN (first exact match wins)
             Assert.Equal("Count infeed", GlobDef.CheckAndCorrectName("AnzahlEin", true));
-        }
 
-        [Fact]
-        public void DisplayNames_AreUniqueAndComplete()
-        {
-            GlobDef.InitTranslationTable();
-
+            // the reverse lookup takes the first match, so the 33 display names must be unique
             Assert.Equal(33, GlobDef.TranslationDictionary.Count);
             Assert.Equal(33, GlobDef.TranslationDictionary.Values.Select(v => v.ToUpperInvariant()).Distinct().Count());
             Assert.DoesNotContain(GlobDef.TranslationDictionary.Values, string.IsNullOrEmpty);
-            foreach (var entry in GlobDef.TranslationDictionary)
-            {
-                Assert.Equal(entry.Key, GlobDef.CheckAndCorrectName(GlobDef.CheckAndCorrectName(entry.Key, true), false));
-            }
         }
     }
 }

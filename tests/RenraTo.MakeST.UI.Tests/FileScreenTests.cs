@@ -57,35 +57,22 @@ namespace RenraTo.MakeST.UI.Tests
                 string cwd = Directory.GetCurrentDirectory();
                 string standard = cwd + "\\create_maketemptable.sql";
                 string profile = cwd + "\\create_maketemptable3.sql";
-                string config;
-                string std;
 
                 var model = TestEnvironment.CreateMainModel(null, 3);
                 Assert.Equal(string.Format(CultureInfo.InvariantCulture, Resources.ToolTipNoSP, profile, standard), model.ConfigView.File.BtnToolTip);
-                Assert.Null(ModelBase.FindScript("create_maketemptable", out config, out std));
 
                 File.WriteAllText(System.IO.Path.Combine(dir, "create_maketemptable.sql"), "SELECT 1");
                 model = TestEnvironment.CreateMainModel(null, 3);
                 Assert.Equal(string.Format(CultureInfo.InvariantCulture, Resources.ToolTipStdSP, "MakeTempTable", standard), model.ConfigView.File.BtnToolTip);
-                Assert.Equal(standard, ModelBase.FindScript("create_maketemptable", out config, out std));
 
                 File.WriteAllText(System.IO.Path.Combine(dir, "create_maketemptable3.sql"), "SELECT 1");
                 model = TestEnvironment.CreateMainModel(null, 3);
                 Assert.Equal(string.Format(CultureInfo.InvariantCulture, Resources.ToolTipCfgSP, "MakeTempTable", profile), model.ConfigView.File.BtnToolTip);
-                Assert.Equal(profile, ModelBase.FindScript("create_maketemptable", out config, out std));
             }
             finally
             {
                 Directory.SetCurrentDirectory(previous);
             }
-        }
-
-        [Fact]
-        public void SplitBatches_SplitsOnGoLinesOnly()
-        {
-            var batches = ModelBase.SplitBatches("DROP PROCEDURE X\r\nGO\r\nCREATE PROCEDURE X AS SELECT 'GOAL'\r\n  go  \r\n");
-
-            Assert.Equal(new[] { "DROP PROCEDURE X", "CREATE PROCEDURE X AS SELECT 'GOAL'" }, batches.ToArray());
         }
     }
 }

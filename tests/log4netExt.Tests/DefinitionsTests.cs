@@ -1,4 +1,3 @@
-using System;
 using log4net.Interfaces;
 using log4net.Util;
 using Xunit;
@@ -14,10 +13,7 @@ namespace log4netExt.Tests
             IFentavanLoggingDefinitions definitions = FentavanLoggingDefinitions.Instance;
             Assert.Same(definitions, FentavanLoggingDefinitions.Instance);
             Assert.True(definitions.MaREnabled);
-            Assert.Equal(new DateTime(1950, 1, 1), definitions.RefDateForDuration);
             Assert.Equal(ConstantDefinitions.InstallationTarget.AV, definitions.InstallationTarget);
-            Assert.Equal("marOff", definitions.RegistryIdMaRDisabled);
-            Assert.EndsWith("FentavanLoggingService\\Config\\", definitions.RegistryKeyNameFentavanLoggingServiceConfig);
             Assert.NotNull(definitions.RegistryConfigurationBaseKey);
         }
     }

@@ -53,7 +53,7 @@ namespace log4netExt.Tests
             Assert.Equal(1, changes);
 
             Repo.Write(Repo.MemoryRoot.Replace("ALL", "ERROR"), file);
-            for (int i = 0; i < 50 && hierarchy.Root.Level != Level.Error; i++)
+            for (int i = 0; i < 50 && (hierarchy.Root.Level != Level.Error || changes < 2); i++)
                 Thread.Sleep(100);
             Assert.Equal(Level.Error, hierarchy.Root.Level);
             Assert.True(changes >= 2);

@@ -430,7 +430,8 @@ namespace RenraTo.MakeST.UI.ViewModels
                 var culture = new CultureInfo(languageModel.SelectedLanguage.CultureName);
                 Thread.CurrentThread.CurrentCulture = culture;
                 Thread.CurrentThread.CurrentUICulture = culture;
-                System.Windows.Application.Current.MainWindow.Language = System.Windows.Markup.XmlLanguage.GetLanguage(culture.IetfLanguageTag);
+                // the window that shows this model (Application.MainWindow is the splash screen, made first)
+                DialogManager.FindOwnerWindow(this).Language = System.Windows.Markup.XmlLanguage.GetLanguage(culture.IetfLanguageTag);
             }
         }
 

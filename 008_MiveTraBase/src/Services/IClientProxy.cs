@@ -166,10 +166,10 @@ namespace MiveTra.Base.Services
         /// </summary>
         /// <typeparam name="TResult">The return value.</typeparam>
         /// <param name="query">A lambda expression to get the return value of a method.</param>
-        /// <param name="defaultValue">Default</param>
-        /// <param name="maxRetry">Max retries before try/catch through exception.</param>
+        /// <param name="onClientProxyFault">Default</param>
+        /// <param name="callXTimes">Max retries before try/catch through exception.</param>
         /// <returns>The proxies return value of the method.</returns>
-        TResult TryCall<TResult>(Func<T, TResult> query, Func<TResult> defaultValue, int maxRetry = 1);
+        TResult TryCall<TResult>(Func<T, TResult> query, Func<TResult> onClientProxyFault, int callXTimes = 1);
 
         /// <summary>
         /// Is raised when the connection to the service no more exists

@@ -8,8 +8,12 @@ namespace MiveTra.Base.UI.Controls
     /// </summary>
     public class ButtonBase : System.Windows.Controls.Primitives.ButtonBase
     {
+        /// <summary>
+        /// The rights of the current user. The default is the highest right, so a key is only
+        /// restricted when its host sets lower rights (soft keys refuse presses at User and Low).
+        /// </summary>
         public static readonly DependencyProperty UserRightsProperty =
-            DependencyProperty.Register("UserRights", typeof(UserRight), typeof(ButtonBase), new FrameworkPropertyMetadata(UserRight.User));
+            DependencyProperty.Register("UserRights", typeof(UserRight), typeof(ButtonBase), new FrameworkPropertyMetadata(UserRight.Administrator));
 
         public static readonly DependencyProperty ImageProperty =
             DependencyProperty.Register("Image", typeof(Brush), typeof(ButtonBase), new FrameworkPropertyMetadata(null));
