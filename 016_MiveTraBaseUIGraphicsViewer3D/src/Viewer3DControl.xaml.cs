@@ -202,6 +202,9 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D
 							imageButton.SetBinding(UIElement.VisibilityProperty, new System.Windows.Data.Binding("Visibility") { Source = viewButton.Value });
 						}
 					}
+
+					// The move button likewise shows only while a movable object is active.
+					viewer3DSpecific._BtnMoveUpDown.SetBinding(UIElement.VisibilityProperty, new System.Windows.Data.Binding("Visibility") { Source = viewer3DContent.MoveUpDownButton });
 				}
 
 				viewer3DSpecific._Viewport1.ItemsSource = viewer3DContent != null ? viewer3DContent.Model3DObjects : null;
@@ -552,7 +555,7 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D
 			{
 				// The step set from the active object's joint is used when there is one.
 				double increment = this.Current3DContent.MoveUpDownButton != null ? this.Current3DContent.MoveUpDownButton.Increment : btnThin.Increment;
-				if (this._CurrentMoveValue < btnThin.NumericalValue)
+				if (this._CurrentMoveValue < btnThin.NumericValue)
 				{
 					this.Current3DContent.MoveObject(increment);
 				}
@@ -563,7 +566,7 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D
 
 				// The last value seen is stored after every click, so the next comparison uses it.
 				// It starts at 0.
-				this._CurrentMoveValue = btnThin.NumericalValue;
+				this._CurrentMoveValue = btnThin.NumericValue;
 			}
 		}
 		#endregion

@@ -36,7 +36,6 @@ namespace HelixToolkit.Wpf
             set { _Viewport.Camera = value; }
         }
 
-        public Visual3DCollection Children { get { return _Viewport.Children; } }
         public bool IsRotationEnabled { get; set; } = true;
         public InputGesture RotateGesture { get; set; }
         public InputGesture PanGesture { get; set; }

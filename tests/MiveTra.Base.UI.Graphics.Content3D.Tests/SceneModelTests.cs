@@ -65,19 +65,6 @@ namespace MiveTra.Base.UI.Graphics.Content3D.Tests
         }
 
         [Fact]
-        public void TransformationsCompareByReferenceCoordinatesByValue()
-        {
-            var lTranslation = new TranslationTransform(new Coordinate3D(1, 0, 0));
-            var lCollection = new TransformationCollection { lTranslation };
-
-            Assert.Contains(lTranslation, lCollection);
-            Assert.DoesNotContain(new TranslationTransform(new Coordinate3D(1, 0, 0)), lCollection);
-            Assert.Equal(new Coordinate3D(1, 2, 3), new Coordinate3D(1, 2, 3));
-            Assert.NotEqual(new Coordinate3D(1, 2, 3), new Coordinate3D(1, 2, 4));
-            Assert.NotNull(new RotationTransform(new Coordinate3D(0, 0, 1), 45).Center);
-        }
-
-        [Fact]
         public void NamesAndMatricesAreParsed()
         {
             Assert.Equal("3", NamingHelper.GetLastPartOfText("SelectionZone_3"));

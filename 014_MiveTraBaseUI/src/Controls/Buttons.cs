@@ -122,9 +122,9 @@ namespace MiveTra.Base.UI.Controls
     /// </summary>
     public class UpDown : System.Windows.Controls.Primitives.ButtonBase
     {
-        public static readonly DependencyProperty NumericalValueProperty =
-            DependencyProperty.Register("NumericalValue", typeof(double), typeof(UpDown),
-                new FrameworkPropertyMetadata(0d, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, null, CoerceNumericalValue));
+        public static readonly DependencyProperty NumericValueProperty =
+            DependencyProperty.Register("NumericValue", typeof(double), typeof(UpDown),
+                new FrameworkPropertyMetadata(0d, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, null, CoerceNumericValue));
 
         public static readonly DependencyProperty MinValueProperty =
             DependencyProperty.Register("MinValue", typeof(double), typeof(UpDown), new FrameworkPropertyMetadata(double.MinValue));
@@ -140,10 +140,10 @@ namespace MiveTra.Base.UI.Controls
             DefaultStyleKeyProperty.OverrideMetadata(typeof(UpDown), new FrameworkPropertyMetadata(typeof(UpDown)));
         }
 
-        public double NumericalValue
+        public double NumericValue
         {
-            get { return (double)GetValue(NumericalValueProperty); }
-            set { SetValue(NumericalValueProperty, value); }
+            get { return (double)GetValue(NumericValueProperty); }
+            set { SetValue(NumericValueProperty, value); }
         }
 
         public double MinValue
@@ -164,7 +164,7 @@ namespace MiveTra.Base.UI.Controls
             set { SetValue(IncrementProperty, value); }
         }
 
-        private static object CoerceNumericalValue(DependencyObject d, object value)
+        private static object CoerceNumericValue(DependencyObject d, object value)
         {
             var upDown = (UpDown)d;
             double number = (double)value;
@@ -179,7 +179,7 @@ namespace MiveTra.Base.UI.Controls
         protected override void OnMouseLeftButtonDown(System.Windows.Input.MouseButtonEventArgs e)
         {
             bool up = e.GetPosition(this).Y < ActualHeight / 2;
-            NumericalValue += up ? Increment : -Increment;
+            NumericValue += up ? Increment : -Increment;
             base.OnMouseLeftButtonDown(e);
         }
     }
