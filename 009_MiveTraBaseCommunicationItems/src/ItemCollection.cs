@@ -49,26 +49,24 @@ namespace MiveTra.Base.Communication.Items
         }
 
         /// <summary>
-        /// Items not connected get NotConnected; the others go to their manager, one call per manager.
+        /// Items without a manager get NotConnected; the others go to their manager (which reports the
+        /// ones not connected), one call per manager.
         /// </summary>
         private static void HandOn<TResult>(Item[] items, TResult[] results, Func<ItemResult, TResult> notConnected, Func<ItemManager, Item[], int[], IList<TResult>> call)
         {
-            List<int> connected = new List<int>();
-            for (int i = 0; i < items.Length; i++)
-            {
-                if (items[i].Connected && items[i].Manager != null)
-                {
-                    connected.Add(i);
-                }
-                else
-                {
-                    results[i] = notConnected(new ItemResult(items[i], ResultCode.NotConnected, "item not connected"));
-                }
-            }
-
-            foreach (IGrouping<ItemManager, int> group in connected.GroupBy(i => items[i].Manager))
+            foreach (IGrouping<ItemManager, int> group in Enumerable.Range(0, items.Length).GroupBy(i => items[i].Manager))
             {
                 int[] positions = group.ToArray();
+                if (group.Key == null)
+                {
+                    foreach (int position in positions)
+                    {
+                        results[position] = notConnected(new ItemResult(items[position], ResultCode.NotConnected, "item not connected"));
+                    }
+
+                    continue;
+                }
+
                 IList<TResult> managerResults = call(group.Key, positions.Select(p => items[p]).ToArray(), positions);
                 for (int k = 0; k < positions.Length; k++)
                 {

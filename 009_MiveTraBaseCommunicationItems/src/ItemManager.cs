@@ -38,11 +38,6 @@ namespace MiveTra.Base.Communication.Items
         private readonly List<Item> _AutoConnectItems = new List<Item>();
 
         /// <summary>
-        /// Aggregated state of the providers
-        /// </summary>
-        private ItemManagerState _State;
-
-        /// <summary>
         /// Dispose flag
         /// </summary>
         private bool _Disposed;
@@ -85,8 +80,6 @@ namespace MiveTra.Base.Communication.Items
                     _Logger.Error(string.Format(CultureInfo.InvariantCulture, "Provider {0} could not be created", providerConfig.Id), e);
                 }
             }
-
-            RefreshState();
         }
 
         /// <summary>
@@ -107,7 +100,21 @@ namespace MiveTra.Base.Communication.Items
         /// </summary>
         public ItemManagerState State
         {
-            get { return _State; }
+            get
+            {
+                ProviderState[] states = _Providers.Values.Select(p => p.State).ToArray();
+                if (states.All(s => s == ProviderState.NotUsed))
+                {
+                    return ItemManagerState.NotUsed;
+                }
+
+                if (states.All(s => s == ProviderState.Online))
+                {
+                    return ItemManagerState.Online;
+                }
+
+                return states.Any(s => s == ProviderState.Online) ? ItemManagerState.PartlyOnline : ItemManagerState.Offline;
+            }
         }
 
         /// <summary>
@@ -203,17 +210,9 @@ namespace MiveTra.Base.Communication.Items
 
             ItemResult[] results = new ItemResult[items.Length];
             List<int> connected = Filter(items, results, r => r);
-            foreach (IGrouping<ProviderBase, int> group in connected.GroupBy(i => FindProvider(items[i])))
-            {
-                int[] positions = group.ToArray();
-                IList<ItemResult> providerResults = group.Key.ChangeAutoUpdate(positions.Select(p => items[p]).ToArray(), positions.Select(p => autoUpdate[p]).ToArray()).Results;
-                for (int k = 0; k < positions.Length; k++)
-                {
-                    // The provider leaves the slots of unchanged items empty.
-                    results[positions[k]] = providerResults[k].Item == null ? new ItemResult(items[positions[k]]) : providerResults[k];
-                }
-            }
 
+            // The provider leaves the slots of unchanged items empty.
+            HandOn(items, connected, results, (provider, group) => provider.ChangeAutoUpdate(group, group.Select(item => autoUpdate[Array.IndexOf(items, item)]).ToArray()).Results.Select((r, k) => r.Item == null ? new ItemResult(group[k]) : r).ToList(), item => new ItemResult(item, ResultCode.UnknownProvider, "Unknown provider"));
             return new ItemResults(results);
         }
 
@@ -281,7 +280,6 @@ namespace MiveTra.Base.Communication.Items
             }
 
             _Providers.Clear();
-            RefreshState();
         }
 
         /// <summary>
@@ -388,11 +386,10 @@ namespace MiveTra.Base.Communication.Items
         }
 
         /// <summary>
-        /// Refreshes the state and retries the waiting items of a provider that went Online
+        /// Retries the waiting items of a provider that went Online
         /// </summary>
         private void ProviderStateChanged(object sender, ProviderStateChangedEventArgs e)
         {
-            RefreshState();
             if (e.NewState != ProviderState.Online)
             {
                 return;
@@ -408,30 +405,6 @@ namespace MiveTra.Base.Communication.Items
             {
                 _Logger.InfoFormat("Retry connecting {0} items", retry.Length);
                 Connect(retry);
-            }
-        }
-
-        /// <summary>
-        /// Derives the manager state from the providers' states
-        /// </summary>
-        private void RefreshState()
-        {
-            ProviderState[] states = _Providers.Values.Select(p => p.State).ToArray();
-            if (states.All(s => s == ProviderState.NotUsed))
-            {
-                _State = ItemManagerState.NotUsed;
-            }
-            else if (states.All(s => s == ProviderState.Online))
-            {
-                _State = ItemManagerState.Online;
-            }
-            else if (states.Any(s => s == ProviderState.Online))
-            {
-                _State = ItemManagerState.PartlyOnline;
-            }
-            else
-            {
-                _State = ItemManagerState.Offline;
             }
         }
     }

@@ -39,18 +39,10 @@ namespace MiveTra.Base.UI
             {
                 throw new ArgumentException("The expression must name a property.", "propertyExpression");
             }
-            RaisePropertyChanged(body.Member.Name);
-        }
-
-        /// <summary>
-        /// Raises PropertyChanged for the named property.
-        /// </summary>
-        protected void RaisePropertyChanged(string propertyName)
-        {
             var handler = PropertyChanged;
             if (handler != null)
             {
-                handler(this, new PropertyChangedEventArgs(propertyName));
+                handler(this, new PropertyChangedEventArgs(body.Member.Name));
             }
         }
     }

@@ -184,16 +184,6 @@ namespace MiveTra.Base.UI
         public static readonly DependencyProperty DisplayModeProperty =
             DependencyProperty.RegisterAttached("DisplayMode", typeof(DisplayMode), typeof(UIAdjustments), new PropertyMetadata(DisplayMode.NotSet));
 
-        public static DisplayMode GetDisplayMode(DependencyObject obj)
-        {
-            return (DisplayMode)obj.GetValue(DisplayModeProperty);
-        }
-
-        public static void SetDisplayMode(DependencyObject obj, DisplayMode value)
-        {
-            obj.SetValue(DisplayModeProperty, value);
-        }
-
         #endregion
 
         #region Text blocks
@@ -203,11 +193,6 @@ namespace MiveTra.Base.UI
         /// </summary>
         public static readonly DependencyProperty IsTextTrimmedProperty =
             DependencyProperty.RegisterAttached("IsTextTrimmed", typeof(bool), typeof(UIAdjustments), new PropertyMetadata(false));
-
-        public static bool GetIsTextTrimmed(DependencyObject obj)
-        {
-            return (bool)obj.GetValue(IsTextTrimmedProperty);
-        }
 
         public static void SetIsTextTrimmed(DependencyObject obj, bool value)
         {
@@ -220,11 +205,6 @@ namespace MiveTra.Base.UI
         /// </summary>
         public static readonly DependencyProperty UseHyphenationProperty =
             DependencyProperty.RegisterAttached("UseHyphenation", typeof(bool), typeof(UIAdjustments), new PropertyMetadata(false, OnUseHyphenationChanged));
-
-        public static bool GetUseHyphenation(DependencyObject obj)
-        {
-            return (bool)obj.GetValue(UseHyphenationProperty);
-        }
 
         public static void SetUseHyphenation(DependencyObject obj, bool value)
         {
@@ -275,11 +255,6 @@ namespace MiveTra.Base.UI
         /// </summary>
         public static readonly DependencyProperty AutomaticToolTipProperty =
             DependencyProperty.RegisterAttached("AutomaticToolTip", typeof(bool), typeof(UIAdjustments), new PropertyMetadata(false, OnAutomaticToolTipChanged));
-
-        public static bool GetAutomaticToolTip(DependencyObject obj)
-        {
-            return (bool)obj.GetValue(AutomaticToolTipProperty);
-        }
 
         public static void SetAutomaticToolTip(DependencyObject obj, bool value)
         {

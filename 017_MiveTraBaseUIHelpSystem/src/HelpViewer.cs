@@ -12,15 +12,12 @@ namespace MiveTra.Base.UI.HelpSystem
     {
         private static readonly ILogger _Logger = LogManager.GetLogger(typeof(HelpViewer));
 
-        private static String _AppContext;
-
         /// <summary>
-        /// Instance name handed to the viewer (-Instance=); the application's name unless set.
+        /// Instance name handed to the viewer (-Instance=): the application's name.
         /// </summary>
         public static String AppContext
         {
-            get { return _AppContext ?? MiveTra.Base.ApplicationName.Title; }
-            set { _AppContext = value; }
+            get { return MiveTra.Base.ApplicationName.Title; }
         }
 
         /// <summary>
@@ -67,14 +64,6 @@ namespace MiveTra.Base.UI.HelpSystem
     public static class HelpManager
     {
         private static HelpViewer _HelpViewer;
-
-        /// <summary>
-        /// The registered viewer, or null.
-        /// </summary>
-        public static HelpViewer HelpViewer
-        {
-            get { return _HelpViewer; }
-        }
 
         /// <summary>
         /// Registers the viewer that shows the help of the application (replacing an earlier one).

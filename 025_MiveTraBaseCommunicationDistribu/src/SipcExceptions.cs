@@ -11,11 +11,7 @@ namespace MiveTra.Base.Communication.Distributed
     [Serializable]
     public class NotAnInterfaceException : Exception
     {
-        public NotAnInterfaceException() {}
-
         public NotAnInterfaceException(string message) : base(message) {}
-
-        public NotAnInterfaceException(string message, Exception innerException) : base(message, innerException) {}
 
         protected NotAnInterfaceException(SerializationInfo info, StreamingContext context) : base(info, context) {}
     }
@@ -30,8 +26,6 @@ namespace MiveTra.Base.Communication.Distributed
 
         public InterfaceNotRegisteredException(string message) : base(message) {}
 
-        public InterfaceNotRegisteredException(string message, Exception innerException) : base(message, innerException) {}
-
         protected InterfaceNotRegisteredException(SerializationInfo info, StreamingContext context) : base(info, context) {}
     }
 
@@ -42,10 +36,6 @@ namespace MiveTra.Base.Communication.Distributed
     public class ServerInstanceCreationFailedException : Exception
     {
         public ServerInstanceCreationFailedException() {}
-
-        public ServerInstanceCreationFailedException(string message) : base(message) {}
-
-        public ServerInstanceCreationFailedException(string message, Exception innerException) : base(message, innerException) {}
 
         protected ServerInstanceCreationFailedException(SerializationInfo info, StreamingContext context) : base(info, context) {}
     }
@@ -60,8 +50,6 @@ namespace MiveTra.Base.Communication.Distributed
 
         public ProxyNotConnectedException(string message) : base(message) {}
 
-        public ProxyNotConnectedException(string message, Exception innerException) : base(message, innerException) {}
-
         protected ProxyNotConnectedException(SerializationInfo info, StreamingContext context) : base(info, context) {}
     }
 
@@ -75,8 +63,6 @@ namespace MiveTra.Base.Communication.Distributed
 
         public ClientNotFoundException(string message) : base(message) {}
 
-        public ClientNotFoundException(string message, Exception innerException) : base(message, innerException) {}
-
         protected ClientNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context) {}
     }
 
@@ -86,11 +72,7 @@ namespace MiveTra.Base.Communication.Distributed
     [Serializable]
     public class ProxyNotFoundException : Exception
     {
-        public ProxyNotFoundException() {}
-
         public ProxyNotFoundException(string message) : base(message) {}
-
-        public ProxyNotFoundException(string message, Exception innerException) : base(message, innerException) {}
 
         protected ProxyNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context) {}
     }

@@ -14,6 +14,7 @@ namespace MiveTra.Framework.Stubs
     {
         private readonly T _Service;
         private bool _Online;
+        private bool _IsDisposed;
 
         public FrameworkClientProxy(T service, bool online = true)
         {
@@ -25,11 +26,8 @@ namespace MiveTra.Framework.Stubs
         #region Recorded Init arguments
 
         public int InitCount { get; private set; }
-        public SearchStrategy? LastSearchStrategy { get; private set; }
-        public Binding LastBinding { get; private set; }
         public MetadataSearchOptions LastSearchOptions { get; private set; }
         public ReconnectTimer? LastReconnectTimer { get; private set; }
-        public bool IsDisposed { get; private set; }
 
         #endregion
 
@@ -59,8 +57,6 @@ namespace MiveTra.Framework.Stubs
 
         public void Init(SearchStrategy searchStrategy, Binding binding, MetadataSearchOptions searchOptions, ReconnectTimer reconnectTimer = ReconnectTimer.Medium)
         {
-            LastSearchStrategy = searchStrategy;
-            LastBinding = binding;
             LastSearchOptions = searchOptions;
             LastReconnectTimer = reconnectTimer;
             Init();
@@ -115,8 +111,8 @@ namespace MiveTra.Framework.Stubs
 
         public void Dispose()
         {
-            if (IsDisposed) return;
-            IsDisposed = true;
+            if (_IsDisposed) return;
+            _IsDisposed = true;
             Raise(ClosingConnection, !_Online);
         }
 

@@ -1,18 +1,18 @@
-// Stands in for the starter process's service (IStart): it records the notices the applications send.
+// Stands in for the starter process's service (IStart): it records the process notices the applications send;
+// shutdown, terminate and log-off requests are accepted but not carried out.
 using System.Collections.Generic;
 using MiveTra.Connectors.Framework.Contracts;
 
 namespace MiveTra.Framework.Stubs
 {
     /// <summary>
-    /// Records every notice with the process id it came from.
+    /// Records each process notice with the process id it came from.
     /// </summary>
     public sealed class StandInStart : IStart
     {
         public List<int> Started { get; } = new List<int>();
         public List<int> Canceled { get; } = new List<int>();
         public List<int> Terminated { get; } = new List<int>();
-        public List<object> Requests { get; } = new List<object>();
 
         public void ProcessStarted(ProcessRequest processRequest)
         {
@@ -31,17 +31,14 @@ namespace MiveTra.Framework.Stubs
 
         public void Shutdown(ShutdownRequest shutdownRequest)
         {
-            Requests.Add(shutdownRequest);
         }
 
         public void Terminate(TerminateRequest terminateRequest)
         {
-            Requests.Add(terminateRequest);
         }
 
         public void LogOff(LogOffRequest logOffRequest)
         {
-            Requests.Add(logOffRequest);
         }
     }
 }

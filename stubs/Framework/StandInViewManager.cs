@@ -31,11 +31,6 @@ namespace MiveTra.Framework.Stubs
         /// </summary>
         public string StartupViewId { get; set; }
 
-        /// <summary>
-        /// The ids the application made current, in order.
-        /// </summary>
-        public List<string> ActivatedViews { get; } = new List<string>();
-
         public IEnumerable<ViewItem> AllViews()
         {
             return _Views.Values.ToArray();
@@ -87,7 +82,6 @@ namespace MiveTra.Framework.Stubs
                 _Views[_CurrentView.Id].State = MiveTra.Connectors.Framework.Contracts.ViewState.Running;
             _Views[view.Id] = view;
             _CurrentView = view;
-            ActivatedViews.Add(view.Id);
         }
 
         public void SetSubViewStates(IEnumerable<ViewItem> viewItems)
@@ -115,15 +109,6 @@ namespace MiveTra.Framework.Stubs
         public void UnregisterCallback()
         {
             Registration = null;
-        }
-
-        /// <summary>
-        /// Tells the registered application that the framework's view list changed.
-        /// </summary>
-        public void RaiseViewListChanged()
-        {
-            if (Callback != null && Registration != null)
-                Callback.ViewListChanged();
         }
     }
 }

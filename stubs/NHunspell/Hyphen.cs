@@ -7,13 +7,12 @@
 //   - NEXTLEVEL starts a second pattern level: the first level then marks compound boundaries and the
 //     second level hyphenates each part;
 //   - any other line is a pattern: letters with digits between them, '.' marks the word edge; odd
-//     values allow a break. Non-standard patterns ("pattern/replacement,start,cut") use the part before '/'.
+//     values allow a break.
 namespace NHunspell
 {
     using System;
     using System.Collections.Generic;
     using System.Globalization;
-    using System.IO;
     using System.Text;
 
     /// <summary>
@@ -28,7 +27,6 @@ namespace NHunspell
         private int _RightHyphenMin = 2;
         private int _CompoundLeftHyphenMin = 2;
         private int _CompoundRightHyphenMin = 2;
-        private bool _Disposed;
 
         /// <summary>
         /// Loads the dictionary from the bytes of a libhyphen .dic file.
@@ -42,14 +40,6 @@ namespace NHunspell
             Load(dictFileData);
         }
 
-        /// <summary>
-        /// Loads the dictionary from a libhyphen .dic file.
-        /// </summary>
-        public Hyphen(string dictFile)
-            : this(File.ReadAllBytes(dictFile))
-        {
-        }
-
         private static Encoding GetEncoding(string charset)
         {
             string name = charset.Trim().ToUpperInvariant();
@@ -57,18 +47,7 @@ namespace NHunspell
             {
                 name = "ISO-8859" + name.Substring(7);
             }
-            else if (name.StartsWith("MICROSOFT-CP", StringComparison.Ordinal))
-            {
-                name = "windows-" + name.Substring(12);
-            }
-            try
-            {
-                return Encoding.GetEncoding(name);
-            }
-            catch (ArgumentException)
-            {
-                return Encoding.UTF8;
-            }
+            return Encoding.GetEncoding(name);
         }
 
         private void Load(byte[] data)
@@ -116,33 +95,10 @@ namespace NHunspell
                         maxLength = 0;
                         continue;
                 }
-                if (char.IsUpper(parts[0][0]) && parts[0].ToUpperInvariant() == parts[0] && parts[0].Length > 1 && !HasDigit(parts[0]))
-                {
-                    // an unknown keyword
-                    continue;
-                }
-                string pattern = parts[0];
-                int slash = pattern.IndexOf('/');
-                if (slash >= 0)
-                {
-                    pattern = pattern.Substring(0, slash);
-                }
-                AddPattern(level, pattern, ref maxLength);
+                AddPattern(level, parts[0], ref maxLength);
             }
             _Levels.Add(level);
             _MaxPatternLength.Add(maxLength);
-        }
-
-        private static bool HasDigit(string s)
-        {
-            foreach (char c in s)
-            {
-                if (char.IsDigit(c))
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         private static int ParseNumber(string[] parts, int defaultValue)
@@ -171,10 +127,6 @@ namespace NHunspell
                     values.Add(0);
                 }
             }
-            if (letters.Length == 0)
-            {
-                return;
-            }
             string key = letters.ToString();
             byte[] existing;
             if (level.TryGetValue(key, out existing))
@@ -197,14 +149,6 @@ namespace NHunspell
         /// <returns>the result with '=' at each break point</returns>
         public HyphenResult Hyphenate(string word)
         {
-            if (_Disposed)
-            {
-                throw new ObjectDisposedException("Hyphen");
-            }
-            if (string.IsNullOrEmpty(word))
-            {
-                return new HyphenResult(word, word);
-            }
             int first = 0;
             while (first < word.Length && !char.IsLetter(word[first]))
             {
@@ -217,7 +161,7 @@ namespace NHunspell
             }
             if (last < first)
             {
-                return new HyphenResult(word, word);
+                return new HyphenResult(word);
             }
             string core = word.Substring(first, last - first + 1);
             bool[] breaks = GetBreaks(core.ToLowerInvariant());
@@ -233,7 +177,7 @@ namespace NHunspell
                 }
             }
             result.Append(word, last + 1, word.Length - last - 1);
-            return new HyphenResult(word, result.ToString());
+            return new HyphenResult(result.ToString());
         }
 
         /// <summary>
@@ -345,7 +289,6 @@ namespace NHunspell
         /// </summary>
         public void Dispose()
         {
-            _Disposed = true;
             _Levels.Clear();
         }
     }

@@ -7,14 +7,10 @@ namespace NHunspell
     /// </summary>
     public class HyphenResult
     {
-        internal HyphenResult(string word, string hyphenatedWord)
+        internal HyphenResult(string hyphenatedWord)
         {
-            Word = word;
             HyphenatedWord = hyphenatedWord;
         }
-
-        /// <summary>The word as passed in.</summary>
-        public string Word { get; private set; }
 
         /// <summary>The word with a '=' at each break point.</summary>
         public string HyphenatedWord { get; private set; }

@@ -85,19 +85,19 @@ namespace PlcItemFactoryComLib
 
     public class PlcItemClass : PlcItem
     {
-        internal FactoryClass Factory;
         internal string[] Address;
         internal bool Active;
-        internal int Rate;
         private object _Cache;
         private object _GroupValue;
         private object _Staged;
 
         public event PlcItemDataChangeEventHandler DataChange;
 
+        /// <summary>
+        /// The store pushes each change at once, so no rate applies.
+        /// </summary>
         public void update(int updateRate)
         {
-            Rate = updateRate;
         }
 
         public object read()
@@ -177,7 +177,6 @@ namespace PlcItemFactoryComLib
     {
         private readonly List<PlcItemClass> _Items = new List<PlcItemClass>();
         private readonly HashSet<string> _AnnouncedServers = new HashSet<string>();
-        private readonly Dictionary<int, string> _Configuration = new Dictionary<int, string>();
 
         public FactoryClass()
         {
@@ -186,21 +185,12 @@ namespace PlcItemFactoryComLib
 
         public event FactoryConnectionStateEventHandler ConnectionStateChanged;
 
-        /// <summary>
-        /// Settings handed in by the provider (key: PlcItemFactoryConfiguration value).
-        /// </summary>
-        public IDictionary<int, string> Configuration
-        {
-            get { return _Configuration; }
-        }
-
         public void setActivationContext(int activationContext)
         {
         }
 
         public void setConfiguration(int setting, string value)
         {
-            _Configuration[setting] = value;
         }
 
         /// <summary>
@@ -214,9 +204,7 @@ namespace PlcItemFactoryComLib
                     string[] address = descriptions[i].address as string[];
                     if (address == null || address.Length != 4 || !PlcItemStore.Contains(address))
                         return new PlcItemExceptionClass(2, "Unknown item " + (address == null ? "(null)" : string.Join(", ", address)));
-                    item.Factory = this;
                     item.Address = address;
-                    item.Rate = descriptions[i].updateRate;
                     item.Active = descriptions[i].initialActiveState;
                     _Items.Add(item);
                     string[] server = address.Take(3).ToArray();

@@ -2,7 +2,6 @@
 // (CreateOSTableWithPS) calls. No PowerShell engine exists here: a runspace opens and closes, a
 // pipeline collects its commands, and invoking it throws NotSupportedException, so callers take
 // their error path (the T-SQL fallback).
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
 namespace System.Management.Automation
@@ -10,17 +9,6 @@ namespace System.Management.Automation
     /// <summary>Wraps one pipeline output object.</summary>
     public class PSObject
         {
-        private readonly object _BaseObject;
-
-        public PSObject(object obj)
-            {
-            _BaseObject = obj;
-            }
-
-        public override string ToString()
-            {
-            return _BaseObject == null ? string.Empty : _BaseObject.ToString();
-            }
         }
     }
 
@@ -36,15 +24,15 @@ namespace System.Management.Automation.Runspaces
 
     public class Runspace
         {
-        public bool IsOpen { get; private set; }
+        private bool _IsOpen;
 
-        public void Open() { IsOpen = true; }
+        public void Open() { _IsOpen = true; }
 
-        public void Close() { IsOpen = false; }
+        public void Close() { _IsOpen = false; }
 
         public Pipeline CreatePipeline()
             {
-            if (!IsOpen)
+            if (!_IsOpen)
                 throw new InvalidOperationException("Runspace is not open");
             return new Pipeline();
             }
@@ -70,13 +58,10 @@ namespace System.Management.Automation.Runspaces
 
     public class PipelineReader<T>
         {
-        private readonly List<T> _Items = new List<T>();
-
+        /// <summary>No engine runs, so a pipeline never has output.</summary>
         public Collection<T> ReadToEnd()
             {
-            Collection<T> lResult = new Collection<T>(new List<T>(_Items));
-            _Items.Clear();
-            return lResult;
+            return new Collection<T>();
             }
         }
 

@@ -88,7 +88,7 @@ namespace Telerik.Windows.Controls
 
         public string DataFormatString { get; set; }
 
-        public GridView.GridViewEditTriggers EditTriggers { get; set; } = GridView.GridViewEditTriggers.Default;
+        public GridView.GridViewEditTriggers EditTriggers { get; set; }
 
         public bool AutoSelectOnEdit { get; set; }
     }
@@ -100,10 +100,6 @@ namespace Telerik.Windows.Controls
     {
         public void AddRange(IEnumerable<GridViewColumn> columns)
         {
-            if (columns == null)
-            {
-                throw new ArgumentNullException("columns");
-            }
             foreach (var column in columns)
             {
                 Add(column);
@@ -127,11 +123,8 @@ namespace Telerik.Windows.Controls
     {
         public GridViewCellInfo(object item, GridViewColumn column)
         {
-            Item = item;
             Column = column;
         }
-
-        public object Item { get; private set; }
 
         public GridViewColumn Column { get; private set; }
     }
@@ -139,25 +132,16 @@ namespace Telerik.Windows.Controls
     public enum GridViewLengthUnitType
     {
         Auto,
-        Pixel,
-        SizeToCells,
-        SizeToHeader,
         Star
     }
 
     /// <summary>
     /// Width of a grid column.
     /// </summary>
-    [TypeConverter(typeof(GridView.GridViewLengthConverter))]
-    public struct GridViewLength : IEquatable<GridViewLength>
+    public struct GridViewLength
     {
         private readonly double _Value;
         private readonly GridViewLengthUnitType _UnitType;
-
-        public GridViewLength(double value)
-            : this(value, GridViewLengthUnitType.Pixel)
-        {
-        }
 
         public GridViewLength(double value, GridViewLengthUnitType unitType)
         {
@@ -170,47 +154,16 @@ namespace Telerik.Windows.Controls
             get { return new GridViewLength(1, GridViewLengthUnitType.Auto); }
         }
 
-        public double Value { get { return _Value; } }
-
-        public GridViewLengthUnitType UnitType { get { return _UnitType; } }
-
-        public bool IsAuto { get { return _UnitType == GridViewLengthUnitType.Auto; } }
-
-        public bool IsStar { get { return _UnitType == GridViewLengthUnitType.Star; } }
-
-        public bool IsAbsolute { get { return _UnitType == GridViewLengthUnitType.Pixel; } }
-
-        public bool Equals(GridViewLength other)
-        {
-            return _UnitType == other._UnitType && _Value.Equals(other._Value);
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is GridViewLength && Equals((GridViewLength)obj);
-        }
-
-        public override int GetHashCode()
-        {
-            return _Value.GetHashCode() ^ (int)_UnitType;
-        }
-
         /// <summary>
-        /// "Auto", "SizeToCells", "SizeToHeader", "2*" or a number of pixels.
+        /// "Auto", "*" or "2*".
         /// </summary>
         public override string ToString()
         {
-            switch (_UnitType)
+            if (_UnitType == GridViewLengthUnitType.Auto)
             {
-                case GridViewLengthUnitType.Auto:
-                case GridViewLengthUnitType.SizeToCells:
-                case GridViewLengthUnitType.SizeToHeader:
-                    return _UnitType.ToString();
-                case GridViewLengthUnitType.Star:
-                    return _Value == 1 ? "*" : _Value.ToString(CultureInfo.InvariantCulture) + "*";
-                default:
-                    return _Value.ToString(CultureInfo.InvariantCulture);
+                return _UnitType.ToString();
             }
+            return _Value == 1 ? "*" : _Value.ToString(CultureInfo.InvariantCulture) + "*";
         }
     }
 }
@@ -218,64 +171,16 @@ namespace Telerik.Windows.Controls
 namespace Telerik.Windows.Controls.GridView
 {
     /// <summary>
-    /// Converts <see cref="GridViewLength"/> from and to its text form (see GridViewLength.ToString).
+    /// Converts <see cref="GridViewLength"/> to its text (TypeConverter's default: GridViewLength.ToString).
     /// </summary>
     public class GridViewLengthConverter : TypeConverter
     {
-        public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
-        {
-            return sourceType == typeof(string) || sourceType == typeof(double) || base.CanConvertFrom(context, sourceType);
-        }
-
-        public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
-        {
-            return destinationType == typeof(string) || base.CanConvertTo(context, destinationType);
-        }
-
-        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
-        {
-            if (value is double)
-            {
-                return new GridViewLength((double)value);
-            }
-            var text = value as string;
-            if (text == null)
-            {
-                return base.ConvertFrom(context, culture, value);
-            }
-            text = text.Trim();
-            GridViewLengthUnitType unitType;
-            if (Enum.TryParse(text, true, out unitType) && !char.IsDigit(text[0]))
-            {
-                return new GridViewLength(1, unitType);
-            }
-            if (text.EndsWith("*", StringComparison.Ordinal))
-            {
-                string number = text.Substring(0, text.Length - 1);
-                return new GridViewLength(number.Length == 0 ? 1 : double.Parse(number, CultureInfo.InvariantCulture), GridViewLengthUnitType.Star);
-            }
-            return new GridViewLength(double.Parse(text, CultureInfo.InvariantCulture));
-        }
-
-        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
-        {
-            if (destinationType == typeof(string) && value is GridViewLength)
-            {
-                return value.ToString();
-            }
-            return base.ConvertTo(context, culture, value, destinationType);
-        }
     }
 
     [Flags]
     public enum GridViewEditTriggers
     {
-        None = 0,
-        CellClick = 1,
         CurrentCellClick = 2,
-        F2 = 4,
-        TextInput = 8,
-        PrimaryTap = 16,
-        Default = CellClick | F2 | TextInput
+        PrimaryTap = 16
     }
 }

@@ -17,9 +17,7 @@ namespace Telerik.Windows.Controls
     public enum GridViewValidationMode
     {
         Default,
-        InEditMode,
-        InViewMode,
-        None
+        InEditMode
     }
 
     /// <summary>
@@ -125,11 +123,6 @@ namespace Telerik.Windows.Controls
         /// </summary>
         public GridViewCell CurrentCell { get; protected set; }
 
-        /// <summary>
-        /// The current cell as row item and column.
-        /// </summary>
-        public GridViewCellInfo CurrentCellInfo { get; set; }
-
         public event EventHandler<SelectionChangeEventArgs> SelectionChanged;
 
         public event EventHandler<GridViewSelectedCellsChangingEventArgs> SelectedCellsChanging;
@@ -146,18 +139,15 @@ namespace Telerik.Windows.Controls
         private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var grid = (GridViewDataControl)d;
-            var removed = new List<object>(grid._SelectedItems);
-            var added = new List<object>();
             grid._SelectedItems.Clear();
             if (e.NewValue != null)
             {
                 grid._SelectedItems.Add(e.NewValue);
-                added.Add(e.NewValue);
             }
             var selectionChanged = grid.SelectionChanged;
             if (selectionChanged != null)
             {
-                selectionChanged(grid, new SelectionChangeEventArgs(removed, added));
+                selectionChanged(grid, new SelectionChangeEventArgs());
             }
         }
 
@@ -170,7 +160,7 @@ namespace Telerik.Windows.Controls
             {
                 return false;
             }
-            var row = new GridViewRow { DataContext = item, Item = item };
+            var row = new GridViewRow { DataContext = item };
             var cell = new GridViewCell(this, row, column);
             var args = new GridViewBeginningEditRoutedEventArgs(row, cell);
             var beginningEdit = BeginningEdit;
@@ -237,18 +227,6 @@ namespace Telerik.Windows.Controls
         }
 
         /// <summary>
-        /// Raises SelectedCellsChanging for the cells about to be selected.
-        /// </summary>
-        protected void OnSelectedCellsChanging(IList<GridViewCellInfo> added, IList<GridViewCellInfo> removed)
-        {
-            var selectedCellsChanging = SelectedCellsChanging;
-            if (selectedCellsChanging != null)
-            {
-                selectedCellsChanging(this, new GridViewSelectedCellsChangingEventArgs(added, removed));
-            }
-        }
-
-        /// <summary>
         /// This stand-in draws no rows, so there is nothing to scroll.
         /// </summary>
         public void ScrollIntoView(object dataItem)
@@ -263,12 +241,6 @@ namespace Telerik.Windows.Controls
     {
         public bool CanUserGroupRows { get; set; } = true;
 
-        public bool CanUserFreezeColumns { get; set; } = true;
-
-        public bool CanUserReorderColumns { get; set; } = true;
-
-        public bool CanUserResizeColumns { get; set; } = true;
-
         public int FrozenColumnCount { get; set; }
     }
 
@@ -277,7 +249,6 @@ namespace Telerik.Windows.Controls
     /// </summary>
     public class GridViewRow : Control
     {
-        public object Item { get; set; }
     }
 
     /// <summary>
@@ -315,15 +286,6 @@ namespace Telerik.Windows.Controls
 
     public class SelectionChangeEventArgs : EventArgs
     {
-        public SelectionChangeEventArgs(IList<object> removedItems, IList<object> addedItems)
-        {
-            RemovedItems = new ReadOnlyCollection<object>(removedItems);
-            AddedItems = new ReadOnlyCollection<object>(addedItems);
-        }
-
-        public IList<object> RemovedItems { get; private set; }
-
-        public IList<object> AddedItems { get; private set; }
     }
 
     public class GridViewBeginningEditRoutedEventArgs : EventArgs
@@ -363,19 +325,12 @@ namespace Telerik.Windows.Controls.GridView
         Cancel
     }
 
+    /// <summary>
+    /// Cell selection is made by the user in the drawn grid; this stand-in draws none, so the
+    /// event that carries these is never raised.
+    /// </summary>
     public class GridViewSelectedCellsChangingEventArgs : EventArgs
     {
-        public GridViewSelectedCellsChangingEventArgs(IList<GridViewCellInfo> addedCells, IList<GridViewCellInfo> removedCells)
-        {
-            AddedCells = addedCells ?? new List<GridViewCellInfo>();
-            RemovedCells = removedCells ?? new List<GridViewCellInfo>();
-        }
-
-        public IList<GridViewCellInfo> AddedCells { get; private set; }
-
-        public IList<GridViewCellInfo> RemovedCells { get; private set; }
-
-        public bool Cancel { get; set; }
     }
 
     public class GridViewDeletingEventArgs : CancelEventArgs
@@ -392,16 +347,9 @@ namespace Telerik.Windows.Controls.GridView
 namespace Telerik.Windows.Data
 {
     /// <summary>
-    /// An observable collection that can take several items at once.
+    /// The grid's observable collection (its namespace is imported by the callers).
     /// </summary>
     public class RadObservableCollection<T> : ObservableCollection<T>
     {
-        public void AddRange(IEnumerable<T> items)
-        {
-            foreach (var item in items)
-            {
-                Add(item);
-            }
-        }
     }
 }

@@ -252,7 +252,7 @@ namespace dotNETOcci.Dio.Da
                     error_code = s == null ? OCCI_ITEM_ERRORCODE.OCCI_ERR_ITEM_ID_NOT_FOUND : OCCI_ITEM_ERRORCODE.OCCI_ERR_SUCCESS,
                     reason = s == null ? "item not found" : string.Empty
                 }).ToList();
-                Group group = new Group(_Session, name, slots, item_names, rate);
+                Group group = new Group(_Session, slots, item_names, rate);
                 _Session.Groups.Add(group);
                 return group;
             }
@@ -290,7 +290,7 @@ namespace dotNETOcci.Dio.Da
         private System.Threading.Timer _Timer;
         private bool _Active;
 
-        internal Group(Session session, string name, SimulatedItem[] slots, IList<string> names, uint rate)
+        internal Group(Session session, SimulatedItem[] slots, IList<string> names, uint rate)
         {
             _Session = session;
             _Slots = slots;

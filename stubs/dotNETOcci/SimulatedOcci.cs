@@ -189,21 +189,6 @@ namespace dotNETOcci.Simulation
             }
         }
 
-        /// <summary>
-        /// Changes the state of a recorded event (e.g. back to OCCI_IO_DIO_EVENTSTATE_NO when the
-        /// condition is gone) and reports the changed event.
-        /// </summary>
-        public void SetEventState(uint eventId, OCCI_IO_DIO_EVENTSTATE state)
-        {
-            lock (Sync)
-            {
-                OCCI_EVENT occiEvent = GetEvent(eventId);
-                occiEvent.state = state;
-                occiEvent.utc = DateTimeOffset.UtcNow;
-                Publish(occiEvent);
-            }
-        }
-
         public OCCI_IO_DIO_EVENTSTATE GetEventState(uint eventId)
         {
             lock (Sync)

@@ -169,11 +169,6 @@ namespace MiveTra.RenneTo.Config.Library
             return a == null ? string.Empty : a.Value;
         }
 
-        public CfgEnumTypeDescription FindEnumType(string name)
-        {
-            return EnumTypes.FirstOrDefault(t => t.Name == name);
-        }
-
         /// <summary>The text of a description id in the actual language, or the id itself.</summary>
         public string ResolveText(string id)
         {

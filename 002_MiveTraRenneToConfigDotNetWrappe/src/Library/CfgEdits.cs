@@ -433,15 +433,20 @@ namespace MiveTra.RenneTo.Config.Library
         /// <summary>Runs a metadata change as one edit whose undo restores the element's metadata as before.</summary>
         public void EditMetaData(CfgElement element, CfgMetaData metaData, string itemName, Action change)
         {
-            var before = element.MetaDatas.Select(m => new { M = m, Name = m.Name, Origin = m.Origin, Items = m.Items.Select(i => new { I = i, i.Name, i.Value }).ToList() }).ToList();
+            var before = SnapshotMeta(element);
             string path = PathOf(element);
             var type = itemName == null ? IDocumentChange.Type.TypeMetaData : IDocumentChange.Type.TypeMetaDataItem;
             change();
-            var after = element.MetaDatas.Select(m => new { M = m, Name = m.Name, Origin = m.Origin, Items = m.Items.Select(i => new { I = i, i.Name, i.Value }).ToList() }).ToList();
+            var after = SnapshotMeta(element);
             Edit(element.Document, type, () => new CfgChangeSource { OrgXPath = path, Name = metaData.Name ?? string.Empty, Origin = metaData.Origin ?? string.Empty, ItemName = itemName ?? string.Empty }, 8, () => new[] { metaData.Name },
-                () => RestoreMeta(element, after.Select(m => Tuple.Create(m.M, m.Name, m.Origin, m.Items.Select(i => Tuple.Create(i.I, i.Name, i.Value)).ToList())).ToList()),
-                () => RestoreMeta(element, before.Select(m => Tuple.Create(m.M, m.Name, m.Origin, m.Items.Select(i => Tuple.Create(i.I, i.Name, i.Value)).ToList())).ToList()),
+                () => RestoreMeta(element, after),
+                () => RestoreMeta(element, before),
                 () => new CfgRecordedOp { Kind = "MetaData", XPath = path, Xml = new XElement((XNamespace)CfgNs.Meta + "MetaDatas", element.MetaDatas.Select(CfgXml.MetaToXml)).ToString() });
+        }
+
+        private static List<Tuple<CfgMetaData, string, string, List<Tuple<CfgMetaDataItem, string, string>>>> SnapshotMeta(CfgElement element)
+        {
+            return element.MetaDatas.Select(m => Tuple.Create(m, m.Name, m.Origin, m.Items.Select(i => Tuple.Create(i, i.Name, i.Value)).ToList())).ToList();
         }
 
         private static void RestoreMeta(CfgElement element, List<Tuple<CfgMetaData, string, string, List<Tuple<CfgMetaDataItem, string, string>>>> state)

@@ -17,7 +17,6 @@ namespace MiveTra.RenneTo.Config.Library
         private static readonly XNamespace _Pd = CfgNs.Pd;
         private static readonly XNamespace _Ph = CfgNs.Ph;
 
-        public readonly CfgHome Home;
         public readonly List<CfgObject> Allocated = new List<CfgObject>();
         public readonly List<CfgDocument> Documents = new List<CfgDocument>();
         public readonly List<CfgDocumentDescription> Descriptions = new List<CfgDocumentDescription>();
@@ -27,9 +26,8 @@ namespace MiveTra.RenneTo.Config.Library
         public bool Changed;
         public bool AutoGenerate, AutoValidate, AutoResolveLinks;
 
-        public CfgManager(CfgHome home)
+        public CfgManager()
         {
-            Home = home;
             Mgr = this;
             Header = new CfgHeader(this);
         }
@@ -93,11 +91,7 @@ namespace MiveTra.RenneTo.Config.Library
             {
                 throw CfgError.Raise(this, CfgError.NotWellFormed, function, "The file '%1' is no well-formed XML: %2", fileName, ex.Message);
             }
-            catch (IOException ex)
-            {
-                throw CfgError.Raise(this, CfgError.FileNotFound, function, "The file '%1' cannot be read: %2", fileName, ex.Message);
-            }
-            catch (UnauthorizedAccessException ex)
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
                 throw CfgError.Raise(this, CfgError.FileNotFound, function, "The file '%1' cannot be read: %2", fileName, ex.Message);
             }
@@ -249,11 +243,7 @@ namespace MiveTra.RenneTo.Config.Library
                     nls.WriteSideFiles(FileName);
                 }
             }
-            catch (IOException ex)
-            {
-                throw CfgError.Raise(this, CfgError.WriteFailed, "Write", "The file '%1' cannot be written: %2", FileName, ex.Message);
-            }
-            catch (UnauthorizedAccessException ex)
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
                 throw CfgError.Raise(this, CfgError.WriteFailed, "Write", "The file '%1' cannot be written: %2", FileName, ex.Message);
             }
@@ -311,7 +301,6 @@ namespace MiveTra.RenneTo.Config.Library
         public const int InfoUnknownElement = 5;
         public const int InfoNotUnique = 6;
         public const int InfoLink = 7;
-        public const int InfoRange = 8;
         public const int InfoUnknownAttribute = 9;
 
         /// <summary>Checks every document; each object ends OkState, WarningState or ErrorState.</summary>

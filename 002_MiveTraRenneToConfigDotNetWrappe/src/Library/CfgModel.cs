@@ -17,7 +17,6 @@ namespace MiveTra.RenneTo.Config.Library
         public const string Dc = "http://www.fentavan.de/documentChanges";
         public const string Meta = "http://www.fentavan.de/metadata";
         public const string Ph = "http://www.fentavan.de/proresultHeader";
-        public const string Xmlns = "http://www.w3.org/2000/xmlns/";
 
         /// <summary>Invariant date/time text used for changes and comments.</summary>
         public static string Now()
@@ -45,7 +44,7 @@ namespace MiveTra.RenneTo.Config.Library
 
         public CfgManager CreateManager()
         {
-            var manager = new CfgManager(this);
+            var manager = new CfgManager();
             Managers.Add(manager);
             return manager;
         }
@@ -74,10 +73,9 @@ namespace MiveTra.RenneTo.Config.Library
         }
     }
 
-    /// <summary>Sink the engine reports its errors to; keeps the last ones.</summary>
+    /// <summary>The engine's error sink (held by the wrapper's ErrorHandler).</summary>
     internal sealed class CfgErrorSink
     {
-        public readonly List<CfgError> Errors = new List<CfgError>();
     }
 
     /// <summary>One engine error (the data behind LibraryError).</summary>
@@ -115,12 +113,7 @@ namespace MiveTra.RenneTo.Config.Library
         /// <summary>Builds the exception the engine throws.</summary>
         public static ConfigException Raise(CfgManager manager, uint id, string function, string rawText, params string[] fillingWords)
         {
-            var error = new CfgError(id, function, rawText, fillingWords);
-            if (manager != null && manager.Home != null)
-            {
-                manager.Home.Sink.Errors.Add(error);
-            }
-            return new ConfigEngineException(manager, new[] { error });
+            return new ConfigEngineException(manager, new[] { new CfgError(id, function, rawText, fillingWords) });
         }
     }
 
@@ -274,11 +267,6 @@ namespace MiveTra.RenneTo.Config.Library
                     yield return e;
                 }
             }
-        }
-
-        public List<CfgElement> SiblingsOf(CfgElement element)
-        {
-            return element.Parent == null ? Roots : element.Parent.Children;
         }
     }
 

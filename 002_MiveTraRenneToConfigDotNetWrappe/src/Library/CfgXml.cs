@@ -156,12 +156,16 @@ namespace MiveTra.RenneTo.Config.Library
             var steps = new List<string>();
             for (var x = e; x != null; x = x.Parent)
             {
-                var siblings = x.Siblings.Where(s => s.Name == x.Name).ToList();
-                steps.Insert(0, x.Name + "[" + (siblings.IndexOf(x) + 1).ToString(CultureInfo.InvariantCulture) + "]");
+                steps.Insert(0, Step(x));
             }
             var root = steps.Count > 0 ? e.SelfAndAncestors().Last() : e;
             string prefix = root.Document != null && root.Document.Roots.Count > 1 ? "/" + _WrapperName : string.Empty;
             return prefix + "/" + string.Join("/", steps);
+        }
+
+        private static string Step(CfgElement x)
+        {
+            return x.Name + "[" + (x.Siblings.Where(s => s.Name == x.Name).ToList().IndexOf(x) + 1).ToString(CultureInfo.InvariantCulture) + "]";
         }
 
         public static string Absolute(CfgAttribute a)
@@ -199,8 +203,7 @@ namespace MiveTra.RenneTo.Config.Library
                 {
                     break;
                 }
-                var siblings = x.Siblings.Where(s => s.Name == x.Name).ToList();
-                tail.Insert(0, x.Name + "[" + (siblings.IndexOf(x) + 1).ToString(CultureInfo.InvariantCulture) + "]");
+                tail.Insert(0, Step(x));
             }
             if (common == null)
             {

@@ -69,10 +69,6 @@ namespace RenraTo.MakeST.UI.Data
         /// </summary>
         public static readonly string[] StatisticColumns = { "ANZAHLUMSTAP", "ANZPROIDENT", "HUBTISCHBEWEGUNGEN" };
 
-        public string TableName { get; private set; }
-
-        public int DatabaseVersion { get; private set; }
-
         #endregion
 
         #region Constructor
@@ -83,8 +79,6 @@ namespace RenraTo.MakeST.UI.Data
         /// </summary>
         public TempStatistics(MainModel mainModel, string connectionString, int databaseVersion, string tableName, OdbcConnection connection, bool withStatistics)
         {
-            TableName = tableName;
-            DatabaseVersion = databaseVersion;
             _Logger.InfoFormat("temp table {0}, database version {1}", tableName, databaseVersion);
 
             Execute(connection, CreateTableSql(tableName, withStatistics));

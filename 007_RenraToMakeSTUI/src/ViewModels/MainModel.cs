@@ -53,8 +53,6 @@ namespace RenraTo.MakeST.UI.ViewModels
         internal Config _Config;
 
         private readonly IDialogManager _DialogManager;
-        private readonly ILanguageManager _LanguageManager;
-        private readonly IUserManager _UserManager;
 
         private OdbcConnection _Connection;
         private string _ConnectionString;
@@ -97,8 +95,6 @@ namespace RenraTo.MakeST.UI.ViewModels
         public MainModel(IDialogManager dialogManager, ILanguageManager languageManager, IUserManager userManager, Config config, int instanceNumber)
         {
             _DialogManager = dialogManager;
-            _LanguageManager = languageManager;
-            _UserManager = userManager;
 
             // a corrupt profile file gives no configuration: start with the default profile 1
             if (config == null)

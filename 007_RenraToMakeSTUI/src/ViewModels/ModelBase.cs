@@ -53,26 +53,16 @@ namespace RenraTo.MakeST.UI.ViewModels
         #region Methods
 
         /// <summary>
-        /// Folder of the SQL scripts: the working directory, or Path.Config on the production
-        /// target (the same rule as the tooltip of the file screen).
-        /// </summary>
-        internal static string GetScriptDirectory()
-        {
-            string dirName = Directory.GetCurrentDirectory();
-            if (MiveTra.Base.Path.TargetEnvironment == TargetMode.X_Production)
-            {
-                dirName = MiveTra.Base.Path.Config;
-            }
-            return dirName;
-        }
-
-        /// <summary>
         /// Returns the script for the current configuration ({dir}\{scriptBase}{n}.sql), else the
         /// standard script ({dir}\{scriptBase}.sql), else null. Both candidates are handed back.
+        /// dir is the working directory, or Path.Config on the production target (the same rule
+        /// as the tooltip of the file screen).
         /// </summary>
         internal static string FindScript(string scriptBase, out string scriptConfig, out string scriptStandard)
         {
-            string dirName = GetScriptDirectory();
+            string dirName = MiveTra.Base.Path.TargetEnvironment == TargetMode.X_Production
+                ? MiveTra.Base.Path.Config
+                : Directory.GetCurrentDirectory();
             scriptConfig = string.Format(CultureInfo.InvariantCulture, "{0}\\{1}{2}.sql", dirName, scriptBase, MainModel.ConfigNumber);
             scriptStandard = string.Format(CultureInfo.InvariantCulture, "{0}\\{1}.sql", dirName, scriptBase);
             if (File.Exists(scriptConfig))

@@ -426,10 +426,6 @@ namespace MiveTra.Base.ListBase.Server
                     case EntryDataChangeType.Add:
                     case EntryDataChangeType.Insert:
                         {
-                            if (data.ChangeType == EntryDataChangeType.Insert && !_Entries.Any(p => p.Id == data.Id))
-                            {
-                                throw new ArgumentException(String.Format(CultureInfo.InvariantCulture, "Entry {0} to insert before not found!", data.Id));
-                            }
                             // Without entries one new (empty) entry is created.
                             var input = data.Entries != null ? data.Entries.Cast<TClientEntry>().ToArray() : new TClientEntry[] { null };
                             var mapped = MapClientToServerObjects(data.ChangeType, input, null, out mappedOld).ToArray();

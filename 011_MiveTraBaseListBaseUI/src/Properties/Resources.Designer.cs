@@ -11,13 +11,6 @@ namespace MiveTra.Base.ListBase.UI.Properties
 
         private static global::System.Resources.ResourceManager resourceMan;
 
-        private static global::System.Globalization.CultureInfo resourceCulture;
-
-        [global::System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-        internal Resources()
-        {
-        }
-
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
         internal static global::System.Resources.ResourceManager ResourceManager
         {
@@ -32,19 +25,6 @@ namespace MiveTra.Base.ListBase.UI.Properties
             }
         }
 
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture
-        {
-            get
-            {
-                return resourceCulture;
-            }
-            set
-            {
-                resourceCulture = value;
-            }
-        }
-
         /// <summary>
         /// The message for empty input in a cell whose value is not a string.
         /// </summary>
@@ -52,7 +32,7 @@ namespace MiveTra.Base.ListBase.UI.Properties
         {
             get
             {
-                return ResourceManager.GetString("ErrorNotEmpty", resourceCulture);
+                return ResourceManager.GetString("ErrorNotEmpty");
             }
         }
     }

@@ -41,39 +41,17 @@ namespace MiveTra.Base.UI.Controls
     /// </summary>
     public class ActionButton : System.Windows.Controls.Button
     {
-        public static readonly DependencyProperty ImageProperty =
-            DependencyProperty.Register("Image", typeof(Brush), typeof(ActionButton), new FrameworkPropertyMetadata(null));
-
         static ActionButton()
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(ActionButton), new FrameworkPropertyMetadata(typeof(ActionButton)));
         }
-
-        public Brush Image
-        {
-            get { return (Brush)GetValue(ImageProperty); }
-            set { SetValue(ImageProperty, value); }
-        }
     }
 
     /// <summary>
-    /// An action button with a text below its image.
+    /// An action button of the dialogs (styled as ActionButton).
     /// </summary>
     public class ActionButtonExtended : ActionButton
     {
-        public static readonly DependencyProperty TextProperty =
-            DependencyProperty.Register("Text", typeof(string), typeof(ActionButtonExtended), new FrameworkPropertyMetadata(null));
-
-        static ActionButtonExtended()
-        {
-            DefaultStyleKeyProperty.OverrideMetadata(typeof(ActionButtonExtended), new FrameworkPropertyMetadata(typeof(ActionButtonExtended)));
-        }
-
-        public string Text
-        {
-            get { return (string)GetValue(TextProperty); }
-            set { SetValue(TextProperty, value); }
-        }
     }
 
     /// <summary>
@@ -117,20 +95,13 @@ namespace MiveTra.Base.UI.Controls
     }
 
     /// <summary>
-    /// A button that steps a number up or down within MinValue..MaxValue by Increment. Click is
-    /// raised after each step.
+    /// A button that steps a number up or down by Increment. Click is raised after each step.
     /// </summary>
     public class UpDown : System.Windows.Controls.Primitives.ButtonBase
     {
         public static readonly DependencyProperty NumericValueProperty =
             DependencyProperty.Register("NumericValue", typeof(double), typeof(UpDown),
-                new FrameworkPropertyMetadata(0d, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, null, CoerceNumericValue));
-
-        public static readonly DependencyProperty MinValueProperty =
-            DependencyProperty.Register("MinValue", typeof(double), typeof(UpDown), new FrameworkPropertyMetadata(double.MinValue));
-
-        public static readonly DependencyProperty MaxValueProperty =
-            DependencyProperty.Register("MaxValue", typeof(double), typeof(UpDown), new FrameworkPropertyMetadata(double.MaxValue));
+                new FrameworkPropertyMetadata(0d, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
         public static readonly DependencyProperty IncrementProperty =
             DependencyProperty.Register("Increment", typeof(double), typeof(UpDown), new FrameworkPropertyMetadata(1d));
@@ -146,31 +117,10 @@ namespace MiveTra.Base.UI.Controls
             set { SetValue(NumericValueProperty, value); }
         }
 
-        public double MinValue
-        {
-            get { return (double)GetValue(MinValueProperty); }
-            set { SetValue(MinValueProperty, value); }
-        }
-
-        public double MaxValue
-        {
-            get { return (double)GetValue(MaxValueProperty); }
-            set { SetValue(MaxValueProperty, value); }
-        }
-
         public double Increment
         {
             get { return (double)GetValue(IncrementProperty); }
             set { SetValue(IncrementProperty, value); }
-        }
-
-        private static object CoerceNumericValue(DependencyObject d, object value)
-        {
-            var upDown = (UpDown)d;
-            double number = (double)value;
-            if (number < upDown.MinValue) return upDown.MinValue;
-            if (number > upDown.MaxValue) return upDown.MaxValue;
-            return number;
         }
 
         /// <summary>

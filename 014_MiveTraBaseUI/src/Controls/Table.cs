@@ -55,12 +55,6 @@ namespace MiveTra.Base.UI.Controls
 
         #region Properties
 
-        public ExtentTable Extent
-        {
-            get { return (ExtentTable)GetValue(ExtentProperty); }
-            set { SetValue(ExtentProperty, value); }
-        }
-
         public bool IsContextMenuColumnVisible
         {
             get { return (bool)GetValue(IsContextMenuColumnVisibleProperty); }
@@ -111,22 +105,12 @@ namespace MiveTra.Base.UI.Controls
 
         #region Methods
 
-        public static double? GetMinValue(DependencyObject column)
-        {
-            return (double?)column.GetValue(MinValueProperty);
-        }
-
         /// <summary>
         /// Lowest value an edit of the column accepts.
         /// </summary>
         public static void SetMinValue(DependencyObject column, double? value)
         {
             column.SetValue(MinValueProperty, value);
-        }
-
-        public static double? GetMaxValue(DependencyObject column)
-        {
-            return (double?)column.GetValue(MaxValueProperty);
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Resources;
 using System.Threading;
@@ -14,8 +13,6 @@ namespace MiveTra.Base.UI.Language
     /// </summary>
     public class LanguageManager : ILanguageManager
     {
-        private List<ResourceManager> _ResourceManagers;
-
         /// <summary>
         /// Registers the new manager as UIAdjustments.CurrentThreadLanguageManager.
         /// </summary>
@@ -29,15 +26,6 @@ namespace MiveTra.Base.UI.Language
         public virtual CultureInfo CurrentCulture
         {
             get { return Thread.CurrentThread.CurrentUICulture; }
-        }
-
-        /// <summary>
-        /// The resource managers searched when no resource manager is given; at first the texts of
-        /// this library (created on first use).
-        /// </summary>
-        public IList<ResourceManager> ResourceManagers
-        {
-            get { return _ResourceManagers ?? (_ResourceManagers = new List<ResourceManager> { Properties.Resources.ResourceManager }); }
         }
 
         /// <summary>
@@ -72,8 +60,8 @@ namespace MiveTra.Base.UI.Language
         }
 
         /// <summary>
-        /// The text of the key in the given resource manager, or, without one, in the first of
-        /// ResourceManagers that holds it; null when none does. A null culture means CurrentCulture.
+        /// The text of the key in the given resource manager, or, without one, in the texts of this
+        /// library; null when none holds it. A null culture means CurrentCulture.
         /// </summary>
         public virtual string GetString(ResourceManager resource, string key, CultureInfo culture)
         {
@@ -89,20 +77,7 @@ namespace MiveTra.Base.UI.Language
             {
                 return null;
             }
-            culture = culture ?? CurrentCulture;
-            if (resource != null)
-            {
-                return resource.GetObject(key, culture);
-            }
-            foreach (ResourceManager manager in ResourceManagers)
-            {
-                object value = manager.GetObject(key, culture);
-                if (value != null)
-                {
-                    return value;
-                }
-            }
-            return null;
+            return (resource ?? Properties.Resources.ResourceManager).GetObject(key, culture ?? CurrentCulture);
         }
     }
 

@@ -17,14 +17,6 @@ namespace MiveTra.Base.UI.Windows
             _ActiveCount++;
         }
 
-        /// <summary>
-        /// True while an AltTabBlocker is alive on this thread.
-        /// </summary>
-        public static bool IsBlocking
-        {
-            get { return _ActiveCount > 0; }
-        }
-
         public void Dispose()
         {
             if (_ActiveCount > 0)

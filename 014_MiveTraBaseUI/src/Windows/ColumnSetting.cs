@@ -18,42 +18,16 @@ namespace MiveTra.Base.UI.Windows
         string Width { get; set; }
     }
 
-    public class ColumnSetting : NotifyPropertyChangedBase, IColumnSetting
+    public class ColumnSetting : IColumnSetting
     {
-        private int _Sequence;
-        private bool _Freeze;
-        private bool _CanFreeze;
-        private bool _Visible;
-        private string _Width;
+        public int Sequence { get; set; }
 
-        public int Sequence
-        {
-            get { return _Sequence; }
-            set { _Sequence = value; RaisePropertyChanged(() => Sequence); }
-        }
+        public bool Freeze { get; set; }
 
-        public bool Freeze
-        {
-            get { return _Freeze; }
-            set { _Freeze = value; RaisePropertyChanged(() => Freeze); }
-        }
+        public bool CanFreeze { get; set; }
 
-        public bool CanFreeze
-        {
-            get { return _CanFreeze; }
-            set { _CanFreeze = value; RaisePropertyChanged(() => CanFreeze); }
-        }
+        public bool Visible { get; set; }
 
-        public bool Visible
-        {
-            get { return _Visible; }
-            set { _Visible = value; RaisePropertyChanged(() => Visible); }
-        }
-
-        public string Width
-        {
-            get { return _Width; }
-            set { _Width = value; RaisePropertyChanged(() => Width); }
-        }
+        public string Width { get; set; }
     }
 }

@@ -23,13 +23,7 @@ namespace MiveTra.Base.UI.Windows
         {
             None = 0,
             CreateFolders = 0x1,
-            Delete = 0x2,
-            Rename = 0x4,
-            Preview = 0x8,
-            PreviewOnOpen = 0x10,
-            Info = 0x20,
-            RestoreDirectory = 0x40,
-            All = CreateFolders | Delete | Rename | Preview | PreviewOnOpen | Info
+            RestoreDirectory = 0x40
         }
 
         public FileDialog()
@@ -55,21 +49,13 @@ namespace MiveTra.Base.UI.Windows
         public IEnumerable<string> FileNames { get; set; }
 
         /// <summary>
-        /// Maps the features of FileDialogData to this dialog's features.
+        /// Maps the features of FileDialogData to the two this dialog knows (the system pickers
+        /// offer no delete, rename, preview or info).
         /// </summary>
         public static FeaturesMode ToFeaturesMode(FileDialogData.FeaturesModes features)
         {
-            if ((features & FileDialogData.FeaturesModes.All) != 0)
-            {
-                return FeaturesMode.All | ((features & FileDialogData.FeaturesModes.PreserveCurrentDirectory) != 0 ? FeaturesMode.RestoreDirectory : FeaturesMode.None);
-            }
             var result = FeaturesMode.None;
-            if ((features & FileDialogData.FeaturesModes.CanCreateFolders) != 0) result |= FeaturesMode.CreateFolders;
-            if ((features & FileDialogData.FeaturesModes.CanDeleteOperation) != 0) result |= FeaturesMode.Delete;
-            if ((features & FileDialogData.FeaturesModes.CanRenameOperation) != 0) result |= FeaturesMode.Rename;
-            if ((features & FileDialogData.FeaturesModes.CanShowPreview) != 0) result |= FeaturesMode.Preview;
-            if ((features & FileDialogData.FeaturesModes.ShowPreviewOpen) != 0) result |= FeaturesMode.PreviewOnOpen;
-            if ((features & FileDialogData.FeaturesModes.CanShowInfo) != 0) result |= FeaturesMode.Info;
+            if ((features & (FileDialogData.FeaturesModes.CanCreateFolders | FileDialogData.FeaturesModes.All)) != 0) result |= FeaturesMode.CreateFolders;
             if ((features & FileDialogData.FeaturesModes.PreserveCurrentDirectory) != 0) result |= FeaturesMode.RestoreDirectory;
             return result;
         }
@@ -146,71 +132,10 @@ namespace MiveTra.Base.UI.Windows
     }
 
     /// <summary>
-    /// The pickers of the operating system, used in AV mode. The results come back in the
-    /// FileDialogData as with the touch dialog.
+    /// The pickers of the operating system, used in AV mode: the same FileDialog wrappers as the
+    /// touch mode.
     /// </summary>
-    internal class SystemFileDialog : IFileDialog
+    internal class SystemFileDialog : TouchableFileDialog
     {
-        public bool? SelectFile(FileDialogData data)
-        {
-            return Select(UIAdjustments.ActiveWindow, data, FileDialog.OperationMode.OpenFile);
-        }
-
-        public bool? SelectFile(System.Windows.Window owner, FileDialogData data)
-        {
-            return Select(owner, data, FileDialog.OperationMode.OpenFile);
-        }
-
-        public bool? SelectFiles(FileDialogData data)
-        {
-            return Select(UIAdjustments.ActiveWindow, data, FileDialog.OperationMode.OpenFiles);
-        }
-
-        public bool? SelectFiles(System.Windows.Window owner, FileDialogData data)
-        {
-            return Select(owner, data, FileDialog.OperationMode.OpenFiles);
-        }
-
-        public bool? SelectSaveFile(FileDialogData data)
-        {
-            return Select(UIAdjustments.ActiveWindow, data, FileDialog.OperationMode.SaveFile);
-        }
-
-        public bool? SelectSaveFile(System.Windows.Window owner, FileDialogData data)
-        {
-            return Select(owner, data, FileDialog.OperationMode.SaveFile);
-        }
-
-        public bool? SelectDirectory(FileDialogData data)
-        {
-            return Select(UIAdjustments.ActiveWindow, data, FileDialog.OperationMode.OpenDirectory);
-        }
-
-        public bool? SelectDirectory(System.Windows.Window owner, FileDialogData data)
-        {
-            return Select(owner, data, FileDialog.OperationMode.OpenDirectory);
-        }
-
-        private static bool? Select(System.Windows.Window owner, FileDialogData data, FileDialog.OperationMode mode)
-        {
-            var dialog = new FileDialog
-            {
-                InitialDirectory = data.InitialDirectory,
-                Mode = mode,
-                Filter = data.Filter,
-                FilterIndex = data.FilterIndex,
-                Features = FileDialog.ToFeaturesMode(data.Features),
-                Owner = owner,
-                FileName = data.FileName
-            };
-            bool? result = dialog.ShowDialog();
-            if (result == true)
-            {
-                data.FileName = dialog.FileName;
-                data.FileNames = dialog.FileNames;
-                data.FilterIndex = dialog.FilterIndex;
-            }
-            return result;
-        }
     }
 }

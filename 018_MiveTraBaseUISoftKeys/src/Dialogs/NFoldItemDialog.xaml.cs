@@ -14,15 +14,11 @@ namespace MiveTra.Base.UI.SoftKeys.Dialogs
     {
         public static readonly RoutedEvent NFoldItemClickedEvent = EventManager.RegisterRoutedEvent("NFoldItemClicked", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(NFoldItemDialog));
 
-        /// <summary>
-        /// The key whose popup shows this list.
-        /// </summary>
-        private readonly UIElement _Owner;
         private ObservableCollection<NFoldItem> _NFoldItems;
 
+        /// <param name="owner">the key whose popup shows this list</param>
         public NFoldItemDialog(UIElement owner)
         {
-            _Owner = owner;
             InitializeComponent();
         }
 

@@ -7,10 +7,6 @@ namespace log4net.Layout
     /// </summary>
     public class FentavanPatternLayout : PatternLayout
     {
-        public FentavanPatternLayout() : this(DefaultConversionPattern)
-        {
-        }
-
         public FentavanPatternLayout(string pattern) : base()
         {
             AddConverter("loggerID", typeof(LoggerIDPatternConverter));

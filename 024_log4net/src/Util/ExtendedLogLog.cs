@@ -22,10 +22,6 @@ namespace log4net.Util
 
         public static void Debug(object source, string message) { LogLog.Debug(Prefix(source, message)); }
 
-        public static void Debug(object source, string message, Exception exception) { LogLog.Debug(Prefix(source, message), exception); }
-
-        public static void Warn(object source, string message) { LogLog.Warn(Prefix(source, message)); }
-
         public static void Warn(object source, string message, Exception exception) { LogLog.Warn(Prefix(source, message), exception); }
 
         public static void Error(object source, string message) { LogLog.Error(Prefix(source, message)); }

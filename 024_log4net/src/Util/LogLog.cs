@@ -14,14 +14,6 @@ namespace log4net.Util {
             get { return l4n::log4net.Util.LogLog.IsDebugEnabled; }
         }
 
-        public static bool IsWarnEnabled {
-            get { return l4n::log4net.Util.LogLog.IsWarnEnabled; }
-        }
-
-        public static bool IsErrorEnabled {
-            get { return l4n::log4net.Util.LogLog.IsErrorEnabled; }
-        }
-
         public static void Debug(string message) {
             l4n::log4net.Util.LogLog.Debug(typeof(LogLog), message);
         }
