@@ -8,7 +8,8 @@ fi
 export MONO_IOMAP=all DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1 MSBUILDDISABLENODEREUSE=1
 dotnet build MakeST.sln -nologo -v:q || exit 1
 log=$(mktemp)
-dotnet test MakeST.sln --no-build -nologo 2>&1 | tee "$log"
+# one test host at a time: Mono test hosts started side by side have crashed at start
+dotnet test MakeST.sln --no-build -nologo -m:1 2>&1 | tee "$log"
 rc=${PIPESTATUS[0]}
 passed=$(grep -oE 'Passed: +[0-9]+' "$log" | awk '{s+=$2} END {print s+0}')
 failed=$(grep -oE 'Failed: +[0-9]+' "$log" | awk '{s+=$2} END {print s+0}')
