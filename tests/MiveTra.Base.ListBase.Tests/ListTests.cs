@@ -166,6 +166,7 @@ namespace MiveTra.Base.ListBase.Tests
                 Assert.Equal("m", results[0].Entries.Cast<Tool>().Single().Name);
                 Assert.Equal(new[] { range[0].Id }, results[1].Ids);
                 Assert.True(Wait.For(() => Wait.Names(client).SequenceEqual(new[] { "0", "B", null, "m" })));
+                Assert.True(Wait.For(() => Wait.Names(other).SequenceEqual(new[] { "0", "B", null, "m" })));
 
                 // an inactive list ignores updates and is synchronized again when activated
                 other.IsActive = false;

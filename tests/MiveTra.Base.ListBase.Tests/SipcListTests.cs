@@ -53,9 +53,9 @@ namespace MiveTra.Base.ListBase.Tests
                     firstList.ServerListTryAdd(new Tool { Name = "b" });
                     firstList.ServerListTryAdd(new Tool { Name = "c" });
                     firstList.ServerListTryAdd(new Tool { Name = "d" });
-                    Assert.True(Wait.For(() => Wait.Names(secondList).Length == 4));
+                    Assert.True(Wait.For(() => { lock (adds) return adds.Sum() == 3; }));
                     Assert.Equal(new[] { "a", "b", "c", "d" }, Wait.Names(secondList));
-                    Assert.Equal(new[] { 3 }, adds.ToArray());
+                    lock (adds) Assert.Equal(new[] { 3 }, adds.ToArray());
 
                     var unknown = new Tool();
                     var error = Assert.Throws<ServerException>(() => secondList.ServerListTryModify(unknown.Id, unknown));
