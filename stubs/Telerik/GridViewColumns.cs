@@ -1,5 +1,6 @@
 // Stand-in for the column types of the Telerik RadGridView (a commercial grid control that cannot be had
-// here): plain dependency objects that keep what the callers set; only the members the code uses.
+// here): plain dependency objects that keep what the callers set and that the grid draws; only the members
+// the code uses.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -20,7 +21,8 @@ namespace Telerik.Windows.Controls
             DependencyProperty.Register("Header", typeof(object), typeof(GridViewColumn), new PropertyMetadata(null));
 
         public static readonly DependencyProperty IsVisibleProperty =
-            DependencyProperty.Register("IsVisible", typeof(bool), typeof(GridViewColumn), new PropertyMetadata(true));
+            DependencyProperty.Register("IsVisible", typeof(bool), typeof(GridViewColumn),
+                new PropertyMetadata(true, (d, e) => ((GridViewColumn)d).IsVisibleChanged?.Invoke(d, EventArgs.Empty)));
 
         public static readonly DependencyProperty IsReadOnlyProperty =
             DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(GridViewColumn), new PropertyMetadata(false));
@@ -68,13 +70,18 @@ namespace Telerik.Windows.Controls
         /// </summary>
         public int DisplayIndex { get; set; } = -1;
 
-        public DataTemplate CellTemplate { get; set; }
+        public virtual DataTemplate CellTemplate { get; set; }
 
         public DataTemplateSelector CellTemplateSelector { get; set; }
 
         public virtual DataTemplate CellEditTemplate { get; set; }
 
         public DataTemplateSelector CellEditTemplateSelector { get; set; }
+
+        /// <summary>
+        /// Raised when IsVisible changes, so that the grid redraws its columns.
+        /// </summary>
+        internal event EventHandler IsVisibleChanged;
     }
 
     /// <summary>

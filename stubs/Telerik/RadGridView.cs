@@ -1,14 +1,22 @@
 // Stand-in for the Telerik RadGridView (a commercial grid control that cannot be had here): a plain WPF
-// control holding the items, selection, columns and edit events that the callers use. It draws no rows
-// of its own; its members keep and report what the callers set.
+// control holding the items, selection, columns and edit events that the callers use. It draws its rows in
+// a WPF ListView whose GridView has one column per visible entry of Columns (the header, and each cell the
+// column's CellTemplate or CellTemplateSelector or else its bound value); one row is selected at a time,
+// two-way with SelectedItem. Double-click or F2 starts editing a cell (BeginningEdit, the column's
+// CellEditTemplate), Enter commits and Esc cancels it (CellEditEnded); Del deletes the selected rows
+// (Deleting). Grouping, sorting, hierarchy rows, widths and frozen columns are not drawn.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Data;
+using System.Windows.Input;
+using System.Windows.Media;
 
 using Telerik.Windows.Controls.GridView;
 
@@ -51,7 +59,8 @@ namespace Telerik.Windows.Controls
                 new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSelectedItemChanged));
 
         public static readonly DependencyProperty ShowColumnHeadersProperty =
-            DependencyProperty.Register("ShowColumnHeaders", typeof(bool), typeof(GridViewDataControl), new PropertyMetadata(true));
+            DependencyProperty.Register("ShowColumnHeaders", typeof(bool), typeof(GridViewDataControl),
+                new PropertyMetadata(true, (d, e) => ((GridViewDataControl)d).BuildColumns()));
 
         public static readonly DependencyProperty IsReadOnlyProperty =
             DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(GridViewDataControl), new PropertyMetadata(false));
@@ -59,10 +68,33 @@ namespace Telerik.Windows.Controls
         private readonly GridViewColumnCollection _Columns = new GridViewColumnCollection();
         private readonly ObservableCollection<object> _SelectedItems = new ObservableCollection<object>();
         private readonly GridViewItemCollection _Items;
+        private readonly ListView _View = new ListView { SelectionMode = SelectionMode.Single };
 
         public GridViewDataControl()
         {
             _Items = new GridViewItemCollection(this);
+            _View.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("ItemsSource") { Source = this });
+            _View.SetBinding(Selector.SelectedItemProperty, new Binding("SelectedItem") { Source = this, Mode = BindingMode.TwoWay });
+            _View.MouseDoubleClick += (s, e) =>
+            {
+                var cell = FindCell(e.OriginalSource as DependencyObject);
+                if (cell != null)
+                {
+                    BeginEditCell(cell.Content, ((CellTemplateSelector)cell.ContentTemplateSelector).Column);
+                }
+            };
+            _View.PreviewKeyDown += OnViewKeyDown;
+            _Columns.CollectionChanged += (s, e) =>
+            {
+                foreach (var column in e.NewItems == null ? new GridViewColumn[0] : e.NewItems.Cast<GridViewColumn>())
+                {
+                    column.IsVisibleChanged += (c, a) => BuildColumns();
+                }
+                BuildColumns();
+            };
+            BuildColumns();
+            AddLogicalChild(_View);
+            AddVisualChild(_View);
         }
 
         public IEnumerable ItemsSource
@@ -133,6 +165,166 @@ namespace Telerik.Windows.Controls
 
         public event EventHandler<GridViewDeletingEventArgs> Deleting;
 
+        #region Drawing
+
+        protected override int VisualChildrenCount
+        {
+            get { return 1; }
+        }
+
+        protected override Visual GetVisualChild(int index)
+        {
+            return _View;
+        }
+
+        protected override IEnumerator LogicalChildren
+        {
+            get { return new object[] { _View }.GetEnumerator(); }
+        }
+
+        protected override Size MeasureOverride(Size constraint)
+        {
+            _View.Measure(constraint);
+            return _View.DesiredSize;
+        }
+
+        protected override Size ArrangeOverride(Size arrangeBounds)
+        {
+            _View.Arrange(new Rect(arrangeBounds));
+            return arrangeBounds;
+        }
+
+        /// <summary>
+        /// One ListView column per visible grid column; the header row is hidden without ShowColumnHeaders.
+        /// </summary>
+        private void BuildColumns()
+        {
+            var view = new System.Windows.Controls.GridView();
+            if (!ShowColumnHeaders)
+            {
+                view.ColumnHeaderContainerStyle = new Style(typeof(GridViewColumnHeader));
+                view.ColumnHeaderContainerStyle.Setters.Add(new Setter(VisibilityProperty, Visibility.Collapsed));
+            }
+            foreach (var column in _Columns.Where(c => c.IsVisible))
+            {
+                var viewColumn = new System.Windows.Controls.GridViewColumn { CellTemplateSelector = new CellTemplateSelector(this, column) };
+                BindingOperations.SetBinding(viewColumn, System.Windows.Controls.GridViewColumn.HeaderProperty, new Binding("Header") { Source = column });
+                view.Columns.Add(viewColumn);
+            }
+            _View.View = view;
+        }
+
+        /// <summary>
+        /// F2 starts editing the selected row, Enter commits, Esc cancels, Del deletes the selected rows.
+        /// </summary>
+        private void OnViewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (CurrentCell == null && e.Key == Key.F2)
+            {
+                e.Handled = BeginEditCell(SelectedItem, _Columns.FirstOrDefault(c => c.IsVisible && !c.IsReadOnly && c.CellEditTemplate != null));
+            }
+            else if (CurrentCell != null && (e.Key == Key.Enter || e.Key == Key.Escape))
+            {
+                var box = Keyboard.FocusedElement as TextBox;
+                var expression = box == null ? null : box.GetBindingExpression(TextBox.TextProperty);
+                if (expression != null && e.Key == Key.Enter)
+                {
+                    expression.UpdateSource();
+                }
+                else if (expression != null)
+                {
+                    expression.UpdateTarget();
+                }
+                e.Handled = e.Key == Key.Enter ? CommitEdit() : CancelEdit();
+            }
+            else if (CurrentCell == null && e.Key == Key.Delete && CanUserDeleteRows && SelectedItems.Count > 0)
+            {
+                Delete(SelectedItems.ToList());
+                e.Handled = true;
+            }
+        }
+
+        /// <summary>
+        /// The cell of a row that holds source, or null.
+        /// </summary>
+        private static ContentPresenter FindCell(DependencyObject source)
+        {
+            while (source != null && !(source is ContentPresenter && ((ContentPresenter)source).ContentTemplateSelector is CellTemplateSelector))
+            {
+                source = source is Visual ? VisualTreeHelper.GetParent(source) : LogicalTreeHelper.GetParent(source);
+            }
+            return (ContentPresenter)source;
+        }
+
+        private bool BeginEditCell(object item, GridViewColumn column)
+        {
+            return CurrentCell == null && item != null && column != null && BeginEdit(item, column);
+        }
+
+        /// <summary>
+        /// Redraws the rows so that the edited cell shows its edit template, and focuses the editor.
+        /// </summary>
+        private void RedrawRows()
+        {
+            var editedItem = CurrentCell == null ? null : CurrentCell.DataContext;
+            _View.Items.Refresh();
+            if (editedItem != null)
+            {
+                Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    var row = _View.ItemContainerGenerator.ContainerFromItem(editedItem) as UIElement;
+                    if (row != null)
+                    {
+                        row.MoveFocus(new TraversalRequest(FocusNavigationDirection.First));
+                    }
+                }), System.Windows.Threading.DispatcherPriority.Loaded);
+            }
+        }
+
+        /// <summary>
+        /// Picks a cell's template: the edit template for the cell being edited, else the column's
+        /// template, else a text of the column's bound value.
+        /// </summary>
+        private class CellTemplateSelector : DataTemplateSelector
+        {
+            private readonly GridViewDataControl _Owner;
+
+            public CellTemplateSelector(GridViewDataControl owner, GridViewColumn column)
+            {
+                _Owner = owner;
+                Column = column;
+            }
+
+            public GridViewColumn Column { get; private set; }
+
+            public override DataTemplate SelectTemplate(object item, DependencyObject container)
+            {
+                var current = _Owner.CurrentCell;
+                if (current != null && current.Column == Column && Equals(current.DataContext, item) && Column.CellEditTemplate != null)
+                {
+                    return Column.CellEditTemplate;
+                }
+                if (Column.CellTemplate != null || Column.CellTemplateSelector == null)
+                {
+                    return Column.CellTemplate ?? CreateValueTemplate();
+                }
+                return Column.CellTemplateSelector.SelectTemplate(item, container);
+            }
+
+            private DataTemplate CreateValueTemplate()
+            {
+                var text = new FrameworkElementFactory(typeof(TextBlock));
+                var bound = Column as GridViewBoundColumnBase;
+                if (bound != null && bound.DataMemberBinding != null)
+                {
+                    text.SetBinding(TextBlock.TextProperty, bound.DataMemberBinding);
+                }
+                return new DataTemplate { VisualTree = text };
+            }
+        }
+
+        #endregion
+
         /// <summary>
         /// Keeps SelectedItems in line with SelectedItem and raises SelectionChanged.
         /// </summary>
@@ -173,6 +365,7 @@ namespace Telerik.Windows.Controls
                 return false;
             }
             CurrentCell = cell;
+            RedrawRows();
             return true;
         }
 
@@ -186,6 +379,7 @@ namespace Telerik.Windows.Controls
                 return false;
             }
             CurrentCell = null;
+            RedrawRows();
             var cellEditEnded = CellEditEnded;
             if (cellEditEnded != null)
             {
@@ -226,11 +420,9 @@ namespace Telerik.Windows.Controls
             }
         }
 
-        /// <summary>
-        /// This stand-in draws no rows, so there is nothing to scroll.
-        /// </summary>
         public void ScrollIntoView(object dataItem)
         {
+            _View.ScrollIntoView(dataItem);
         }
     }
 
@@ -326,8 +518,8 @@ namespace Telerik.Windows.Controls.GridView
     }
 
     /// <summary>
-    /// Cell selection is made by the user in the drawn grid; this stand-in draws none, so the
-    /// event that carries these is never raised.
+    /// Cell selection is made by the user in the drawn grid; this stand-in selects rows, not cells, so
+    /// the event that carries these is never raised.
     /// </summary>
     public class GridViewSelectedCellsChangingEventArgs : EventArgs
     {

@@ -271,5 +271,51 @@ namespace MiveTra.Base.UI.Controls
         public IEnumerable ItemsSource { get; set; }
 
         public string DisplayMemberPath { get; set; }
+
+        /// <summary>
+        /// Without a template of its own, the cell shows the DisplayMemberPath of the picked item.
+        /// </summary>
+        public override DataTemplate CellTemplate
+        {
+            get { return base.CellTemplate ?? CreateTextTemplate(); }
+            set { base.CellTemplate = value; }
+        }
+
+        /// <summary>
+        /// Without a template of its own, the column picks its member from ItemsSource in a ComboBox.
+        /// </summary>
+        public override DataTemplate CellEditTemplate
+        {
+            get { return base.CellEditTemplate ?? CreateComboBoxTemplate(); }
+            set { base.CellEditTemplate = value; }
+        }
+
+        private DataTemplate CreateTextTemplate()
+        {
+            if (DataMemberBinding == null)
+            {
+                return null;
+            }
+            var text = new FrameworkElementFactory(typeof(TextBlock));
+            text.SetBinding(TextBlock.TextProperty, new System.Windows.Data.Binding(DisplayMemberPath));
+            var content = new FrameworkElementFactory(typeof(ContentPresenter));
+            content.SetValue(ContentPresenter.ContentTemplateProperty, new DataTemplate { VisualTree = text });
+            content.SetBinding(ContentPresenter.ContentProperty, DataMemberBinding.CloneBinding(false));
+            return new DataTemplate { VisualTree = content };
+        }
+
+        private DataTemplate CreateComboBoxTemplate()
+        {
+            if (DataMemberBinding == null)
+            {
+                return null;
+            }
+            var comboBox = new FrameworkElementFactory(typeof(ComboBox));
+            comboBox.SetValue(ItemsControl.ItemsSourceProperty, ItemsSource);
+            comboBox.SetValue(ItemsControl.DisplayMemberPathProperty, DisplayMemberPath);
+            comboBox.SetValue(UIElement.IsEnabledProperty, !IsReadOnly);
+            comboBox.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, DataMemberBinding.CloneBinding(!IsReadOnly));
+            return new DataTemplate { VisualTree = comboBox };
+        }
     }
 }
