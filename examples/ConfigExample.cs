@@ -12,7 +12,7 @@ namespace Examples
         {
             string folder = Path.Combine(Path.GetTempPath(), "ConfigExample");
             Directory.CreateDirectory(folder);
-            string file = args.Length > 1 ? args[1] : Path.Combine(folder, "cfg.xml");
+            string file = args.Length > 0 ? args[0] : Path.Combine(folder, "cfg.xml");
             if (!File.Exists(file))
             {
                 File.WriteAllText(file, "<Config><Global MachineNumber=\"4711\" Customer=\"Demo\"/><Axis Name=\"X\" Speed=\"1.5\"/></Config>");

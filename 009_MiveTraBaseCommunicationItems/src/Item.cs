@@ -146,7 +146,7 @@ namespace MiveTra.Base.Communication.Items
 
             ItemValueResult result = ProviderItem.Read();
             if (!result.HasError && Conversion != null)
-                result = new ItemValueResult(Conversion.PhysicalToLogical(result.Value), result.Quality, result.Timestamp, result.Result);
+                result = ItemManager.Logical(this, result);
 
             if (!result.HasError)
             {
@@ -179,7 +179,9 @@ namespace MiveTra.Base.Communication.Items
                 return new ItemResult(this, ResultCode.NotConnected, "item not connected");
             }
 
-            return ProviderItem.Write(Conversion == null ? value : Conversion.LogicalToPhysical(value));
+            object physical;
+            ItemResult converted = ItemManager.Physical(this, value, out physical);
+            return converted.HasError ? converted : ProviderItem.Write(physical);
         }
 
         /// <summary>

@@ -228,7 +228,7 @@ namespace MiveTra.Base.Communication.Items
             {
                 if (!results[i].HasError && items[i].Conversion != null)
                 {
-                    results[i] = new ItemValueResult(items[i].Conversion.PhysicalToLogical(results[i].Value), results[i].Quality, results[i].Timestamp, results[i].Result);
+                    results[i] = Logical(items[i], results[i]);
                 }
             }
 
@@ -242,7 +242,10 @@ namespace MiveTra.Base.Communication.Items
         {
             ItemResult[] results = new ItemResult[items.Length];
             List<int> connected = Filter(items, results, r => r);
-            HandOn(items, connected, results, (provider, group) => provider.Write(group, group.Select(item => Physical(item, values[Array.IndexOf(items, item)])).ToArray()).Results, item => new ItemResult(item, ResultCode.UnknownProvider, "Unknown provider"));
+            // A value the conversion cannot convert keeps its error result and is not handed on.
+            object[] physical = new object[items.Length];
+            connected.RemoveAll(i => (results[i] = Physical(items[i], values[i], out physical[i])).HasError);
+            HandOn(items, connected, results, (provider, group) => provider.Write(group, group.Select(item => physical[Array.IndexOf(items, item)]).ToArray()).Results, item => new ItemResult(item, ResultCode.UnknownProvider, "Unknown provider"));
             return new ItemResults(results);
         }
 
@@ -283,11 +286,37 @@ namespace MiveTra.Base.Communication.Items
         }
 
         /// <summary>
-        /// Value for the provider, converted by the item's conversion
+        /// Value for the provider, converted by the item's conversion; a value the conversion
+        /// cannot convert gives a ProviderError result
         /// </summary>
-        private static object Physical(Item item, object value)
+        internal static ItemResult Physical(Item item, object value, out object physical)
         {
-            return item.Conversion == null ? value : item.Conversion.LogicalToPhysical(value);
+            physical = null;
+            try
+            {
+                physical = item.Conversion == null ? value : item.Conversion.LogicalToPhysical(value);
+                return new ItemResult(item);
+            }
+            catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException)
+            {
+                return new ItemResult(item, ResultCode.ProviderError, ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Read result converted by the item's conversion; a value the conversion cannot convert
+        /// gives a ProviderError result
+        /// </summary>
+        internal static ItemValueResult Logical(Item item, ItemValueResult result)
+        {
+            try
+            {
+                return new ItemValueResult(item.Conversion.PhysicalToLogical(result.Value), result.Quality, result.Timestamp, result.Result);
+            }
+            catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException)
+            {
+                return new ItemValueResult(null, DataQuality.Bad, null, new ItemResult(item, ResultCode.ProviderError, ex.Message));
+            }
         }
 
         /// <summary>

@@ -66,6 +66,8 @@ namespace MiveTra.Base.Communication.Items.Tests
             config.ItemMappings.Add(new ItemConfigItem { Id = "New", QualifiedItemId = "New", Provider = "Ads1", Address = "MAIN.x" });
             config.RebuildItemConfigDictionary();
             Assert.Equal("MAIN.x", config.ItemConfigDictionary["New"].Address);
+            // the provider prefix is added once, however often the dictionary is rebuilt
+            Assert.Equal("PLC.Speed", config.ItemConfigDictionary["Machine.Speed"].Address);
         }
 
         [Fact]

@@ -28,7 +28,7 @@ namespace MiveTra.Base.Communication.Items.Tests
             return Test.Manager(Test.ConfigXml(
                 Test.OcciInterface("Occi1", _Server, "PLC."),
                 Test.ItemXml("Speed", "Occi1", "Speed") + Test.ItemXml("Name", "Occi1", "Name") + Test.ItemXml("Fixed", "Occi1", "Fixed")
-                + Test.ItemXml("Scaled", "Occi1", "Speed", "x10") + Test.ItemXml("Missing", "Occi1", "Missing"),
+                + Test.ItemXml("Scaled", "Occi1", "Speed", "x10") + Test.ItemXml("ScaledName", "Occi1", "Name", "x10") + Test.ItemXml("Missing", "Occi1", "Missing"),
                 "<Conversions><Conversion xsi:type=\"byFactor\" id=\"x10\" factor=\"10\" offset=\"5\" /></Conversions>"));
         }
 
@@ -131,6 +131,27 @@ namespace MiveTra.Base.Communication.Items.Tests
                 Assert.Equal(55.0, collection.Read(collection).Results[0].Value);
                 collection.Write(collection, new object[] { 105 });
                 Assert.Equal(10, _Sim.GetValue("PLC.Speed"));
+            }
+        }
+
+        [Fact]
+        public void I9_ValueTheConversionCannotConvertGivesAnErrorResult()
+        {
+            using (ItemManager manager = CreateManager())
+            using (Item scaled = new Item("Scaled"))
+            using (Item scaledName = new Item("ScaledName"))
+            using (Item name = new Item("Name"))
+            {
+                manager.Connect(scaled, scaledName, name);
+                Assert.Equal(ResultCode.ProviderError, scaled.Write("hot").ErrorCode);
+                Assert.Equal(ResultCode.ProviderError, scaledName.Read().Result.ErrorCode);
+
+                // the other items of the batch keep their values
+                ItemCollection collection = new ItemCollection { scaled, name };
+                ItemResults results = collection.Write(collection, new object[] { "hot", "second" });
+                Assert.Equal(new[] { ResultCode.ProviderError, ResultCode.Success }, results.Results.Select(r => r.ErrorCode).ToArray());
+                Assert.Equal("second", _Sim.GetValue("PLC.Name"));
+                Assert.Equal(new[] { ResultCode.ProviderError, ResultCode.Success }, new ItemCollection { scaledName, name }.Read(new[] { scaledName, name }).Results.Select(r => r.Result.ErrorCode).ToArray());
             }
         }
 

@@ -45,6 +45,21 @@ namespace MiveTra.Base.Tests
         }
     }
 
+    [ServiceContract]
+    public interface IPing
+    {
+        [OperationContract]
+        string Ping(string text);
+    }
+
+    public class PingService : IPing
+    {
+        public string Ping(string text)
+        {
+            return text;
+        }
+    }
+
     public class WcfTests
     {
         private static int FreePort()
@@ -111,6 +126,28 @@ namespace MiveTra.Base.Tests
             }
             finally
             {
+                host.Abort();
+            }
+        }
+
+        // B19: a request-reply service with StatisticBehavior (as the list and SIPC hosts add it)
+        // answers; Mono hands its dispatch inspectors a null channel
+        [Fact]
+        public void StatisticBehaviorLetsRequestReplyCallsThrough()
+        {
+            var address = new Uri("net.tcp://127.0.0.1:" + FreePort() + "/ping");
+            var host = new ServiceHost(typeof(PingService), address);
+            host.AddServiceEndpoint(typeof(IPing), ServiceHostHelper.DefaultBinding(BindingTimeouts.HostTimeouts), "");
+            host.Description.Behaviors.Add(new StatisticBehavior());
+            host.Open();
+            var factory = new ChannelFactory<IPing>(ServiceHostHelper.DefaultBinding(BindingTimeouts.ShortTimeouts), new EndpointAddress(address));
+            try
+            {
+                Assert.Equal("hello", factory.CreateChannel().Ping("hello"));
+            }
+            finally
+            {
+                factory.Abort();
                 host.Abort();
             }
         }

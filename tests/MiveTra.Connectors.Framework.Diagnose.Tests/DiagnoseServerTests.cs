@@ -145,6 +145,9 @@ namespace MiveTra.Connectors.Framework.Diagnose.Tests
                 try
                 {
                     Assert.Equal("Tm1", lDiagnose.ActiveMessages().Single().Text);
+                    // the ids shown without an answer are not kept: a handler added later translates them
+                    lServer.GetLocalizedText += (s, e) => e.LocalizedText = e.TextIds.Select(id => e.Locale + ":" + id).ToArray();
+                    Assert.Equal("de:Tm1", lDiagnose.ActiveMessages().Single().Text);
                 }
                 finally
                 {

@@ -41,7 +41,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper.Tests
             Assert.Equal("The required attribute 'Name' of element 'Machine' is missing.", required.Item2);
             Assert.Equal(new[] { "Name", "Machine" }, required.Item3);
 
+            Assert.Equal(1, Validate("<Machine Name=''><Axis/></Machine>", "/Machine").Item1);
             Assert.Equal(2, Validate("<Machine Name='M' Count='1.5'><Axis/></Machine>", "/Machine/@Count").Item1);
+            Assert.Equal(2, Validate("<Machine Name='M' Speed=''><Axis/></Machine>", "/Machine/@Speed").Item1);
             Assert.Equal(2, Validate("<Machine Name='M' Color='Green'><Axis/></Machine>", "/Machine/@Color").Item1);
             Assert.Equal(3, Validate("<Machine Name='M' Code='abc'><Axis/></Machine>", "/Machine/@Code").Item1);
             Assert.Equal(3, Validate("<Machine Name='M' Speed='11'><Axis/></Machine>", "/Machine/@Speed").Item1);

@@ -348,7 +348,7 @@ namespace MiveTra.RenneTo.Config.Library
             foreach (var ad in description.Attributes)
             {
                 var a = e.FindAttribute(ad.Name);
-                if (ad.AttributeType == AttributeTypeEnum.Required && (a == null || a.Raw == null))
+                if (ad.AttributeType == AttributeTypeEnum.Required && (a == null || string.IsNullOrEmpty(a.Raw)))
                 {
                     e.AddInfo(true, InfoRequired, "The required attribute '%1' of element '%2' is missing.", ad.Name, e.Name);
                 }
@@ -432,10 +432,6 @@ namespace MiveTra.RenneTo.Config.Library
         /// <summary>True when the raw text parses as the attribute's value type (invariant culture).</summary>
         public bool CheckValueType(CfgAttribute a, CfgAttributeDescription ad, string raw)
         {
-            if (raw.Length == 0)
-            {
-                return true;
-            }
             int i;
             uint u;
             double d;
@@ -458,7 +454,7 @@ namespace MiveTra.RenneTo.Config.Library
                 case ValueTypeEnum.EnumListValue:
                     return SplitList(raw).All(v => ad.FindEnumValue(v) != null);
                 case ValueTypeEnum.NlsValue:
-                    return a.Owner.Document != null && a.Owner.Document.Nls.Find(raw) != null;
+                    return raw.Length == 0 || (a.Owner.Document != null && a.Owner.Document.Nls.Find(raw) != null);
                 case ValueTypeEnum.DateValue:
                     return DateTime.TryParseExact(raw, _DateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out t);
                 case ValueTypeEnum.FormulaValue:

@@ -250,8 +250,9 @@ namespace MiveTra.Base.Services {
 			{
 				_Logger.Write(category, "Something wrong while 'Resolve' of DiscoveryClient", ex);
 			}
-			catch (ObjectDisposedException ex)
+			catch (InvalidOperationException ex)
 			{
+				// ObjectDisposedException, and Mono's "ChannelFactory ... at Opened state" when two threads use the shared client
 				_Logger.Write(category, "Something wrong while 'Resolve' of DiscoveryClient", ex);
 			}
 

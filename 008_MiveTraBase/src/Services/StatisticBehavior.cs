@@ -53,7 +53,9 @@ namespace MiveTra.Base.Services
                 {
                     throw new ArgumentNullException("request");
                 }
-                if (channel == null)
+                // Mono hands dispatch inspectors a null channel; the operation's channel is the key then.
+                var keyChannel = (IContextChannel)channel ?? (OperationContext.Current != null ? OperationContext.Current.Channel : null);
+                if (keyChannel == null)
                 {
                     throw new ArgumentNullException("channel");
                 }
@@ -68,14 +70,14 @@ namespace MiveTra.Base.Services
                 StatisticsInfoExtended statistic;
                 lock (_Statistics)
                 {
-                    if (_Statistics.ContainsKey(channel.GetHashCode()))
+                    if (_Statistics.ContainsKey(keyChannel.GetHashCode()))
                     {
-                        statistic = _Statistics[channel.GetHashCode()];
+                        statistic = _Statistics[keyChannel.GetHashCode()];
                     }
                     else
                     {
                         statistic = new StatisticsInfoExtended();
-                        _Statistics.Add(channel.GetHashCode(), statistic);
+                        _Statistics.Add(keyChannel.GetHashCode(), statistic);
                         // Keeps the count at _MaxClients by removing the key the dictionary
                         // enumerates first.
                         if (_Statistics.Count > _MaxClients)

@@ -120,10 +120,10 @@ namespace MiveTra.Base.Communication.Items.Config {
                         // Looks up the provider by Id; when none matches, the address is left
                         // without a prefix.
                         BaseProvider provider = (from p in providerList where p.Id == configItem.Provider select p).FirstOrDefault<BaseProvider>();
-                        // The prefix is inserted into the stored Address itself, so parsing the
-                        // same items twice adds it twice. Address must not be null when a provider
+                        // The dictionary holds a prefixed copy, so the configured item keeps its own
+                        // Address for later rebuilds. Address must not be null when a provider
                         // matches.
-                        if (provider != null) configItem.Address = configItem.Address.Insert(0, provider.QualifiedItemPrefix);
+                        if (provider != null) itemsDictionary[item.QualifiedItemId] = new ItemConfigItem { Id = configItem.Id, QualifiedItemId = configItem.QualifiedItemId, Deactivated = configItem.Deactivated, Provider = configItem.Provider, Conversion = configItem.Conversion, Address = configItem.Address.Insert(0, provider.QualifiedItemPrefix) };
                     } else {
                         // Any ItemConfigBase that is neither a group nor an item stops the whole
                         // parse.

@@ -61,9 +61,10 @@ namespace MiveTra.Connectors.Framework.Diagnose.Services {
           this._MessageManager.GetHostCultureAbbreviation(language);
         // The lock is released during the server call, so two callers may fetch the same ids at
         // once.
-        // Without an answer from the application the ids themselves are shown.
-        var texts = (_Server.OnGetLocalizedText(
-          hostLanguage, typeToTranslate, newTexts.ToArray()) ?? newTexts.ToArray()).ToArray();
+        // Without an answer from the application the ids themselves are shown, but not cached.
+        var answer = _Server.OnGetLocalizedText(
+          hostLanguage, typeToTranslate, newTexts.ToArray());
+        var texts = (answer ?? newTexts.ToArray()).ToArray();
         int txt = 0;
         lock (langCol) {
           for (int i = 0; i < textIds.Count; i++) {
@@ -72,7 +73,7 @@ namespace MiveTra.Connectors.Framework.Diagnose.Services {
             if (result[i] == null) {
               result[i] = texts[txt];
               // Skips ids another caller already added, and duplicate ids in one request.
-              if (!langCol.ContainsKey(newTexts[txt]))
+              if (answer != null && !langCol.ContainsKey(newTexts[txt]))
                 langCol.Add(newTexts[txt], texts[txt]);
 
               txt++;
