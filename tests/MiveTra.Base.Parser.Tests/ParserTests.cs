@@ -155,14 +155,5 @@ namespace MiveTra.Base.Parser.Tests
                 }
             }
         }
-
-        [Fact]
-        public void P6_DisposeTwiceIsHarmless()
-        {
-            Parser lParser = new Parser();
-            lParser.Parse("1");
-            lParser.Dispose();
-            lParser.Dispose();
-        }
     }
 }

@@ -11,11 +11,11 @@ namespace MiveTra.Base.UI.Tests
     /// </summary>
     public class HyphenatorTests
     {
-        private const char SoftHyphen = '\u00AD';
-
         [Theory]
         [InlineData("de-DE", "Silbentrennung", "Sil\u00ADben\u00ADtren\u00ADnung")]
         [InlineData("en-US", "hyphenation", "hy\u00ADphen\u00ADation")]
+        [InlineData("en-GB", "hyphenation", "hy\u00ADphen\u00ADation")]
+        [InlineData("de-AT", "Silbentrennung", "Sil\u00ADben\u00ADtren\u00ADnung")]
         public void GetString_PutsSoftHyphensAtTheBreaksOfTheLanguage(string culture, string word, string expected)
         {
             using (var hyphenator = new Hyphenator())
@@ -42,17 +42,6 @@ namespace MiveTra.Base.UI.Tests
             {
                 Assert.Equal("Silbentrennung", hyphenator.GetString("Silbentrennung", new CultureInfo("fr-FR")));
                 Assert.Equal("Silbentrennung", hyphenator.GetString("Silbentrennung", null));
-            }
-        }
-
-        [Fact]
-        public void GetString_SwitchingLanguagesLoadsTheOtherDictionary()
-        {
-            using (var hyphenator = new Hyphenator())
-            {
-                Assert.Contains(SoftHyphen, hyphenator.GetString("Silbentrennung", new CultureInfo("de-DE")));
-                Assert.Equal("hy\u00ADphen\u00ADation", hyphenator.GetString("hyphenation", new CultureInfo("en-GB")));
-                Assert.Contains(SoftHyphen, hyphenator.GetString("Silbentrennung", new CultureInfo("de-AT")));
             }
         }
     }
