@@ -90,7 +90,7 @@ namespace RenraTo.MakeST.UI
                 if (!CommandLineParser.Parse<CommandLineArgs>(lArgs))
                 {
                     // If parsing fails, every service stays null and AppExit is never registered.
-                    // OnStartup then returns at its null check without opening a window.
+                    // OnStartup then shuts down with -1 at its null check without opening a window.
                     return;
                 }
                 lWhere = 2;
@@ -308,6 +308,7 @@ namespace RenraTo.MakeST.UI
                     _SettingsManager == null && 
                     _DialogManager == null)
                 {
+                    Shutdown(-1);
                     return;
                 }
 
@@ -364,6 +365,7 @@ namespace RenraTo.MakeST.UI
             catch (Exception error)
             {
                 MiveTra.Base.UI.Windows.MessageBox.Show(error.ToString(), (IDialogManager)null);
+                Shutdown(-1);
             }
         }
 

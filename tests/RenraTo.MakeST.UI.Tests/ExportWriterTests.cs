@@ -88,6 +88,18 @@ namespace RenraTo.MakeST.UI.Tests
         }
 
         [Fact]
+        public void Excel_TextLimiterInACellIsNotDoubled()
+        {
+            string xls = System.IO.Path.Combine(TestEnvironment.Root, "limiter.xls");
+            StockFileWriter.WriteReport(xls, new[] { "IDENTNUMMER" }, new[] { new object[] { "P\"2" } });
+
+            using (var stream = File.OpenRead(xls))
+            {
+                Assert.Equal("P\"2", new HSSFWorkbook(stream).GetSheetAt(0).GetRow(1).GetCell(0).StringCellValue);
+            }
+        }
+
+        [Fact]
         public void ExportColumns_AndRowsFromTheTempTable()
         {
             Assert.Equal(new[] { "DICKE", "PLATTENINFO", "ANZAHLUMSTAP", "ANZPROIDENT", "HUBTISCHBEWEGUNGEN" },

@@ -161,7 +161,7 @@ namespace RenraTo.MakeST.UI.Data
                     }
                     else
                     {
-                        cell.SetCellValue(FormatText(value));
+                        cell.SetCellValue(FormatText(value, false));
                     }
                 }
             }
@@ -204,12 +204,12 @@ namespace RenraTo.MakeST.UI.Data
             return _DataformatVariant ? text.Replace('.', ',') : text;
         }
 
-        private string FormatText(object value)
+        private string FormatText(object value, bool doubleLimiter = true)
         {
             string text = value is DateTime
                 ? ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)
                 : Convert.ToString(value, CultureInfo.InvariantCulture);
-            if (_Limiter.Length > 0)
+            if (doubleLimiter && _Limiter.Length > 0)
             {
                 // a limiter inside the text is doubled, as in CSV
                 text = text.Replace(_Limiter, _Limiter + _Limiter);
