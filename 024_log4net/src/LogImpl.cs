@@ -143,6 +143,10 @@ namespace log4net
 
         public override void DebugFormat(string format, params object[] args) { WriteFormat(m_levelDebug, CultureInfo.InvariantCulture, format, args); }
 
+        public override void DebugFormat(string format, object arg0) { WriteFormat(m_levelDebug, CultureInfo.InvariantCulture, format, new object[] { arg0 }); }
+        public override void DebugFormat(string format, object arg0, object arg1) { WriteFormat(m_levelDebug, CultureInfo.InvariantCulture, format, new object[] { arg0, arg1 }); }
+        public override void DebugFormat(string format, object arg0, object arg1, object arg2) { WriteFormat(m_levelDebug, CultureInfo.InvariantCulture, format, new object[] { arg0, arg1, arg2 }); }
+
         public void Debug(ReadOnlyPropertiesDictionary properties, object message, Exception exception) { Write(m_levelDebug, properties, message, exception); }
 
         public override void Info(object message) { Write(m_levelInfo, null, message, null); }
@@ -152,6 +156,10 @@ namespace log4net
         public override void InfoFormat(IFormatProvider provider, string format, params object[] args) { WriteFormat(m_levelInfo, provider, format, args); }
 
         public override void InfoFormat(string format, params object[] args) { WriteFormat(m_levelInfo, CultureInfo.InvariantCulture, format, args); }
+
+        public override void InfoFormat(string format, object arg0) { WriteFormat(m_levelInfo, CultureInfo.InvariantCulture, format, new object[] { arg0 }); }
+        public override void InfoFormat(string format, object arg0, object arg1) { WriteFormat(m_levelInfo, CultureInfo.InvariantCulture, format, new object[] { arg0, arg1 }); }
+        public override void InfoFormat(string format, object arg0, object arg1, object arg2) { WriteFormat(m_levelInfo, CultureInfo.InvariantCulture, format, new object[] { arg0, arg1, arg2 }); }
 
         public void Info(ReadOnlyPropertiesDictionary properties, object message, Exception exception) { Write(m_levelInfo, properties, message, exception); }
 
@@ -163,6 +171,10 @@ namespace log4net
 
         public override void WarnFormat(string format, params object[] args) { WriteFormat(m_levelWarn, CultureInfo.InvariantCulture, format, args); }
 
+        public override void WarnFormat(string format, object arg0) { WriteFormat(m_levelWarn, CultureInfo.InvariantCulture, format, new object[] { arg0 }); }
+        public override void WarnFormat(string format, object arg0, object arg1) { WriteFormat(m_levelWarn, CultureInfo.InvariantCulture, format, new object[] { arg0, arg1 }); }
+        public override void WarnFormat(string format, object arg0, object arg1, object arg2) { WriteFormat(m_levelWarn, CultureInfo.InvariantCulture, format, new object[] { arg0, arg1, arg2 }); }
+
         public void Warn(ReadOnlyPropertiesDictionary properties, object message, Exception exception) { Write(m_levelWarn, properties, message, exception); }
 
         public override void Error(object message) { Write(m_levelError, null, message, null); }
@@ -173,6 +185,10 @@ namespace log4net
 
         public override void ErrorFormat(string format, params object[] args) { WriteFormat(m_levelError, CultureInfo.InvariantCulture, format, args); }
 
+        public override void ErrorFormat(string format, object arg0) { WriteFormat(m_levelError, CultureInfo.InvariantCulture, format, new object[] { arg0 }); }
+        public override void ErrorFormat(string format, object arg0, object arg1) { WriteFormat(m_levelError, CultureInfo.InvariantCulture, format, new object[] { arg0, arg1 }); }
+        public override void ErrorFormat(string format, object arg0, object arg1, object arg2) { WriteFormat(m_levelError, CultureInfo.InvariantCulture, format, new object[] { arg0, arg1, arg2 }); }
+
         public void Error(ReadOnlyPropertiesDictionary properties, object message, Exception exception) { Write(m_levelError, properties, message, exception); }
 
         public override void Fatal(object message) { Write(m_levelFatal, null, message, null); }
@@ -182,6 +198,10 @@ namespace log4net
         public override void FatalFormat(IFormatProvider provider, string format, params object[] args) { WriteFormat(m_levelFatal, provider, format, args); }
 
         public override void FatalFormat(string format, params object[] args) { WriteFormat(m_levelFatal, CultureInfo.InvariantCulture, format, args); }
+
+        public override void FatalFormat(string format, object arg0) { WriteFormat(m_levelFatal, CultureInfo.InvariantCulture, format, new object[] { arg0 }); }
+        public override void FatalFormat(string format, object arg0, object arg1) { WriteFormat(m_levelFatal, CultureInfo.InvariantCulture, format, new object[] { arg0, arg1 }); }
+        public override void FatalFormat(string format, object arg0, object arg1, object arg2) { WriteFormat(m_levelFatal, CultureInfo.InvariantCulture, format, new object[] { arg0, arg1, arg2 }); }
 
         public void Fatal(ReadOnlyPropertiesDictionary properties, object message, Exception exception) { Write(m_levelFatal, properties, message, exception); }
 

@@ -76,6 +76,64 @@ namespace log4netExt.Tests
         [Fact]
         public void Remoting_SendsFilteredEventsToServerRepository()
         {
+            WithServer((sink, server) =>
+            {
+                FentavanHierarchy client = Repo.Create(RemoteXml(sink, ""));
+                PropertiesDictionary bag = new PropertiesDictionary();
+                bag["TMP"] = "x";
+                bag["KEEP"] = "y";
+                FentavanLogManager.GetLoggerExtended(client.Name, "remote.logger").Error(bag, "over the wire", null);
+
+                LoggingEvent received = Received(server, 1).Single();
+                Assert.Equal("over the wire", received.RenderedMessage);
+                Assert.Equal("REMOTE.LOGGER", received.LoggerName);
+                Assert.Equal("y", received.Properties["KEEP"]);
+                Assert.Null(received.Properties["TMP"]);
+                Assert.StartsWith("[" + SystemInfo.HostName + "]", received.Properties["loggingPath"].ToString());
+                Assert.Contains("REMOTE.LOGGER", server.RegisteredLogger.ToArray());
+                client.Shutdown();
+            });
+        }
+
+        // L7: events the failover appender holds are sent first, filtered and host-prefixed like the current ones
+        [Fact]
+        public void Remoting_SendsStoredFailoverEventsFiltered()
+        {
+            WithServer((sink, server) =>
+            {
+                FentavanHierarchy client = Repo.Create(
+                    "<appender name='xml' type='log4net.Appender.XmlReadableAppender'><file value='" + Repo.TempFile(".xml") + "' /></appender>" +
+                    RemoteXml(sink, "<appender-ref ref='xml' />"));
+                LoggingEvent stored = new LoggingEvent(typeof(AppenderTests), client, "STORED", Level.Info, "stored", null);
+                stored.Properties["TMP"] = "x";
+                client.GetAppenders().OfType<XmlReadableAppender>().Single().DoAppend(stored);
+                FentavanLogManager.GetLogger(client.Name, "remote.logger").Info("current");
+
+                LoggingEvent received = Received(server, 2).First();
+                Assert.Equal("stored", received.RenderedMessage);
+                Assert.Null(received.Properties["TMP"]);
+                Assert.StartsWith("[" + SystemInfo.HostName + "]", received.Properties["loggingPath"].ToString());
+                client.Shutdown();
+            });
+        }
+
+        private static string RemoteXml(string sink, string inner) =>
+            "<appender name='remote' type='log4net.Appender.FentavanRemotingAppender'>" +
+            "<sink value='" + sink + "' /><bufferSize value='1' />" + inner +
+            "<propertyBlacklist><property value='TMP' /></propertyBlacklist></appender>" +
+            "<root><level value='ALL' /><appender-ref ref='remote' /></root>";
+
+        private static LoggingEvent[] Received(FentavanHierarchy server, int count)
+        {
+            MemoryAppender memory = Repo.Memory(server);
+            for (int i = 0; i < 100 && memory.GetEvents().Length < count; i++)
+                Thread.Sleep(100);
+            return memory.GetEvents();
+        }
+
+        /// <summary>Runs <paramref name="test"/> with the sink URL of a server repository behind a TcpChannel on 127.0.0.1.</summary>
+        private static void WithServer(Action<string, FentavanHierarchy> test)
+        {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -89,28 +147,7 @@ namespace log4netExt.Tests
                 FentavanHierarchy server = Repo.Create(Repo.MemoryRoot);
                 string sinkName = "sink" + port;
                 server.PluginMap.Add(new FentavanRemoteLoggingServerPlugin(sinkName));
-
-                FentavanHierarchy client = Repo.Create(
-                    "<appender name='remote' type='log4net.Appender.FentavanRemotingAppender'>" +
-                    "<sink value='tcp://127.0.0.1:" + port + "/" + sinkName + "' /><bufferSize value='1' />" +
-                    "<propertyBlacklist><property value='TMP' /></propertyBlacklist></appender>" +
-                    "<root><level value='ALL' /><appender-ref ref='remote' /></root>");
-                PropertiesDictionary bag = new PropertiesDictionary();
-                bag["TMP"] = "x";
-                bag["KEEP"] = "y";
-                FentavanLogManager.GetLoggerExtended(client.Name, "remote.logger").Error(bag, "over the wire", null);
-
-                MemoryAppender memory = Repo.Memory(server);
-                for (int i = 0; i < 100 && memory.GetEvents().Length == 0; i++)
-                    Thread.Sleep(100);
-                LoggingEvent received = memory.GetEvents().Single();
-                Assert.Equal("over the wire", received.RenderedMessage);
-                Assert.Equal("REMOTE.LOGGER", received.LoggerName);
-                Assert.Equal("y", received.Properties["KEEP"]);
-                Assert.Null(received.Properties["TMP"]);
-                Assert.StartsWith("[" + SystemInfo.HostName + "]", received.Properties["loggingPath"].ToString());
-                Assert.Contains("REMOTE.LOGGER", server.RegisteredLogger.ToArray());
-                client.Shutdown();
+                test("tcp://127.0.0.1:" + port + "/" + sinkName, server);
                 server.Shutdown();
             }
             finally

@@ -62,6 +62,46 @@ namespace log4netExt.Tests
             Assert.False(kept.Properties.Contains("TMP"));
         }
 
+        // L8: a property blacklist with more keys than the event has still strips the listed ones
+        [Fact]
+        public void PropertyBlacklist_LongerThanEventKeys_Strips()
+        {
+            FentavanHierarchy hierarchy = Repo.Create(
+                "<appender name='cap' type='log4netExt.Tests.CaptureAppender, log4netExt.Tests'><propertyBlacklist><property value='TMP' />" +
+                string.Concat(Enumerable.Range(0, 20).Select(i => "<property value='K" + i + "' />")) +
+                "</propertyBlacklist></appender><root><level value='ALL' /><appender-ref ref='cap' /></root>");
+            PropertiesDictionary props = new PropertiesDictionary();
+            props["TMP"] = "secret";
+            props["KEEP"] = "k";
+            FentavanLogManager.GetLoggerExtended(hierarchy.Name, "filter").Info(props, "few keys", null);
+
+            CaptureAppender capture = hierarchy.GetAppenders().OfType<CaptureAppender>().Single();
+            capture.Flush();
+            Assert.False(capture.Sent.Single().Properties.Contains("TMP"));
+            Assert.Equal("k", capture.Sent.Single().Properties["KEEP"]);
+        }
+
+        // L8: a layout filter inside a property filter decides on the copy (which keeps the repository)
+        [Fact]
+        public void PropertyFilter_WithLayoutFilter_StripsMatchedProperty()
+        {
+            FentavanHierarchy hierarchy = Repo.Create(
+                "<appender name='cap' type='log4netExt.Tests.CaptureAppender, log4netExt.Tests'>" +
+                "<propertyFilter><key value='PWD' /><nestedFilter type='log4net.Filter.NestedFilter'>" +
+                "  <filter type='log4net.Filter.LayoutFilter'><layout type='log4net.Layout.PatternLayout'><conversionPattern value='%property{PWD}' /></layout>" +
+                "  <stringToMatch value='p' /><acceptOnMatch value='false' /></filter></nestedFilter></propertyFilter>" +
+                "</appender><root><level value='ALL' /><appender-ref ref='cap' /></root>");
+            PropertiesDictionary props = new PropertiesDictionary();
+            props["PWD"] = "p";
+            props["KEEP"] = "k";
+            FentavanLogManager.GetLoggerExtended(hierarchy.Name, "filter").Info(props, "layout filtered", null);
+
+            CaptureAppender capture = hierarchy.GetAppenders().OfType<CaptureAppender>().Single();
+            capture.Flush();
+            Assert.False(capture.Sent.Single().Properties.Contains("PWD"));
+            Assert.Equal("k", capture.Sent.Single().Properties["KEEP"]);
+        }
+
         // L8: AND tree, inversion, and the layout filter matching on layout output
         [Fact]
         public void NestedFilter_AndModeInversionAndLayoutMatch()

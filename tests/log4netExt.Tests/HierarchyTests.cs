@@ -94,5 +94,23 @@ namespace log4netExt.Tests
             hierarchy.Threshold = Level.All;
             Assert.True(ReportLogManager.GetLogger(hierarchy.Name, "rep").IsReportEnabled);
         }
+
+        // L3: the 1-, 2- and 3-argument format forms of the ILog carry the repository properties too
+        [Fact]
+        public void FormatForms_CarryRepositoryProperties()
+        {
+            FentavanHierarchy hierarchy = Repo.Create(Repo.MemoryRoot);
+            hierarchy.Properties["STATION"] = "S1";
+            ILog log = FentavanLogManager.GetLogger(hierarchy.Name, "fmt");
+            log.DebugFormat("{0}", 1);
+            log.InfoFormat("{0}{1}", 1, 2);
+            log.WarnFormat("{0}{1}{2}", 1, 2, 3);
+            log.ErrorFormat("{0}", 1);
+            log.FatalFormat("{0}{1}", 1, 2);
+
+            LoggingEvent[] events = Repo.Memory(hierarchy).GetEvents();
+            Assert.Equal(new[] { "1", "12", "123", "1", "12" }, events.Select(e => e.RenderedMessage));
+            Assert.All(events, e => Assert.Equal("S1", e.Properties["STATION"]));
+        }
     }
 }

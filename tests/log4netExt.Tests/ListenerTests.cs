@@ -47,6 +47,19 @@ namespace log4netExt.Tests
             Assert.Empty(Repo.Memory(hierarchy).GetEvents());
         }
 
+        // L13: a trace without args (how .NET's TraceInformation(string) calls; Mono's is empty) is logged as it is
+        [Fact]
+        public void TraceSourceListener_LogsMessageWithoutArgs()
+        {
+            FentavanHierarchy hierarchy = Repo.Create(Repo.MemoryRoot +
+                "<logger name='plain'><listener type='log4net.Listener.TraceSourceListener'>" +
+                "<traceSourceType value='log4netExt.Tests.TraceSources, log4netExt.Tests' /><propertyName value='Source' /></listener></logger>");
+            TraceSources.Source.TraceEvent(TraceEventType.Information, 0, "as {is}", null);
+            for (int i = 0; i < 50 && Repo.Memory(hierarchy).GetEvents().Length == 0; i++)
+                Thread.Sleep(100);
+            Assert.Equal("as {is}", Repo.Memory(hierarchy).GetEvents().Single().RenderedMessage);
+        }
+
         // L13: the trace file keeps appending and is started anew once it reaches its size limit
         [Fact]
         public void LimitedFileSizeTraceListener_AppendsAndStaysUnderLimit()

@@ -236,6 +236,9 @@ namespace log4net.Appender
                 // Clone the array of events which will be processed in the background, this ensures 
                 // the collection is stable
                 events = (LoggingEvent[])state;
+                // Events stored by the fallback appenders are placed in front of the current ones,
+                // so they are filtered like them.
+                lock (this._ConnectionStateSyncObj) { if (this._Connected) this.ImportFile(ref events); }
                 // Copies keep the same index as their originals because the loop writes
                 // eventsOutbound[i].
                 LoggingEvent[] eventsOutbound = new LoggingEvent[events.Length];
@@ -301,9 +304,6 @@ namespace log4net.Appender
                         //Anbindung vorhanden
                         if (this._Connected)
                         {
-                            // Events stored by the fallback appenders are placed in front of the
-                            // current ones before sending.
-                            this.ImportFile(ref eventsOutbound);
                             this._SinkObj.LogEvents(eventsOutbound);
                         }
                         else //Anbindung nicht vorhanden

@@ -217,10 +217,8 @@ namespace log4net.Appender {
 
               if (!PropertyBlacklist.Inverted && blacklistKeys.Contains(evKey)) {
                 removeProp = true;
-                break;
               } else if (PropertyBlacklist.Inverted && blacklistKeys.Contains(evKey)) {
                 removeProp = false;
-                break;
               }
 
               if (removeProp && loggingEvent.Properties.Contains(evKey)) {

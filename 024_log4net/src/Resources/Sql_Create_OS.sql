@@ -21,12 +21,12 @@ BEGIN
         + N'CREATE TABLE ' + @key + N' ([KeyID] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY, [Key] nvarchar(255) NOT NULL);'
         + N'CREATE TABLE ' + @string + N' ([ValueID] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY, [Value] nvarchar(4000) NULL);'
         + N'CREATE TABLE ' + @main + N' ([ID] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY, [Time] datetime NOT NULL, [Level] nvarchar(50) NULL,'
-        + N' [LoggerID] bigint NULL REFERENCES ' + @logger + N'([LoggerID]), [Message] nvarchar(4000) NULL, [InsertCompleted] bit NULL);'
+        + N' [LoggerID] bigint NULL REFERENCES ' + @logger + N'([LoggerID]), [Message] nvarchar(4000) NULL, [InsertCompleted] datetime NULL);'
         + N'CREATE TABLE ' + QUOTENAME(@p + N'_StringRef') + N' ([ID] bigint NOT NULL REFERENCES ' + @main + N'([ID]),'
         + N' [KeyID] bigint NOT NULL REFERENCES ' + @key + N'([KeyID]), [ValueID] bigint NOT NULL REFERENCES ' + @string + N'([ValueID]));'
         + N'CREATE TABLE ' + QUOTENAME(@p + N'_Time') + N' ([ID] bigint NOT NULL REFERENCES ' + @main + N'([ID]),'
         + N' [KeyID] bigint NOT NULL REFERENCES ' + @key + N'([KeyID]), [ValueUtc] datetime NULL, [ValueLocal] datetime NULL);'
         + N'CREATE TABLE ' + QUOTENAME(@p + N'_Num') + N' ([ID] bigint NOT NULL REFERENCES ' + @main + N'([ID]),'
-        + N' [KeyID] bigint NOT NULL REFERENCES ' + @key + N'([KeyID]), [Value] float NULL);';
+        + N' [KeyID] bigint NOT NULL REFERENCES ' + @key + N'([KeyID]), [Value] nvarchar(4000) NULL);';
     EXEC sp_executesql @sql;
 END

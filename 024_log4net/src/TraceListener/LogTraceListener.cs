@@ -43,7 +43,7 @@ namespace log4net.TraceListener
             if (_CheckRecursive && IsRecursiveCallInSameThread()) { return; }
             // Formatting happens before the recursion check in the other overload; a format string
             // that does not match args throws here.
-            TraceEvent(eventCache, source, eventType, id, String.Format(CultureInfo.CurrentCulture, format, args));
+            TraceEvent(eventCache, source, eventType, id, args == null ? format : String.Format(CultureInfo.CurrentCulture, format, args));
         }
 
 

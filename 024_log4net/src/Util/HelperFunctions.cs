@@ -89,7 +89,7 @@ namespace log4net.Util
                 // into its own dictionary.
                 logEventData.Properties = 
                     new PropertiesDictionary(logEventData.Properties);
-                retEvent = new LoggingEvent(logEventData);
+                retEvent = new LoggingEvent(null, orgEvent.Repository, logEventData);
             }
             catch (Exception exception)
             {
