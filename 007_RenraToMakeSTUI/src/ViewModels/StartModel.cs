@@ -341,7 +341,10 @@ namespace RenraTo.MakeST.UI.ViewModels
                     this._mainModel.GetActiveConfig(_SelectedConfiguration.Number, true);
                 }
                 _SelectedConfiguration = value;
-                this._mainModel.SetActiveConfig(_SelectedConfiguration.Number, true);
+                if (_SelectedConfiguration != null)
+                {
+                    this._mainModel.SetActiveConfig(_SelectedConfiguration.Number, true);
+                }
 
                 this.RaisePropertyChanged(() => SelectedConfiguration);
 
