@@ -58,8 +58,8 @@ namespace MiveTra.Base
       // cbSize has to hold the size of the marshalled structure, otherwise CreateActCtxW rejects
       // the call.
       actctx.cbSize=Marshal.SizeOf(typeof (NativeMethods.Actctx));
-      // A null manifestFile is passed through unchanged, as described in the parameter docs above.
-      actctx.lpSource=manifestFile;
+      // A null manifestFile selects the manifest next to the exe, as described in the parameter docs above.
+      actctx.lpSource=manifestFile ?? System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName+".manifest";
       actctx.dwFlags=0; //defaults
       _ActivationContext=NativeMethods.CreateActCtxW(ref actctx);
 
