@@ -1,6 +1,7 @@
 namespace MiveTra.Base
 {
     using System;
+    using System.Threading;
     using System.Threading.Tasks;
 
     using MiveTra.Base.Logging;
@@ -93,13 +94,13 @@ namespace MiveTra.Base
                     }
                     finally
                     {
-                        Count--;
+                        Interlocked.Decrement(ref _Count);
                     }
                 });
 
-                // Count++ yields the value before the increment. With _MaxElements 5, the event
+                // localCount is the value before the increment. With _MaxElements 5, the event
                 // first fires on the call that finds 6 already counted.
-                localCount = Count++;
+                localCount = Interlocked.Increment(ref _Count) - 1;
             }
 
             // Raised after the lock is released, so handlers run without holding _Sync.
@@ -112,7 +113,12 @@ namespace MiveTra.Base
         /// <summary>
         /// Gets or sets the length of queue.
         /// </summary>
-        public int Count { get; set; }
+        public int Count { get { return _Count; } set { _Count = value; } }
+
+        /// <summary>
+        /// The length of queue.
+        /// </summary>
+        private int _Count;
 
         /// <summary>
         /// Cancels all pending tasks.
