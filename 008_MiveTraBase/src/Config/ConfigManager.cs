@@ -200,8 +200,8 @@ namespace MiveTra.Base.Config
 
 			int squareBracketStart = rootNodeName.IndexOf("[", StringComparison.Ordinal);
 			// Strips an XPath predicate such as "Axis[2]" so the name is a valid element name; the
-			// check is "> 1", so a bracket at index 0 or 1 is kept.
-			if (squareBracketStart > 1) {
+			// check is "> 0", so a bracket at index 0 is kept.
+			if (squareBracketStart > 0) {
 				rootNodeName = rootNodeName.Substring(0, squareBracketStart);
 			}
 
