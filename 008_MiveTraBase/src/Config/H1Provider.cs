@@ -181,7 +181,13 @@ namespace MiveTra.Base.Config
                                 if (!string.IsNullOrEmpty(h1Comment))
                                 {
                                     // No double dash in comments (see http://www.w3.org/TR/2008/REC-xml-20081126/#sec-comments )
-                                    keyWordElement.AppendChild(document.CreateComment(ReplaceAll(h1Comment, "--", "-")));
+                                    var commentText = ReplaceAll(h1Comment, "--", "-");
+                                    // A comment must not end with a dash either
+                                    if (commentText.EndsWith("-", StringComparison.Ordinal))
+                                    {
+                                        commentText += " ";
+                                    }
+                                    keyWordElement.AppendChild(document.CreateComment(commentText));
                                 }
                                 // Repeated keywords become sibling elements in file order.
                                 rootNode.AppendChild(keyWordElement);
