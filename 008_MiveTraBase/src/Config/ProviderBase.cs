@@ -304,10 +304,11 @@ namespace MiveTra.Base.Config
 					bool ownLock = false;
 					do {
 						try {
-							// An abandoned mutex is still acquired by this thread, but ownLock
-							// stays false, so the loop waits again.
+							// An abandoned mutex is still acquired by this thread, so ownLock
+							// is set in the catch and the loop ends.
 							ownLock = writeFileExclusiveLock.WaitOne(100, false);
 						} catch (AbandonedMutexException) {
+							ownLock = true;
 							// im Any CPU-Fall wird nebenbei ein anderer Prozess auch noch einen Mutex zuweisen koennen.
 							// Ignorieren muss man das, da das Mutex hier nur virtuell ist.
 						}
