@@ -130,9 +130,12 @@ namespace MiveTra.Base.Config.Xml
             return doc;
         }
 
+        private static readonly object _SerializerCacheLock = new object();
+        private static readonly List<Tuple<XmlAttributeOverrides, Type[], XmlSerializer>> _SerializerCache = new List<Tuple<XmlAttributeOverrides, Type[], XmlSerializer>>();
+
         /// <summary>
-        /// A new XmlSerializer is built on every call so that changes to ExtraTypes or Overrides
-        /// take effect on the next Read or Write.
+        /// An XmlSerializer is kept for each combination of ExtraTypes and Overrides, so that
+        /// assigning other ExtraTypes or Overrides takes effect on the next Read or Write.
         /// </summary>
         private XmlSerializer CreateSerializer()
         {
@@ -142,9 +145,20 @@ namespace MiveTra.Base.Config.Xml
                 extraTypes = ExtraTypes.ToArray();
             }
 
-            var serializer = new XmlSerializer(typeof(T), Overrides, extraTypes, null, null);
+            var overrides = Overrides;
+            lock (_SerializerCacheLock)
+            {
+                var cached = _SerializerCache.FirstOrDefault(e => e.Item1 == overrides && (e.Item2 ?? Type.EmptyTypes).SequenceEqual(extraTypes ?? Type.EmptyTypes));
+                if (cached != null)
+                {
+                    return cached.Item3;
+                }
 
-            return serializer;
+                var serializer = new XmlSerializer(typeof(T), overrides, extraTypes, null, null);
+                _SerializerCache.Add(Tuple.Create(overrides, extraTypes, serializer));
+
+                return serializer;
+            }
         }
     }
 }
