@@ -128,10 +128,10 @@ namespace MiveTra.Base.Config.Xml
                 }
                 else
                 {
-                    // A null key value makes TryGetValue throw ArgumentNullException. An unknown
+                    // A null key value clears the link without a lookup. An unknown
                     // key leaves value null, so the link is cleared and a warning is logged.
-                    object value;
-                    if (!identifiersToReference.TryGetValue(link.Info.PropertyValue, out value))
+                    object value = null;
+                    if (null != link.Info.PropertyValue && !identifiersToReference.TryGetValue(link.Info.PropertyValue, out value))
                     {
                         _Logger.WarnFormat("Couldn't find a XmlIdentifier of type {0} with the key {1}",
                                         linkValue.Info.Property.PropertyType, link.Info.PropertyValue);
