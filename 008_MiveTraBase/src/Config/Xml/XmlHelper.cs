@@ -109,7 +109,7 @@ namespace MiveTra.Base.Config.Xml
 
             // Script blocks are turned off and the document() function is turned on, so
             // stylesheets can pull in other files through XmlUrlResolver.
-            var settings = new XsltSettings(false, true)
+            var settings = new XsltSettings(true, false)
             {
                 EnableDocumentFunction = true,
             };
