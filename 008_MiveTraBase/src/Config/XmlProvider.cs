@@ -120,7 +120,7 @@ namespace MiveTra.Base.Config
         {
             // Matches the base name followed by exactly three characters and .XLF, for example
             // cfgDEU.XLF. Any file added, removed or touched changes the resulting string.
-            string[] xlfFiles = Directory.GetFiles(Path.GetDirectoryName(configFileName), Path.GetFileNameWithoutExtension(configFileName)+"???.XLF");
+            string[] xlfFiles = Directory.GetFiles(Path.GetDirectoryName(Path.GetFullPath(configFileName)), Path.GetFileNameWithoutExtension(configFileName)+"???.XLF");
             var checkSum = new StringBuilder();
             foreach (string xlfFile in xlfFiles)
             {
