@@ -50,12 +50,14 @@ namespace MiveTra.Base
         {
             _Logger.WarnFormat("Console exit with type {0}", ctrlType);
 
+            ConsoleExitHelper[] instances;
             lock (_Instances)
             {
-                foreach (var instance in _Instances)
-                {
-                    DoTerminate(instance);
-                }
+                instances = _Instances.ToArray();
+            }
+            foreach (var instance in instances)
+            {
+                DoTerminate(instance);
             }
             // Returning true reports the signal as handled, so later handlers are not called.
             return true;
@@ -119,8 +121,8 @@ namespace MiveTra.Base
         {
             if(disposing)
             {
-                // Pulse before taking the _Instances lock below: the console handler holds that
-                // lock while waiting here, so reversing the order would deadlock.
+                // Pulse before taking the _Instances lock below so a waiting console handler
+                // is released first.
                 if(this._WaitForExit)
                 {
                     lock(this._SelfDisposed)
