@@ -217,27 +217,41 @@ namespace MiveTra.Base
 
             foreach (var p in allProcesses)
             {
-                if (!p.HasExited)
+                try
                 {
-                    if (forceHardAbort)
+                    if (!p.HasExited)
                     {
-                        p.Kill();
-                        // Kill returns at once; this waits up to 2000 ms for the process to
-                        // actually end.
-                        p.WaitForExit(2000);
-                        if (!p.HasExited)
+                        if (forceHardAbort)
+                        {
+                            p.Kill();
+                            // Kill returns at once; this waits up to 2000 ms for the process to
+                            // actually end.
+                            p.WaitForExit(2000);
+                            if (!p.HasExited)
+                            {
+                                terminatedSuccessfully = false;
+                            }
+                        }
+                        else
                         {
                             terminatedSuccessfully = false;
                         }
                     }
-                    else
-                    {
-                        terminatedSuccessfully = false;
-                    }
                 }
-
-                // Every handle collected is disposed, whatever the result.
-                p.Dispose();
+                catch (InvalidOperationException)
+                {
+                    // The process has already exited. Thats ok.
+                }
+                catch (Exception e)
+                {
+                    _Logger.Warn(null, e);
+                    terminatedSuccessfully = false;
+                }
+                finally
+                {
+                    // Every handle collected is disposed, whatever the result.
+                    p.Dispose();
+                }
             }
 
             return terminatedSuccessfully;
