@@ -182,11 +182,15 @@ namespace MiveTra.Base
                 // become part of the cached singleton.
                 lock (typeRegistered)
                 {
-                    instance = this.CreateInstance(typeRegistered.TypeToCreate, overrides, buildTypes);
-                    // Transient registrations are rebuilt on each resolve and never stored.
-                    if (typeRegistered.AlwaysCreateNewInstance == false)
+                    instance = typeRegistered.Instance;
+                    if (instance == null)
                     {
-                        typeRegistered.Instance = instance;
+                        instance = this.CreateInstance(typeRegistered.TypeToCreate, overrides, buildTypes);
+                        // Transient registrations are rebuilt on each resolve and never stored.
+                        if (typeRegistered.AlwaysCreateNewInstance == false)
+                        {
+                            typeRegistered.Instance = instance;
+                        }
                     }
                 }
             }
@@ -221,9 +225,8 @@ namespace MiveTra.Base
             }
             else 
             {
-                // Types stay in the list for the whole top-level resolve and are never removed. A
-                // needing B needing A throws here, and so does a second unregistered or transient
-                // dependency of the same type within one resolve.
+                // Types stay in the list only while they are being built. A needing B needing A
+                // throws here.
                 if (buildTypes.ContainsKey(typeToCreate))
                 {
                     throw new CyclicDependencyException(typeToCreate);
@@ -233,6 +236,8 @@ namespace MiveTra.Base
                 buildTypes.Add(typeToCreate, string.Empty);
             }
 
+            try
+            {
             var allConstructors = typeToCreate.GetConstructors(BindingFlags.Instance | BindingFlags.Public);
             // A constructor marked with ServiceLocatorConstructorAttribute wins. If several are
             // marked, the first in reflection order is used. Only public instance constructors are
@@ -256,6 +261,11 @@ namespace MiveTra.Base
             var first = allConstructors.OrderByDescending(p => p.GetParameters().Length).First();
 
             return this.BuildInstance(first, overrides, buildTypes);
+            }
+            finally
+            {
+                buildTypes.Remove(typeToCreate);
+            }
         }
 
         /// <summary>
