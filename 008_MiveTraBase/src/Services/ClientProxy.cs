@@ -234,7 +234,7 @@ namespace MiveTra.Base.Services
       if (_SearchStrategy != SearchStrategy.Never)
       {
         //start _SearchServiceTask
-        _SearchServiceTask = Task.Factory.StartNew<bool>(CreateProxy);
+        _SearchServiceTask = Task.Factory.StartNew<bool>(TryCreateProxy);
         //call CheckProxy on first test if proxy cannot created
         _InitTask = Task.Factory.StartNew(() =>
         {
@@ -408,6 +408,19 @@ namespace MiveTra.Base.Services
       return true;
     }
 
+    private bool TryCreateProxy()
+    {
+      try
+      {
+        return CreateProxy();
+      }
+      catch (Exception ex)
+      {
+        _Logger.ErrorFormat("ClientProxy<{0}>: Create proxy failed: {1}", _InterfaceName, ex);
+        return false;
+      }
+    }
+
     private void CheckVersions(EndpointDiscoveryMetadata discoveryMetadata)
     {
       // Only the first extension is inspected, and only if its name is VersionInfo. Otherwise the
@@ -484,7 +497,7 @@ namespace MiveTra.Base.Services
 
           if (_SearchStrategy != SearchStrategy.Background)
           {
-            _SearchServiceTask = Task.Factory.StartNew<bool>(CreateProxy);
+            _SearchServiceTask = Task.Factory.StartNew<bool>(TryCreateProxy);
             _SearchServiceTask.Wait();
           }
           
@@ -522,7 +535,7 @@ namespace MiveTra.Base.Services
         if (!_SearchServiceTask.Result || _Proxy == null)
         {
           _SearchServiceTask.Dispose();
-          _SearchServiceTask = Task.Factory.StartNew<bool>(CreateProxy);
+          _SearchServiceTask = Task.Factory.StartNew<bool>(TryCreateProxy);
           _SearchServiceTask.Wait();
           return _SearchServiceTask.Result;
         }
@@ -575,6 +588,8 @@ namespace MiveTra.Base.Services
       if (_ChannelConnectedCall)
       {
         _ChannelConnectedCall = false;
+        lock (_FaultedSync)
+          _IsOnline = true;
         _Logger.WarnFormat("ClientProxy<{0}>: Channel is faulted while the 'connected' event", _InterfaceName);
         Task.Factory.StartNew(() => ChannelFaulted(sender, e));
         return;
@@ -700,7 +715,7 @@ namespace MiveTra.Base.Services
 					  // The new search is started but not awaited. The next tick inspects its
 					  // result, and the timer is stopped only when a tick finds a successful
 					  // search.
-					  _SearchServiceTask = Task.Factory.StartNew<bool>(CreateProxy);
+					  _SearchServiceTask = Task.Factory.StartNew<bool>(TryCreateProxy);
 				  }
 				  else
 					  StopTimer();
@@ -761,7 +776,7 @@ namespace MiveTra.Base.Services
           if (!_ProxyChecked)
           {
             _SearchServiceTask.Dispose();
-            _SearchServiceTask = Task.Factory.StartNew<bool>(CreateProxy);
+            _SearchServiceTask = Task.Factory.StartNew<bool>(TryCreateProxy);
             _SearchServiceTask.Wait();
           }
         }
