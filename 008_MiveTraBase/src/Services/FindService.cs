@@ -88,7 +88,8 @@ namespace MiveTra.Base.Services {
 			{
 				if (searchOptions.OnlyLocal)
 				{
-					discoveryClient = _DiscoveryClientLocalhostAdapter;
+					client = new DiscoveryClient(LocalhostUdpDiscoveryEndpoint());
+					discoveryClient = client;
 				}
 				else
 				{
@@ -252,7 +253,7 @@ namespace MiveTra.Base.Services {
 			}
 			catch (InvalidOperationException ex)
 			{
-				// ObjectDisposedException, and Mono's "ChannelFactory ... at Opened state" when two threads use the shared client
+				// ObjectDisposedException, and Mono's "ChannelFactory ... at Opened state"
 				_Logger.Write(category, "Something wrong while 'Resolve' of DiscoveryClient", ex);
 			}
 
@@ -373,8 +374,17 @@ namespace MiveTra.Base.Services {
 
 			var findCriteria = BuildFindCriteria(typeOfService, new string[0]);
 			findCriteria.MaxResults = int.MaxValue;
-			var profiles = FindDiscoveryClient(onlyLocal ? _DiscoveryClientLocalhostAdapter : _DiscoveryClientNetworkSubnet,
-				findCriteria, Logging.Category.Warn);
+			// A new client each search, so a client faulted by an earlier search is not used again.
+			var client = new DiscoveryClient(onlyLocal ? LocalhostUdpDiscoveryEndpoint() : DiscoveryHelper.CustomUdpDiscoveryEndpoint());
+			IEnumerable<EndpointDiscoveryMetadata> profiles;
+			try
+			{
+				profiles = FindDiscoveryClient(client, findCriteria, Logging.Category.Warn);
+			}
+			finally
+			{
+				((ICommunicationObject)client).Abort();
+			}
 			foreach (var profile in profiles)
 			{
 				var metadataSearchOptions = new MetadataSearchOptions();
@@ -411,8 +421,6 @@ namespace MiveTra.Base.Services {
 		private static readonly ILogger _Logger = LogManager.GetLogger(typeof(FindService));
 		private static readonly int _CurrentSessionId = Process.GetCurrentProcess().SessionId;
 
-		private static readonly DiscoveryClient _DiscoveryClientLocalhostAdapter = new DiscoveryClient(LocalhostUdpDiscoveryEndpoint());
-		private static readonly DiscoveryClient _DiscoveryClientNetworkSubnet = new DiscoveryClient(DiscoveryHelper.CustomUdpDiscoveryEndpoint());
 		private static readonly TimeSpan _SearchDuration = TimeSpan.FromSeconds(3);
 
 		private const int _GetHostAddressesTimeout = 1000;
