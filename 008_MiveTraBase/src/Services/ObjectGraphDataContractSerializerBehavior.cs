@@ -47,6 +47,14 @@ namespace MiveTra.Base.Services
         public int MaxItemsInObjectGraph { get; set; }
 
         /// <summary>
+        /// Creates a new instance of the <see cref="ObjectGraphDataContractSerializerAttribute"/> class.
+        /// </summary>
+        public ObjectGraphDataContractSerializerAttribute()
+        {
+            MaxItemsInObjectGraph = 65536;
+        }
+
+        /// <summary>
         /// Implements a modification or extension of the client across an operation.
         /// </summary>
         /// <param name="operationDescription">The operation being examined.</param>
