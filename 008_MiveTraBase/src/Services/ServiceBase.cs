@@ -141,7 +141,7 @@ namespace MiveTra.Base.Services
             // remove client from internal list
             lock (clients)
             {
-                var client = clients.FirstOrDefault(c => string.CompareOrdinal(c.SessionId, sessionId) == 0);
+                var client = clients.FirstOrDefault(c => c.IsConnected && string.CompareOrdinal(c.SessionId, sessionId) == 0);
                 if (client != null)
                 {
                     client.IsConnected = false;
@@ -229,7 +229,8 @@ namespace MiveTra.Base.Services
 
         private RemoteDebugInfo GetSession(string sessionId)
         {
-            return GetSessions(new[] {sessionId}).FirstOrDefault();
+            var sessions = GetSessions(new[] {sessionId});
+            return sessions.FirstOrDefault(c => c.IsConnected) ?? sessions.FirstOrDefault();
         }
         #endregion
 
@@ -428,6 +429,10 @@ namespace MiveTra.Base.Services
                         if (behavior != null && client.InnerChannel != null)
                         {
                             result.Add(behavior.FindStatisticsForUrl(client.LocalAddress, client.InnerChannel.GetHashCode()));
+                        }
+                        else
+                        {
+                            result.Add(null);
                         }
                     }
                 }
