@@ -82,6 +82,7 @@ namespace MiveTra.Base.Services {
 					}
 					catch (AbandonedMutexException ex)
 					{
+						mutexOnWork = true;
 						if (_Logger.IsWarnEnabled)
 							_Logger.Warn("Mutex MiveTra.Base.Services.FindWcfPort: AbandonedMutexException", ex);
 					}
