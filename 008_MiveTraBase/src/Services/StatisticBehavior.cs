@@ -78,11 +78,11 @@ namespace MiveTra.Base.Services
                     {
                         statistic = new StatisticsInfoExtended();
                         _Statistics.Add(keyChannel.GetHashCode(), statistic);
-                        // Keeps the count at _MaxClients by removing the key the dictionary
-                        // enumerates first.
+                        // Keeps the count at _MaxClients by removing the first key the dictionary
+                        // enumerates other than the one just added.
                         if (_Statistics.Count > _MaxClients)
                         {
-                            _Statistics.Remove(_Statistics.Keys.First());
+                            _Statistics.Remove(_Statistics.Keys.First(key => key != keyChannel.GetHashCode()));
                         }
                     }
                 }
