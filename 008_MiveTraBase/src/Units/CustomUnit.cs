@@ -147,7 +147,9 @@ namespace MiveTra.Base.Units
 				CustomGroup = CustomGroup,
 				Name = Name,
 				Prefix = Prefix,
-				ShortName = ShortName
+				ShortName = ShortName,
+				FractionButtonVisible = FractionButtonVisible,
+				CustomUnitType = CustomUnitType
 			};
 		}
 
