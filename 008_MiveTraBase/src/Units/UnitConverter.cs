@@ -216,11 +216,10 @@ namespace MiveTra.Base.Units
                 case Unit.AngularAcceleration1PerSquareSecond: return ConvertAngularAcceleration(fromValue, toUnit);
 
                 case Unit.DensityKilogramPerCubicmeter: return ConvertDensity(fromValue, toUnit);
-                // 1 g/cm³ is 1000 kg/m³. The division here looks inverted next to the unit names,
-                // but ConvertDensity multiplies by the same 1000 on the way out, so each round
-                // trip returns the input.
-                case Unit.DensityGramPerCubicCentimeter: fromValue /= 1000; return ConvertDensity(fromValue, toUnit);
-                case Unit.DensityMilligramPerCubicCentimeter: fromValue /= 1E+06; return ConvertDensity(fromValue, toUnit);
+                // 1 g/cm³ is 1000 kg/m³, and 1 mg/cm³ equals 1 kg/m³. ConvertDensity applies the
+                // inverse factors on the way out, so each round trip returns the input.
+                case Unit.DensityGramPerCubicCentimeter: fromValue *= 1000; return ConvertDensity(fromValue, toUnit);
+                case Unit.DensityMilligramPerCubicCentimeter: return ConvertDensity(fromValue, toUnit);
 
                 case Unit.AreaDensityKilogramPerSquareMeter: return ConvertAreaDensity(fromValue, toUnit);
                 case Unit.AreaDensityGramPerSquareMeter: fromValue /= 1000; return ConvertAreaDensity(fromValue, toUnit);
@@ -513,8 +512,8 @@ namespace MiveTra.Base.Units
             switch (toUnit)
             {
                 case Unit.DensityKilogramPerCubicmeter: return fromValue;
-                case Unit.DensityGramPerCubicCentimeter: return fromValue * 1000;
-                case Unit.DensityMilligramPerCubicCentimeter: return fromValue * 1000000;
+                case Unit.DensityGramPerCubicCentimeter: return fromValue / 1000;
+                case Unit.DensityMilligramPerCubicCentimeter: return fromValue;
                 default: throw new NotImplementedException(string.Format(CultureInfo.InvariantCulture, "Conversion from density to {0} is not implemented!", toUnit));
             }
         }
