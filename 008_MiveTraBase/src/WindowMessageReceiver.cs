@@ -113,8 +113,9 @@ namespace MiveTra.Base
 							{
 								// MessageReceiving is raised for all receivers before
 								// MessageReceived is raised for any of them.
-								NotifyAllReceivers(_MessageReceivers, msg, w => w.MessageReceiving);
-								NotifyAllReceivers(_MessageReceivers, msg, w => w.MessageReceived);
+								WeakReference[] receivers = _MessageReceivers.ToArray();
+								NotifyAllReceivers(receivers, msg, w => w.MessageReceiving);
+								NotifyAllReceivers(receivers, msg, w => w.MessageReceived);
 							}
 						}
 					}
