@@ -157,8 +157,8 @@ namespace MiveTra.Base.Communication.Items
                 return false;
             }
 
-            // Only this side's Server is checked for null: when this Server is null and the other
-            // is not, the addresses still count as equal.
+            // Server is checked for null on both sides: when only one Server is null, the
+            // addresses do not count as equal.
             if (Server != null)
             {
                 if (check.Server == null || Server.Count != check.Server.Count)
@@ -183,6 +183,10 @@ namespace MiveTra.Base.Communication.Items
                         return false;
                     }
                 }
+            }
+            else if (check.Server != null)
+            {
+                return false;
             }
 
             return true;
