@@ -79,8 +79,9 @@ namespace MiveTra.Base.Communication.Items.Events
                     );
                 }
                 // The sink handler is attached before the connection exists so that no delivered
-                // batch is missed, and it is attached again on every Init that gets past the
-                // AlreadyConnected check. Dispose detaches it.
+                // batch is missed; any attachment left by an earlier failed Init is removed first,
+                // so it is attached only once. Dispose detaches it.
+                _InternalEventSink.InternalEventOccured -= SinkEveventsOccurred;
                 _InternalEventSink.InternalEventOccured += SinkEveventsOccurred;
                 Occi occi = null;
                 Session session = null;
