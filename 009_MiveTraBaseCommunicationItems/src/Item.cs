@@ -396,7 +396,7 @@ namespace MiveTra.Base.Communication.Items
         {
             get
             {
-                if (Connected)
+                if (ProviderItem != null)
                 {
                     return ProviderItem.DataValue;
                 }

@@ -161,9 +161,9 @@ namespace MiveTra.Base.Communication.Items.Provider
                     // after RegFreeCall returns.
                     PlcItemFactory.RegFreeCall(_ActivationContext, ()=> value = _Item.Cache);
 
-                    // The cached value is reported as Good whatever the current Connected state
-                    // is. No timestamp is attached.
-                    item2 = new ItemValueResult(value, DataQuality.Good, null, new ItemResult(_UserItem));
+                    // The cached value is reported as Good while connected, else as NotConnected.
+                    // No timestamp is attached.
+                    item2 = new ItemValueResult(value, _Connected ? DataQuality.Good : DataQuality.NotConnected, null, new ItemResult(_UserItem));
                 }
                 catch (COMException e)
                 {
