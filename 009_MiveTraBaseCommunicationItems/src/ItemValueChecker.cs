@@ -47,7 +47,7 @@ namespace MiveTra.Base.Communication.Items
             {
                 _Logger.DebugFormat("ItemValueConverter created for {0}", communicationItem);
             }
-            var result = CheckSymbolsInternal<T>(itemDescriptions, isLittleEndian, 1);
+            var result = CheckSymbolsInternal<T>(itemDescriptions, isLittleEndian, descriptionItems.Item3);
             return result;
         }
 
@@ -71,7 +71,7 @@ namespace MiveTra.Base.Communication.Items
             {
                 _Logger.DebugFormat("ItemValueConverter created for {0}", communicationItem);
             }
-            var result = CheckSymbolsInternal<T>(itemDescriptions, isLittleEndian, 1, instance);
+            var result = CheckSymbolsInternal<T>(itemDescriptions, isLittleEndian, descriptionItems.Item3, instance);
             return result;
         }
 
@@ -102,9 +102,8 @@ namespace MiveTra.Base.Communication.Items
                     {
                         _Logger.DebugFormat("IsLittleEndian {0}", browser.IsLittleEndian);
                     }
-                    // The alignment in Item3 is passed on by neither public entry point, which
-                    // read only Item1 and Item2 and call the internal check with an alignment of
-                    // 1.
+                    // The alignment in Item3 is passed on by both public entry points to the
+                    // internal check.
                     return new Tuple<IEnumerable<ItemNodeBase>, bool, int>(item.Children, browser.IsLittleEndian, browser.Alignment);
                 }
 
