@@ -255,7 +255,7 @@ namespace MiveTra.Base.Communication.Items
 
             if (obj is SByte)
             {
-                return PrepareBytes(new[] { Converters.ToByte(obj) }, _ChangeByteOrder);
+                return PrepareBytes(new[] { unchecked((Byte)(SByte)obj) }, _ChangeByteOrder);
             }
 
             if (obj is Int16)
@@ -538,7 +538,7 @@ namespace MiveTra.Base.Communication.Items
             }
             else if (type == typeof(SByte))
             {
-                result = Converters.ToByte(bytes[offset]);
+                result = unchecked((SByte)bytes[offset]);
                 this.CalculateOffset(ref offset, 1);
             }
             else if (type == typeof(Int16))
@@ -583,13 +583,25 @@ namespace MiveTra.Base.Communication.Items
 
         private String GetString(Byte[] bytes, MarshalAsAttribute marshalAsAttribute, ref Int32 offset)
         {
-            // The text ends at the first zero byte at or after the offset, or at the end of the
-            // data. A fixed-width slot therefore stops at its first padding byte.
-            var indexOfNullTerm = Array.IndexOf(bytes, (Byte)0, offset);
+            // The text ends at the first zero byte at or after the offset, or at the end of its
+            // fixed-width slot or of the data. A fixed-width slot therefore stops at its first
+            // padding byte.
+            var searchLength = bytes.Length - offset;
+
+            if (marshalAsAttribute != null)
+            {
+                searchLength = Math.Min(searchLength, marshalAsAttribute.SizeConst);
+            }
+            else if (_MaxStringLength != _NoMaxStringLength)
+            {
+                searchLength = Math.Min(searchLength, _MaxStringLength);
+            }
+
+            var indexOfNullTerm = Array.IndexOf(bytes, (Byte)0, offset, searchLength);
 
             if (indexOfNullTerm == -1)
             {
-                indexOfNullTerm = bytes.Length;
+                indexOfNullTerm = offset + searchLength;
             }
 
             // Counted in bytes, not characters, so multi-byte encodings are measured as stored.
