@@ -121,7 +121,7 @@ namespace MiveTra.Base.Communication.Items.Provider
       
       // The entry node and base path are joined with the separator, e.g. entry "A" and base "B"
       // give "A" followed by the separator and "B".
-      string path = (string.IsNullOrEmpty(this._EntryNode) ? string.Empty : this._EntryNode + OcciProvider.OcciNodeNameSperator) + basePath;
+      string path = (string.IsNullOrEmpty(this._EntryNode) ? string.Empty : (string.IsNullOrEmpty(basePath) ? this._EntryNode : this._EntryNode + OcciProvider.OcciNodeNameSperator)) + basePath;
       return new[] { this.BuildNode(path, deep, withBlob) };
     }
 
