@@ -147,7 +147,7 @@ namespace MiveTra.Base.Communication.Items.Provider
 		/// with the old items followed by the new ones, and the old group is then disposed. Results
 		/// are written back to the positions of the items in the caller's array. An OcciException
 		/// marks every item of the group with the converted error category. Any other exception is
-		/// only logged, so those result slots stay null.
+		/// logged and marks every item of the group UnknownFailure.
 		/// </summary>
 		private void ConnectGroup(Item[] items, IGrouping<int, Item> grouping, ItemResult[] globalResults)
 		{
@@ -206,6 +206,10 @@ namespace MiveTra.Base.Communication.Items.Provider
 			catch( Exception ex )
 			{
 				_Logger.Fatal("Create group failed", ex);
+				foreach( Item item in internalItemsOfGroup )
+				{
+					globalResults[Array.IndexOf(items, item)] = new ItemResult(item, ResultCode.UnknownFailure, ex.Message);
+				}
 			}
 		}
 
@@ -273,6 +277,10 @@ namespace MiveTra.Base.Communication.Items.Provider
 
 			List<IProviderItem> listOfItems = new List<IProviderItem>();
 			List<Item> newConnectedItems = new List<Item>();
+			MappingValue previousValue;
+			_MapTable.TryGetValue(updateRate, out previousValue);
+			// Group id and slot of every old item, put back if the new group cannot be published.
+			List<Tuple<OcciProviderItem, int, uint>> oldPositions = allItems.Where(t => t != null).Select(t => Tuple.Create(t, t.GroupId, t.GroupIndex)).ToList();
 			MappingValue mappingValue = new MappingValue(
 				occiGroup,
 				listOfItems,
@@ -360,10 +368,42 @@ namespace MiveTra.Base.Communication.Items.Provider
 			{
 				if( mappingValue != null )
 				{
+					foreach( Item newItem in newConnectedItems )
+					{
+						OcciProviderItem newProviderItem = ProviderBase.GetProviderItem(newItem) as OcciProviderItem;
+						if( newProviderItem != null )
+						{
+							newProviderItem.DisconnectSelf = false;
+							newProviderItem.Dispose();
+							ProviderBase.DetachProviderItem(newItem, newProviderItem);
+						}
+						lock( _ConnectedItems )
+						{
+							_ConnectedItems.Remove(newItem);
+						}
+					}
+					foreach( Tuple<OcciProviderItem, int, uint> oldPosition in oldPositions )
+					{
+						oldPosition.Item1.GroupId = oldPosition.Item2;
+						oldPosition.Item1.GroupIndex = oldPosition.Item3;
+					}
+					MappingValue currentValue;
+					if( _MapTable.TryGetValue(updateRate, out currentValue) && currentValue == mappingValue )
+					{
+						if( previousValue != null )
+						{
+							_MapTable[updateRate] = previousValue;
+						}
+						else
+						{
+							_MapTable.Remove(updateRate);
+						}
+					}
 					mappingValue.Dispose();
 					mappingValue = null;
 				}
 				_Logger.Error("Internal unknown error!");
+				throw;
 			}
 			return mappingValue;
 		}
@@ -508,12 +548,12 @@ namespace MiveTra.Base.Communication.Items.Provider
 						return;
 					}
 					value = _MapTable[grouping.Key];
-				}
-				try
-				{
 					// A read lock lets reads and writes on the same group run in parallel, while a
 					// rebuild under the write lock waits for them.
 					value.Sync.EnterReadLock();
+				}
+				try
+				{
 					Group occiGroup = value.OcciGroup;
 					if( occiGroup == null )
 					{
@@ -587,10 +627,10 @@ namespace MiveTra.Base.Communication.Items.Provider
 						return;
 					}
 					value = _MapTable[grouping.Key];
+					value.Sync.EnterReadLock();
 				}
 				try
 				{
-					value.Sync.EnterReadLock();
 					Group occiGroup = value.OcciGroup;
 					if( occiGroup == null )
 					{
@@ -674,7 +714,7 @@ namespace MiveTra.Base.Communication.Items.Provider
 				if( sourceArray == null )
 				{
 					// A single value given for a blob array becomes a one-element array.
-					return new object[] { ConvertedToOcciValueType(OCCI_DATATYPE.OCCI_DT_BLOB, byteOrder, value) };
+					return new[] { (OCCI_BLOB)ConvertedToOcciValueType(OCCI_DATATYPE.OCCI_DT_BLOB, byteOrder, value) };
 				}
 
 				OCCI_BLOB[] blobArray = new OCCI_BLOB[sourceArray.Length];
@@ -699,7 +739,9 @@ namespace MiveTra.Base.Communication.Items.Provider
 					{
 						_Logger.WarnFormat("Couldn't convert single array item {0} into a {1}", value ?? "(null)", datatype);
 					}
-					return new[] { newConvertedValue };
+					Array singleItemArray = Array.CreateInstance(ConvertDataType(datatype), 1);
+					singleItemArray.SetValue(newConvertedValue, 0);
+					return singleItemArray;
 				}
 				Type toTypeOfInternalValue = ConvertDataType(datatype);
 				// If the array already has the right element type, it is passed through as the
