@@ -88,7 +88,7 @@ namespace MiveTra.Base.Communication.Items.Provider
     {
       // The last value is kept but marked NotConnected, and the cache is updated so that DataValue
       // reports the drop.
-      var v = new ItemValueResult(_Cache.Value, DataQuality.NotConnected, null, new ItemResult(_UserItem, ResultCode.NotConnected, "NotConnected"));
+      var v = new ItemValueResult(_Cache != null ? _Cache.Value : null, DataQuality.NotConnected, null, new ItemResult(_UserItem, ResultCode.NotConnected, "NotConnected"));
       _Cache = v;
       _Cached = true;
       _UserItem.OnChanged(new ItemChangedEventArgs(v));
@@ -100,7 +100,7 @@ namespace MiveTra.Base.Communication.Items.Provider
     /// </summary>
     internal void OcciReconnectNotify()
     {
-      var v = new ItemValueResult(_Cache.Value, DataQuality.Connected, null, new ItemResult(_UserItem));
+      var v = new ItemValueResult(_Cache != null ? _Cache.Value : null, DataQuality.Connected, null, new ItemResult(_UserItem));
 
       _UserItem.OnChanged(new ItemChangedEventArgs(v));
     }
