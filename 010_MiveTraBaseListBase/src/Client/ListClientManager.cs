@@ -236,6 +236,11 @@ namespace MiveTra.Base.ListBase.Client
     {
       if( disposing )
       {
+        if( _ClientSideProxy != null )
+        {
+          _ClientSideProxy.ConnectedChanged -= ClientSideProxyConnectedChanged;
+          _ClientSideProxy.Stop();
+        }
         if( (_ClientManager != null) && (_ClientManagerAssigned == false) ) _ClientManager.Dispose();
         _ClientSideProxy = null;
       }
