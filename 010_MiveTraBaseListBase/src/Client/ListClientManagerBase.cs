@@ -311,7 +311,7 @@ namespace MiveTra.Base.ListBase.Client
                 SyncCall(() => locClosureUser.RaiseConnectedChanged(true));
                 SyncCall(() => locClosureUser.RaiseListConnectedChanged(true));
                 IListClientManagerAccess alreadyActiveList;
-                lock (_ListConfigsSync)
+                lock (this._ListsSync)
                 {
                     var locList = new List<IListClient>();
                     if (this._Lists != null)
@@ -363,14 +363,15 @@ namespace MiveTra.Base.ListBase.Client
                 {
                     this._UserRegistered.Remove(list);
                 }
-                RemoveFromActiveLists(list);
-
-                if (this._Lists != null && this._Lists.Contains(list))
+                lock (this._ListsSync)
                 {
-                    var newList = new List<IListClient>();
-                    newList.AddRange(this._Lists);
-                    newList.Remove(list);
-                    this._Lists = newList.ToArray();
+                    if (this._Lists != null && this._Lists.Contains(list))
+                    {
+                        var newList = new List<IListClient>();
+                        newList.AddRange(this._Lists);
+                        newList.Remove(list);
+                        this._Lists = newList.ToArray();
+                    }
                 }
             }
             // Detached only after it has left every collection, so no further server messages are
@@ -467,6 +468,11 @@ namespace MiveTra.Base.ListBase.Client
                 foreach (IListClientManagerAccess locAlreadySent in this._ActiveLists.Keys)
                 {
                     sentActive[locAlreadySent.Name] = null;
+                }
+
+                foreach (var locStale in this._ActiveLists.Keys.Where(p => !this._UserRegistered.Contains(p)).ToList())
+                {
+                    RemoveFromActiveLists(locStale);
                 }
 
                 foreach (var locLists in this._UserRegistered)
