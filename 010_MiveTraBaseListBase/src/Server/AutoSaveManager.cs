@@ -374,8 +374,9 @@ namespace MiveTra.Base.ListBase.Server
 		/// <summary>Starts the immediate saving.</summary>
 		private void StartImmediateSaving()
 		{
-			if (this._SavingMode == AutoSavingMode.Immediate)
-				this._WorkerEvent.Set();
+			var workerEvent = this._WorkerEvent;
+			if (this._SavingMode == AutoSavingMode.Immediate && workerEvent != null)
+				workerEvent.Set();
 		}
 
 		/// <summary>Releases unmanaged and - optionally - managed resources.</summary>
