@@ -53,7 +53,13 @@ namespace MiveTra.Base.ListBase.Server
       /// <param name="clients">The clients.</param>
       protected override void NotifyClient(string listName, ActionData data, IClientInfo[] clients)
       {
-         foreach (var client in this._Clients)
+         ListClientManagerLocalProcess[] snapshot;
+         lock (this._Clients)
+         {
+            snapshot = this._Clients.ToArray();
+         }
+
+         foreach (var client in snapshot)
          {
             // A null array means every registered client receives the change; an empty array
             // matches no client, so nobody is notified.
