@@ -321,33 +321,33 @@ namespace MiveTra.Base.ListBase.Server
       // remove mapping
       if (!e.Connected)
       {
-        IClientInfo key = null ;
-        SipcClientInfo sipcClientInfo = null ;
+        var removed = new List<KeyValuePair<IClientInfo , MappingInfo>>( ) ;
         lock (_ClientInfoMapping)
         {
           foreach (var mappingInfo in _ClientInfoMapping)
           {
             // Matched by SIPC connection id, not by list client id, so one dropped connection
-            // removes the first mapping it finds.
+            // removes every mapping registered over it.
             if (mappingInfo.Value.ClientInfo.ClientId == e.ClientInfo.ClientId)
             {
-              // Removing and then breaking immediately keeps the enumeration valid.
-              _ClientInfoMapping.Remove( mappingInfo.Key ) ;
-
-              key = mappingInfo.Key ;
-              sipcClientInfo = mappingInfo.Value.ClientInfo ;
-              break ;
+              removed.Add( mappingInfo ) ;
             }
+          }
+
+          // Removing after the enumeration keeps it valid.
+          foreach (var mappingInfo in removed)
+          {
+            _ClientInfoMapping.Remove( mappingInfo.Key ) ;
           }
         }
 
-        if (key != null)
+        foreach (var mappingInfo in removed)
         {
-          Logger.InfoFormat( "Client {0} disconnected from assigned SIPC client ({1})" , key.ClientId , sipcClientInfo.ClientId ) ;
+          Logger.InfoFormat( "Client {0} disconnected from assigned SIPC client ({1})" , mappingInfo.Key.ClientId , mappingInfo.Value.ClientInfo.ClientId ) ;
 
           DumpConnectedClients( ) ;
 
-          ClientChanged( key , false ) ;
+          ClientChanged( mappingInfo.Key , false ) ;
         }
       }
     }
@@ -565,11 +565,11 @@ namespace MiveTra.Base.ListBase.Server
         {
           var groups = GroupOrderedByTypes( actions ) ;
 
-          // The union of added and removed ids is passed as the modification filter. Modify
-          // entries for an id that is also added or removed in this batch are dropped.
+          // The removed ids are passed as the modification filter. Modify entries for an id that
+          // is also removed in this batch are dropped.
           var reworkedAction = groups.Select(
                                              i =>
-                                             CreateAggregateActionData( i , addedAndDeletedInThisQueue , newEntries.Union( obsoleteIds ) ) ).ToList(
+                                             CreateAggregateActionData( i , addedAndDeletedInThisQueue , obsoleteIds ) ).ToList(
                                                                                                                                                      ).Where( i => i != null ) ;
           var resultActionData = reworkedAction.ToList( ) ;
           if (resultActionData.Any( ))
@@ -676,11 +676,11 @@ namespace MiveTra.Base.ListBase.Server
                                                                           EntryDataChangeType changeType )
       {
         // The list is reversed before grouping and reversed back after, and each group keeps its
-        // Last element. This keeps one entry per id: the earliest entry for that id, at the
-        // position of its first occurrence.
+        // First element. This keeps one entry per id: the latest entry for that id, at the
+        // position of its last occurrence.
         var entries = dataEntries.Where( i => getOutput( i ) != null ).SelectMany( getOutput ).Where( i => !ignoreEntries.Contains( getId( i ) ) )
           .Where( i => (!ignoreModifications.Contains( getId( i ) ) && changeType == EntryDataChangeType.Modify) || changeType != EntryDataChangeType.Modify ).Reverse( )
-          .GroupBy( getId ).Select( i => i.Last( ) ).Reverse( ).ToArray( ) ;
+          .GroupBy( getId ).Select( i => i.First( ) ).Reverse( ).ToArray( ) ;
 
         return entries ;
       }
