@@ -1229,9 +1229,10 @@ namespace MiveTra.Base.ListBase.UI.Inline
                     }
                     finally
                     {
-                        // The lock is kept only for an accepted inline edit; it is released after
-                        // a direct server modify, on cancel, and when an exception is thrown.
-                        if (!UseInlineEdit || cancelled)
+                        // The lock is kept for an accepted inline edit and for a row with pending
+                        // inline changes; it is released after a direct server modify, and on
+                        // cancel for an unmodified row.
+                        if (!UseInlineEdit || (cancelled && orgRowData.InlineEditState == RowDataInlineEditState.Unmodified))
                         {
                             if (_List.LockingMode == ServerLockingMode.Explicit)
                             {
@@ -1387,8 +1388,8 @@ namespace MiveTra.Base.ListBase.UI.Inline
         }
 
         /// <summary>
-        /// Inserts before the previous entry, or before the row itself when it is first. Example
-        /// with ids [5, 7, 9] and row 9: insert before 7. Does nothing without a row.
+        /// Inserts before the row itself. Example with ids [5, 7, 9] and row 9: insert before 9.
+        /// Does nothing without a row.
         /// </summary>
         protected virtual void AddItemAboveExecuteFunction(object o)
         {
@@ -1406,7 +1407,7 @@ namespace MiveTra.Base.ListBase.UI.Inline
                         }
                         else
                         {
-                            OnUserInsert(entries[i - 1].Id, null);
+                            OnUserInsert(entries[i].Id, null);
                         }
                         break;
                     }
