@@ -531,6 +531,12 @@ namespace MiveTra.Base.ListBase.UI
                 _List = value;
                 if (!ReferenceEquals(oldValue, _List))
                 {
+                    // Handlers come off the old list first, also when none of its tables is alive.
+                    if (oldValue != null)
+                    {
+                        oldValue.ListConnectedChanged -= ListConnectedChanged;
+                        oldValue.ListChanged -= ListChanged;
+                    }
                     // List has changed
                     AdapterTableEntry[] ates = AdapterTables.GetTablesFromList(this);
                     foreach (AdapterTableEntry ate in ates)
@@ -538,8 +544,6 @@ namespace MiveTra.Base.ListBase.UI
                         var table = ate.WeakTable.Target as Table;
                         if (table != null)
                         {
-                            // This subscribes to the new list only; handlers on the old list are
-                            // not removed here.
                             AttachToTableInternal(ate, table);
                         }
                     }
@@ -746,9 +750,11 @@ namespace MiveTra.Base.ListBase.UI
             IListClient list = List;
             if (list == null)
                 return;
-            // Handlers are added on every attach; attaching the same adapter to several tables
-            // subscribes it several times and ListChanged then runs once per subscription.
+            // Handlers are removed before they are added, so the adapter is subscribed once no
+            // matter how many tables it is attached to; ListChanged updates all of them.
+            list.ListConnectedChanged -= ListConnectedChanged;
             list.ListConnectedChanged += ListConnectedChanged;
+            list.ListChanged -= ListChanged;
             list.ListChanged += ListChanged;
             IEnumerable<ParameterConfigBase> config = list.ParameterConfig;
             if (config != null)
@@ -766,6 +772,12 @@ namespace MiveTra.Base.ListBase.UI
             IListClient list = List;
             if (list == null)
                 return;
+            foreach (AdapterTableEntry other in AdapterTables)
+            {
+                // Another live table still uses this adapter, so its handlers stay.
+                if (!ReferenceEquals(other, ate) && ReferenceEquals(other.Adapter, this) && other.WeakTable.IsAlive)
+                    return;
+            }
             list.ListConnectedChanged -= ListConnectedChanged;
             list.ListChanged -= ListChanged;
         }
@@ -1093,8 +1105,7 @@ namespace MiveTra.Base.ListBase.UI
                 {
                     if (list[i].Id == orw.Id)
                     {
-                        // For the first row the insert goes before that row itself; otherwise it
-                        // goes before the previous row's id.
+                        // The insert goes before the selected row itself.
                         if (i == 0)
                         {
                             OnUserInsert(orw.Id, null);
@@ -1102,7 +1113,7 @@ namespace MiveTra.Base.ListBase.UI
                         }
                         else
                         {
-                            OnUserInsert(list[i - 1].Id, null);
+                            OnUserInsert(orw.Id, null);
                             return;
                         }
                     }
