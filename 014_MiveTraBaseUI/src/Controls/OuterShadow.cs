@@ -44,9 +44,11 @@ namespace MiveTra.Base.UI.Controls
         return;
       }
 
-      // Nothing is drawn unless the depth is positive and both sizes are at least twice the depth.
+      // Nothing is drawn unless the depth is positive and both sizes are at least twice the depth
+      // and twice the corner radius.
       // With depth 4, the element must be at least 8 by 8.
-      if (ShadowDepth > 0 && ActualWidth >= (ShadowDepth * 2) && ActualHeight >= (ShadowDepth * 2))
+      if (ShadowDepth > 0 && ActualWidth >= (ShadowDepth * 2) && ActualHeight >= (ShadowDepth * 2)
+        && ActualWidth >= (CornerRadius * 2) && ActualHeight >= (CornerRadius * 2))
       {
         /* Main background shadow rectagle */
         var middleStrip = new Rect(ShadowDepth, ShadowDepth, ActualWidth - (CornerRadius), ActualHeight - (CornerRadius));
