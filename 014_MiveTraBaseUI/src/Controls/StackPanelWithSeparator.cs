@@ -146,7 +146,7 @@ namespace MiveTra.Base.UI.Controls
 
         // There are count - 1 gaps between count children. Math.Max keeps an empty panel at zero
         // instead of a negative height.
-        var separatorHeight = Math.Max(count - 1, 0) * _Separator.DesiredSize.Height;
+        var separatorHeight = Math.Max(count - 1, 0) * (double)_SeparatorHeight;
         size.Height += separatorHeight;
       }
 
@@ -226,7 +226,7 @@ namespace MiveTra.Base.UI.Controls
           if (parent != null)
           {
             var count = parent.Children.Count;
-            var height = visual.DesiredSize.Height;
+            var height = (double)_SeparatorHeight;
             var yOffset = 0.0;
 
             var startX = Math.Max(0, visual.Margin.Left);
