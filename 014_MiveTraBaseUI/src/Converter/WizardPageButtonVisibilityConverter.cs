@@ -17,14 +17,14 @@ namespace MiveTra.Base.UI.Converter {
         #region IMultiValueConverter Members
 
         /// <summary>
-        /// values[0] is the page's own visibility and must be a Visibility. values[1] is an
-        /// explicit override.
+        /// values[0] is the page's own visibility, a Visibility or UnsetValue, which is passed on.
+        /// values[1] is an explicit override.
         /// </summary>
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture) {
             if (values == null)
                 throw new ArgumentNullException("values");
 
-            var visibilityOnCurrentPage = (Visibility) values[0];
+            var visibilityOnCurrentPage = values[0] == DependencyProperty.UnsetValue ? DependencyProperty.UnsetValue : (object) (Visibility) values[0];
             Visibility? explicitVisibility = null;
             // UnsetValue means the override source has no value, so the page's visibility applies.
             if (values[1] != DependencyProperty.UnsetValue) {
