@@ -63,6 +63,10 @@ namespace MiveTra.Base.UI
         // do not change!!!
         private static readonly NativeMethods.WndProc _StaticWndProcDelegate = CustomWndProc;
 
+        [DllImport("user32.dll", SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DestroyWindow(IntPtr hWnd);
+
         #endregion
 
         #region fog region (attached property)
@@ -141,7 +145,7 @@ namespace MiveTra.Base.UI
                              }
                              // Destroys the fog window and unregisters its class so the next
                              // Create can register it again with the current style brush.
-                             NativeMethods.SendMessage(fogWindow, NativeMethods.WM_DESTROY, IntPtr.Zero, IntPtr.Zero);
+                             DestroyWindow(fogWindow);
                              bool unregistered = NativeMethods.UnregisterClassW("fogwindow", new WindowInteropHelper(window).Handle);
                          }
                          if (dimming == FogWindowDimming.DimmingAll || dimming == FogWindowDimming.DimmingRegionsOnly)
