@@ -70,13 +70,19 @@ namespace MiveTra.Base.UI.Language
                 var hyphString = builder.ToString();
 
 
-                // Distinct keeps a repeated word from being replaced twice, which would insert its
-                // break points again.
-                foreach (string i in SplitWords(hyphString).Distinct())
+                // Each piece is hyphenated at its own position, so a word is never replaced inside
+                // another word and no break points are inserted twice.
+                var output = new StringBuilder();
+                int at = 0;
+                foreach (string i in SplitWords(hyphString))
                 {
+                    int idx = hyphString.IndexOf(i, at, StringComparison.Ordinal);
                     HyphenResult hyphenWord = hyph.Hyphenate(i);
-                    builder = builder.Replace(i, hyphenWord.HyphenatedWord);
+                    output.Append(hyphString, at, idx - at).Append(hyphenWord.HyphenatedWord);
+                    at = idx + i.Length;
                 }
+                output.Append(hyphString, at, hyphString.Length - at);
+                builder = output;
 
 
                 builder = builder.Replace('=', '\u00AD');
