@@ -50,7 +50,10 @@ namespace MiveTra.Base.UI
       {
         // Looks up the key with no resource manager and no culture, leaving both choices to the
         // current thread's language manager, so the text follows language changes at read time.
-        return UIAdjustments.CurrentThreadLanguageManager.GetString((System.Resources.ResourceManager)null, _DisplayName, (System.Globalization.CultureInfo)null);
+        var manager = UIAdjustments.CurrentThreadLanguageManager;
+        if (manager == null)
+          return _DisplayName;
+        return manager.GetString((System.Resources.ResourceManager)null, _DisplayName, (System.Globalization.CultureInfo)null);
       }
     }
   }
