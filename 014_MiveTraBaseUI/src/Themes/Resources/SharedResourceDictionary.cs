@@ -52,6 +52,11 @@ namespace MiveTra.Base.UI.Themes.Resources
                         // propagate, and nothing is cached.
                         _Logger.Error(ex.Message);
                         _SourceUri = GetThemeUri("default", value);
+                        if (_SharedDictionaries.ContainsKey(_SourceUri))
+                        {
+                            this.MergedDictionaries.Add(_SharedDictionaries[_SourceUri]);
+                            return;
+                        }
                         base.Source = _SourceUri;
                     }
                     _SharedDictionaries.Add(_SourceUri, this);
