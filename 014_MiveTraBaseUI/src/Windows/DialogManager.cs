@@ -574,6 +574,11 @@ namespace MiveTra.Base.UI.Windows
                 window.Owner = fog;
                 return true;
             }
+            fog.Close();
+            if (icw != null)
+            {
+                icw.Show();
+            }
             return null;
         }
     }
