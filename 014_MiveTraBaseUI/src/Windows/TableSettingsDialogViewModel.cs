@@ -192,12 +192,12 @@ namespace MiveTra.Base.UI.Windows
                 this.NonVisibleColumns.Refresh();
                 this.VisibleColumns.Refresh();
                 Reorder();
-                // Single throws if no setting has the preceding Sequence, which happens when the
-                // added column is the only visible one (Sequence 1).
-                var setting = ColumnSettings.OrderBy(o => o.Sequence).Single(o => o.Sequence == columnSetting.Sequence - 1);
+                // No setting has the preceding Sequence when the added column is the only visible
+                // one (Sequence 1); then nothing is frozen before it.
+                var setting = ColumnSettings.OrderBy(o => o.Sequence).SingleOrDefault(o => o.Sequence == columnSetting.Sequence - 1);
                 // If the column just before it is frozen, the new last column may join the frozen
                 // block.
-                if (setting.Freeze)
+                if (setting != null && setting.Freeze)
                 {
                     columnSetting.CanFreeze = true;
                 }
@@ -243,7 +243,7 @@ namespace MiveTra.Base.UI.Windows
                 this.VisibleColumns.Refresh();
                 this.NonVisibleColumns.Refresh();
                 Reorder();
-                var next = ColumnSettings.Where(s => s.Visible).Skip(index - (isFrozen ? 1 : 0)).FirstOrDefault();
+                var next = ColumnSettings.Where(s => s.Visible).OrderBy(s => s.Sequence).Skip(index - (isFrozen ? 1 : 0)).FirstOrDefault();
                 if (next != null)
                 {
                     next.Freeze = isFrozen;
@@ -401,6 +401,7 @@ namespace MiveTra.Base.UI.Windows
                     var cs = o as IColumnSetting;
                     return (cs != null && !cs.Visible);
                 };
+                this.NonVisibleColumns.SortDescriptions.Add(new SortDescription("Sequence", ListSortDirection.Ascending));
 
                 this.VisibleColumns = new CollectionViewSource() { Source = this.ColumnSettings }.View;
                 this.VisibleColumns.Filter = o =>
@@ -408,6 +409,7 @@ namespace MiveTra.Base.UI.Windows
                     var cs = o as IColumnSetting;
                     return (cs != null && cs.Visible);
                 };
+                this.VisibleColumns.SortDescriptions.Add(new SortDescription("Sequence", ListSortDirection.Ascending));
 
                 this.Reorder();
 
