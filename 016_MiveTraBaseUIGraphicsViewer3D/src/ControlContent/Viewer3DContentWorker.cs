@@ -94,18 +94,17 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.ControlContent {
                         // search for a circular zone with same id's as the tool
                         if (circularZone.AdditionalId2.Equals(loadedComponent.AdditionalId2)) {
                             // Found the spindle, now check for existing tool.
+                            string previousItemName = circularZone.AssignedItemName;
                             Collection<Object3D> externalObjects = LoadAssignedExternalObject(circularZone, loadedComponent, modelToVisualObjectMapper);
 
                             // An existing item on the zone is removed before the new objects are
                             // added, so a zone never shows two assigned items at once.
                             if (dropZoneObject.Value != null) {
-                                visualObjectContainer.RemoveVisualItem(circularZone.AssignedItemName);
+                                visualObjectContainer.RemoveVisualItem(previousItemName);
                             }
 
                             // The new objects are added after the old item is removed;
-                            // AssignedItemName was already set to the new component name by the
-                            // load call, so the removal uses the name of the newly loaded
-                            // component.
+                            // the removal uses the name the zone held before the load call.
                             visualObjectContainer.AddReferenceObjects(externalObjects);
 
                             // save the replacing circular Zones to lists
@@ -152,10 +151,11 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.ControlContent {
                     GeneratedCircularZone circularZone = dropZone.Key as GeneratedCircularZone;
 
                     if (circularZone != null) {
+                        string previousItemName = circularZone.AssignedItemName;
                         Collection<Object3D> externalObjects = LoadAssignedExternalObject(circularZone, loadedComponent, modelToVisualObjectMapper);
 
                         if (dropZone.Value != null) {
-                            visualObjectContainer.RemoveVisualItem(circularZone.AssignedItemName);
+                            visualObjectContainer.RemoveVisualItem(previousItemName);
                         }
 
                         visualObjectContainer.AddReferenceObjects(externalObjects);
