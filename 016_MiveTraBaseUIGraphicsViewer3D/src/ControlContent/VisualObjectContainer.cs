@@ -498,12 +498,18 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.ControlContent
               // reference objects.
               Object3D secondLabelSurface =
                 GetObject3DFromName(zoneObject.AssignedSecondLabelSurface);
-              removeItems.Add(secondLabelSurface);
+              if (secondLabelSurface != null)
+              {
+                removeItems.Add(secondLabelSurface);
+              }
             }
             if (!string.IsNullOrEmpty(zoneObject.AssignedFirstLabelSurface))
             {
               Object3D firstLabelSurface = GetObject3DFromName(zoneObject.AssignedFirstLabelSurface);
-              removeItems.Add(firstLabelSurface);
+              if (firstLabelSurface != null)
+              {
+                removeItems.Add(firstLabelSurface);
+              }
             }
             RemoveFromModelObjects(referenceObject);
             removeItems.Add(referenceObject);
