@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Media;
 using MiveTra.Base.UI.Graphics.Viewer3D.Configuration;
@@ -61,8 +62,16 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.Info
     private static Color GetColor(string itemColor, Color fallBackColor)
     {
       // ConvertFromString throws on an unparseable string rather than returning null, so the
-      // fallback only covers a null result.
-      var color = ColorConverter.ConvertFromString(itemColor);
+      // fallback covers both a null result and an unparseable string.
+      object color;
+      try
+      {
+        color = ColorConverter.ConvertFromString(itemColor);
+      }
+      catch (FormatException)
+      {
+        color = null;
+      }
       if (color != null)
       {
         return (Color)color;
