@@ -88,14 +88,15 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.Mapper
                 var componentGroup = component3D as Component3DGroup;
                 if (componentGroup != null)
                 {
-                    // This records positions of nested groups as they were before arrays are
-                    // removed, so these indices can shift once removals happen below.
+                    // This records positions of nested groups as they will be after arrays are
+                    // removed, since array components are not counted.
                     component3DIndexWithArray.Add(index);
                     // The nested group is expanded here and then again in the second pass, so it
                     // gets expanded twice.
                     ExpandArrayToComponent3DGroup(componentGroup);
                 }
-                index++;
+                if (componentAngularArray == null)
+                    index++;
             }
 
             foreach (var component3D in component3DUsedForArrays)
@@ -106,8 +107,7 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.Mapper
             }
 
             component3DGroup.Subcomponents.AddRange(generatedComponents3D);
-            // The second pass re-fetches each recorded index and applies the cast check again,
-            // because after removals the slot may hold a different component or none at all.
+            // The second pass re-fetches each recorded index and applies the cast check again.
             foreach (var index1 in component3DIndexWithArray)
             {
                 var componentGroup = component3DGroup.Subcomponents[index1] as Component3DGroup;
