@@ -172,6 +172,7 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.Mapper
             var object3DCollection = new List<Object3D>();
             if (angularArray != null)
             {
+                var baseName = angularArray.Component3DForArray?.Name;
                 for (var arrayObjectIndex = 0;
                     arrayObjectIndex < angularArray.ItemCount;
                     arrayObjectIndex++)
@@ -202,7 +203,7 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.Mapper
                         arrayObjectIndexReadableNumber.ToString(
                             CultureInfo.InvariantCulture);
 
-                    var name = angularArray.Component3DForArray.Name + StringDivider +
+                    var name = baseName + StringDivider +
                                arrayObjectIndexReadableNumberString;
 
                     // The shared template component is changed here, so every generated item takes
