@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using MiveTra.Base.UI.Graphics.Content3D.Model3D;
 using MiveTra.Base.UI.Graphics.Content3D.Model3D.Positioning;
 using MiveTra.Base.UI.Graphics.Viewer3D.ModelVisualContent3D;
@@ -11,6 +12,8 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.Mapper
     /// </summary>
     public class RectangularZoneGenerator : Object3DGeneratorBase
     {
+        private static readonly ConditionalWeakTable<RectangularZone, TranslationTransform> AddedOffsetTranslations =
+            new ConditionalWeakTable<RectangularZone, TranslationTransform>();
         public override Object3D GenerateVisualObjectFromComponent3D(Component3DBase component3D,
             TransformationCollection transformationGroup)
         {
@@ -24,15 +27,18 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.Mapper
         }
 
         /// <summary>
-        /// Changes the zone's own TransformationGroup. The detail offset translation is added on
-        /// every call because it is a new instance that Contains cannot match, so converting the
-        /// same zone twice applies the offset twice.
+        /// Changes the zone's own TransformationGroup. The detail offset translation instance that
+        /// was added is remembered per zone, so converting the same zone again does not apply the
+        /// offset a second time.
         /// </summary>
         private static Object3D ConvertRectangularZoneToObject3D(
             RectangularZone rectangularZone,
             IEnumerable<Transformation> transformationGroup)
         {
-            if (!rectangularZone.OffsetToDetail.Equals(new Coordinate3D()))
+            TranslationTransform addedTranslation;
+            if (!rectangularZone.OffsetToDetail.Equals(new Coordinate3D()) &&
+                (!AddedOffsetTranslations.TryGetValue(rectangularZone, out addedTranslation) ||
+                 !rectangularZone.TransformationGroup.Contains(addedTranslation)))
             {
                 // A copy of the offset is made so the translation does not share the zone's
                 // coordinate object.
@@ -41,6 +47,8 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.Mapper
                     rectangularZone.OffsetToDetail.Y,
                     rectangularZone.OffsetToDetail.Z));
                 rectangularZone.TransformationGroup.Add(translationTransform);
+                AddedOffsetTranslations.Remove(rectangularZone);
+                AddedOffsetTranslations.Add(rectangularZone, translationTransform);
             }
 
             foreach (var transformation in transformationGroup)
