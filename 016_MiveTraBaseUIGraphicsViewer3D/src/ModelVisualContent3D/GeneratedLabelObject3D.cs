@@ -81,7 +81,7 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.ModelVisualContent3D
 
                     // The offset translation is applied first, followed by the children of an
                     // existing group transform. A Transform that is not a Transform3DGroup is
-                    // dropped and replaced by the translation alone.
+                    // added after the translation as a single child.
                     var labelTransformGroupTotalOffset = new Transform3DGroup();
                     labelTransformGroupTotalOffset.Children.Add(new TranslateTransform3D(offsetToFaceCenterFromLabel));
 
@@ -92,6 +92,10 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.ModelVisualContent3D
                         {
                             labelTransformGroupTotalOffset.Children.Add(child);
                         }
+                    }
+                    else if (Transform != null)
+                    {
+                        labelTransformGroupTotalOffset.Children.Add(Transform);
                     }
 
                     // Transform is overwritten, so each further LoadContent call stacks another
