@@ -260,6 +260,7 @@ namespace HelixToolkit.Wpf
         public double Length { get; set; }
         public double Width { get; set; }
         public Vector3D Normal { get; set; }
+        public Vector3D LengthDirection { get; set; }
         public int DivLength { get; set; }
         public int DivWidth { get; set; }
     }

@@ -103,6 +103,7 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.ModelVisualContent3D
                                           DivWidth = 10,                                          
                                           Material = defaultMaterial,
                                           Transform = Transform,
+                                          LengthDirection = Normal.Equals(new Vector3D(1, 0, 0)) ? new Vector3D(0, 1, 0) : new Vector3D(1, 0, 0),
                                           Normal = Normal
                                       };
 
@@ -159,13 +160,13 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.ModelVisualContent3D
             switch (i)
             {
                 case 0:
-                    // For +Z the start point keeps Center.Z while X and Y are relative, so a
-                    // nonzero Center.Z is counted again on top of the translation.
+                    // For +Z the start point lies in the zone plane, with X and Y relative to
+                    // the zone centre.
                     if (Normal.Equals(new Vector3D(0,0,1)))
                     {
                         length = Width;
                         normal = new Vector3D(0, 1, 0);
-                        center  = new Point3D(Length/-2, Width / -2, Center.Z);
+                        center  = new Point3D(Length/-2, Width / -2, 0);
                     }
                     if (Normal.Equals(new Vector3D(0,1,0)))
                     {
@@ -176,7 +177,7 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.ModelVisualContent3D
                     if (Normal.Equals(new Vector3D(1, 0, 0)))
                     {
                         length = Length;
-                        normal = new Vector3D(1, 0, 0);
+                        normal = new Vector3D(0, 1, 0);
                         center  = new Point3D(0, Length / -2, Width / -2);
                     }
 
@@ -186,7 +187,7 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.ModelVisualContent3D
                     {
                         length = Width;
                         normal = new Vector3D(0, -1, 0);
-                        center = new Point3D(Length / 2, Width / 2, Center.Z);
+                        center = new Point3D(Length / 2, Width / 2, 0);
                     }
                     if (Normal.Equals(new Vector3D(0,1,0)))
                     {
@@ -197,7 +198,7 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.ModelVisualContent3D
                     if (Normal.Equals(new Vector3D(1, 0, 0)))
                     {
                         length = Length;
-                        normal = new Vector3D(1, 0, 0);
+                        normal = new Vector3D(0, -1, 0);
                         center = new Point3D(0, Length / 2, Width / 2);
                     }
                     return new Tuple<double, Vector3D, Point3D>(length, normal, center);
@@ -206,7 +207,7 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.ModelVisualContent3D
                     {
                         length = Length;
                         normal = new Vector3D(1, 0, 0);
-                        center = new Point3D(Length / -2, Width / -2, Center.Z);
+                        center = new Point3D(Length / -2, Width / -2, 0);
                     }
                     if (Normal.Equals(new Vector3D(0,1,0)))
                     {
@@ -226,7 +227,7 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.ModelVisualContent3D
                     {
                         length = Length;
                         normal = new Vector3D(-1, 0, 0);
-                        center = new Point3D(Length / 2, Width / 2, Center.Z);
+                        center = new Point3D(Length / 2, Width / 2, 0);
                     }
                     if (Normal.Equals(new Vector3D(0,1,0)))
                     {
