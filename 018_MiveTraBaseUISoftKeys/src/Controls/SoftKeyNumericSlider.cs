@@ -37,9 +37,9 @@ namespace MiveTra.Base.UI.SoftKeys.Controls
         {
             // A descriptor is used instead of property metadata because NumericValueProperty
             // belongs to the base class; this keeps the dial arrow, arc and formatted string in
-            // step with every value change.
-            DependencyPropertyDescriptor descriptor = DependencyPropertyDescriptor.FromProperty(NumericValueProperty, typeof(SoftKeyNumericSlider));
-            descriptor.AddValueChanged(this, OnValuePropertyChanged);
+            // step with every value change while the key is loaded.
+            Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
         }
 
         [SuppressMessage("Microsoft.Performance", "CA1810:InitializeReferenceTypeStaticFieldsInline", Justification = "Static Constructor needed to override Metadata")]
@@ -242,7 +242,7 @@ namespace MiveTra.Base.UI.SoftKeys.Controls
             var searchDistance = Math.Abs(softkey._OldAngle - angle);
 
             // set animation duration depending on animation timespan and changed distance
-            doubleAnimation.Duration = new Duration(TimeSpan.FromSeconds((searchDistance / 1000) * Animation.GetAnimationDuration(AnimationType.FastUI).TimeSpan.Milliseconds));
+            doubleAnimation.Duration = new Duration(TimeSpan.FromMilliseconds((searchDistance / 1000) * Animation.GetAnimationDuration(AnimationType.FastUI).TimeSpan.TotalMilliseconds));
 
             // rotate
             RotateTransform rotation = softkey.Template.FindName("PART_ArrowRotation", softkey) as RotateTransform;
@@ -361,6 +361,20 @@ namespace MiveTra.Base.UI.SoftKeys.Controls
                 routedArgs.RoutedEvent = CurrentValueChangedEvent;
                 RaiseEvent(routedArgs);
             }
+        }
+
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            DependencyPropertyDescriptor descriptor = DependencyPropertyDescriptor.FromProperty(NumericValueProperty, typeof(SoftKeyNumericSlider));
+            descriptor.RemoveValueChanged(this, OnValuePropertyChanged);
+            descriptor.AddValueChanged(this, OnValuePropertyChanged);
+            OnValuePropertyChanged(this, null);
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            DependencyPropertyDescriptor descriptor = DependencyPropertyDescriptor.FromProperty(NumericValueProperty, typeof(SoftKeyNumericSlider));
+            descriptor.RemoveValueChanged(this, OnValuePropertyChanged);
         }
 
         #endregion EventHandler
