@@ -206,6 +206,7 @@ namespace MiveTra.Base.UI.SoftKeys.Controls
             // The value is snapped to the nearest multiple of Step counted from zero, not from
             // MinValue. For example, 7.3 with Step 0.5 gives 7.5.
             calculatedValue = (Math.Round(calculatedValue / softkey.Step) * softkey.Step);
+            calculatedValue = Math.Max(softkey.MinValue, Math.Min(softkey.MaxValue, calculatedValue));
 
             // numeric value DegreesPerIncrement
             double degreesPerIncrement = ((softkey.MaxValue - softkey.MinValue) / 270);

@@ -286,9 +286,10 @@ namespace MiveTra.Base.UI.SoftKeys.Dialogs
                 NumericValue = MaximumValue;
             }
 
-            // Snaps to a multiple of Step after clamping. The result can land just past a limit,
-            // for example Minimum 0, Maximum 10 and Step 3 turns 10 into 12, and Step 0 gives NaN.
+            // Snaps to a multiple of Step after clamping, then holds a result past a limit at that
+            // limit, for example Minimum 0, Maximum 11 and Step 3 keeps 11. Step 0 gives NaN.
             NumericValue = Math.Round(NumericValue / Step) * Step;
+            NumericValue = Math.Max(MinimumValue, Math.Min(MaximumValue, NumericValue));
 
             // Maps the value range onto a 270 degree sweep, so reqAngle runs from 0 at the minimum
             // to 270 at the maximum. Example: Minimum 0 and Maximum 540 give a factor of 2, so a
