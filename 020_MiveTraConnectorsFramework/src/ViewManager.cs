@@ -208,7 +208,7 @@ namespace MiveTra.Connectors.Framework
             _FirstConnect = false;
             IEnumerable<ViewItem> viewItems;
             lock (_ViewsSemaphore)
-                viewItems = _ActiveViews.Select(i => ToWcf(i, ViewState.Running));
+                viewItems = _ActiveViews.Select(i => ToWcf(i, ViewState.Running)).ToArray();
             // All views are sent as Running first. The active view is set afterwards, so the
             // framework has the list before the activation.
             e.Proxy.SetSubViewStates(viewItems);
