@@ -152,8 +152,7 @@ namespace MiveTra.Connectors.Framework.Diagnose
     }
 
     /// <summary>
-    /// Both RelatedMessageIds and Parameters on the contract are enumerated without a null check,
-    /// so a contract that has either one unset throws here.
+    /// A contract with RelatedMessageIds or Parameters unset gives empty lists.
     /// </summary>
     private static Cause ConvertReverseCause(Contracts2.Cause cause)
     {
@@ -164,17 +163,23 @@ namespace MiveTra.Connectors.Framework.Diagnose
 
       // The ids are copied into a new list so the proxy does not share the contract's sequence.
       var relatedMessageList = new List<string>();
-      foreach (var messageId in cause.RelatedMessageIds)
+      if (cause.RelatedMessageIds != null)
       {
-        relatedMessageList.Add(messageId);
+        foreach (var messageId in cause.RelatedMessageIds)
+        {
+          relatedMessageList.Add(messageId);
+        }
       }
       dest.RelatedMessageIds = relatedMessageList;
 
-      foreach (var parameter in cause.Parameters)
+      if (cause.Parameters != null)
       {
-        // This adds to the lazily created ParameterList, so the proxy list ends up in the same
-        // order as the contract's parameters.
-        dest.ParameterList.Add(Parameter.ConvertReverseParameter(parameter));
+        foreach (var parameter in cause.Parameters)
+        {
+          // This adds to the lazily created ParameterList, so the proxy list ends up in the same
+          // order as the contract's parameters.
+          dest.ParameterList.Add(Parameter.ConvertReverseParameter(parameter));
+        }
       }
 
       return dest;
