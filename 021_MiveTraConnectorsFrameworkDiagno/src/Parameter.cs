@@ -224,13 +224,14 @@ namespace MiveTra.Connectors.Framework.Diagnose
 
         /// <summary>
         /// Several contract types (Icon, Image, Video, Unknown) collapse into Multimedia, so
-        /// converting back loses the original distinction. LocalizableText has no case and throws.
+        /// converting back loses the original distinction.
         /// </summary>
         internal static ParameterType ConvertReverseParameterType(MiveTra.Connectors.Framework.Diagnose.Contracts.ParameterType parameterType)
         {
             switch (parameterType)
             {
                 case MiveTra.Connectors.Framework.Diagnose.Contracts.ParameterType.Text: return ParameterType.Text;
+                case MiveTra.Connectors.Framework.Diagnose.Contracts.ParameterType.LocalizableText: return ParameterType.LocalizableText;
                 case MiveTra.Connectors.Framework.Diagnose.Contracts.ParameterType.Integer: return ParameterType.Integer;
                 case MiveTra.Connectors.Framework.Diagnose.Contracts.ParameterType.Decimal: return ParameterType.Decimal;
                 case MiveTra.Connectors.Framework.Diagnose.Contracts.ParameterType.Icon: return ParameterType.Multimedia;
