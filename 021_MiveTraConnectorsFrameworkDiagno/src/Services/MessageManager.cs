@@ -677,18 +677,21 @@ namespace MiveTra.Connectors.Framework.Diagnose.Services
                 // packet objects that stay in _DiagnoseMessages.
                 ChangedDiagnoseMessages(messages);
             }
+            lock (_SyncMessages)
+            {
+                foreach (var message in _DiagnoseMessages)
+                {
+                    message.StateChanges = MessageStateChanges.None;
+                }
+            }
         }
         /// <summary>
         /// The caller must hold _SyncMessages. Packets removed here keep their StateChanges, and
-        /// the ones that stay are reset to None.
+        /// the ones that stay are reset to None after the change event has been raised.
         /// </summary>
         private void RemoveNotActiveMessages()
         {
             _DiagnoseMessages.RemoveAll(message => message.NativeMessage.State == MessageState.NotActive);
-            foreach (var message in _DiagnoseMessages)
-            {
-                message.StateChanges = MessageStateChanges.None;
-            }
         }
         
         public delegate void AddJournalMessagesEventHandler(IEnumerable<Message> messages);
