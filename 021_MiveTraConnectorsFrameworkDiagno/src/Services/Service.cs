@@ -356,6 +356,7 @@ namespace MiveTra.Connectors.Framework.Diagnose.Services
 
             IEnumerable<Message> hostMessages;
             IEnumerable<string> tags;
+            CloseJournalAndStopTimer();
             // A missing start or end widens the range to DateTime.MinValue or MaxValue, so an
             // empty request reads the whole journal.
             MessageManagerInstance.ServerInstance.OnReadJournal(MessageManagerInstance.GetHostCultureAbbreviation(_CurrentCulture),
@@ -563,6 +564,12 @@ namespace MiveTra.Connectors.Framework.Diagnose.Services
             {
                 _Context.Dispose();
                 _Context = null;
+            }
+
+            if (_MessageManagerInstance != null)
+            {
+                _MessageManagerInstance.ChangedDiagnoseMessages -= MessageManagerChangedDiagnoseMessages;
+                _MessageManagerInstance.AddedJournalMessages -= RaiseNewJournalMessageChanges;
             }
 
             CloseJournalAndStopTimer();
