@@ -24,6 +24,7 @@ namespace MiveTra.Connectors.Framework.Diagnose.Services {
         result.Add(null);
 
       List<string> newTexts = new List<string>();
+      bool[] missing = new bool[textIds.Count];
       Hashtable typeCol;
       // Each level is locked on its own, so callers asking for different types or languages do not
       // block each other.
@@ -51,8 +52,10 @@ namespace MiveTra.Connectors.Framework.Diagnose.Services {
         for (int i = 0; i < textIds.Count; i++) {
           if (langCol.ContainsKey(textIds[i]))
             result[i] = (string)langCol[textIds[i]];
-          else
+          else {
             newTexts.Add(textIds[i]);
+            missing[i] = true;
+          }
         }
       }
 
@@ -68,9 +71,9 @@ namespace MiveTra.Connectors.Framework.Diagnose.Services {
         int txt = 0;
         lock (langCol) {
           for (int i = 0; i < textIds.Count; i++) {
-            // Null slots are exactly the misses, in the order newTexts was built; e.g. ids [a,b,c]
+            // Marked slots are exactly the misses, in the order newTexts was built; e.g. ids [a,b,c]
             // with only b cached give newTexts [a,c], filled into slots 0 and 2.
-            if (result[i] == null) {
+            if (missing[i]) {
               result[i] = texts[txt];
               // Skips ids another caller already added, and duplicate ids in one request.
               if (answer != null && !langCol.ContainsKey(newTexts[txt]))
