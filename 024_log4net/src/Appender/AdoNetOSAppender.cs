@@ -851,13 +851,13 @@ namespace log4net.Appender
             IDbDataParameter getLoggerIDParamKeyID = cmd.CreateParameter();
             getLoggerIDParamKeyID.ParameterName = "@getLoggerIDParamKeyID" + (cmd.Parameters.Count + 1);
             getLoggerIDParamKeyID.DbType = DbType.Int64;
-            getLoggerIDParamKeyID.SourceColumn = "[KeyID]";
+            getLoggerIDParamKeyID.SourceColumn = "[LoggerID]";
 
             IDbDataParameter getLoggerIDParamKey = cmd.CreateParameter();
             getLoggerIDParamKey.ParameterName = "@getLoggerIDParamKey" + (cmd.Parameters.Count + 1);
             getLoggerIDParamKey.DbType = DbType.String;
             getLoggerIDParamKey.Size = 4000;
-            getLoggerIDParamKey.SourceColumn = "[Key]";
+            getLoggerIDParamKey.SourceColumn = "[Logger]";
             // Regex.ToString returns only the pattern. RegexOptions such as IgnoreCase do not
             // reach the database function.
             getLoggerIDParamKey.Value = regex.ToString();
@@ -1100,7 +1100,14 @@ namespace log4net.Appender
 
                             // Filtered or blacklisted events produce no main row and no property
                             // rows.
-                            if (!this.MessageBlacklistedOrFiltered(e))
+                            if (this.MessageBlacklistedOrFiltered(e))
+                            {
+                                if (dbTran != null)
+                                {
+                                    dbTran.Rollback();
+                                }
+                            }
+                            else
                             {
                                 this.LogEvent(e, ref dbTran);
 
@@ -1348,9 +1355,9 @@ namespace log4net.Appender
         {
             // The bulk tables are reused for every event and must be emptied first; otherwise the
             // previous event's rows would be copied again.
-            m_dataTableStringRef.Rows.Clear();
-            m_dataTableTime.Rows.Clear();
-            m_dataTableNum.Rows.Clear();
+            if (m_dataTableStringRef != null) m_dataTableStringRef.Rows.Clear();
+            if (m_dataTableTime != null) m_dataTableTime.Rows.Clear();
+            if (m_dataTableNum != null) m_dataTableNum.Rows.Clear();
 
             // The count includes properties that are filtered or skipped later. An event with 16
             // properties takes the bulk path even if only 3 of them get written.
@@ -1556,9 +1563,9 @@ namespace log4net.Appender
                 }
             }
 
-            // Collected rows are written only inside a SqlTransaction on a SqlConnection. Bulk
-            // mode without transactions therefore collects rows that this method never writes.
-            if (m_dbConnection is SqlConnection && dbTran is SqlTransaction && m_bulkInsert)
+            // Collected rows are written on a SqlConnection, inside the event's SqlTransaction
+            // when there is one.
+            if (m_dbConnection is SqlConnection && m_bulkInsert)
             {
                 // CheckConstraints makes the bulk copy enforce the foreign keys and check
                 // constraints that SqlBulkCopy skips by default. A violation shows up as error 547
