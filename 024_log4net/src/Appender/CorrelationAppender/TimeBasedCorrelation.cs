@@ -91,7 +91,7 @@ namespace log4net.Appender.CorrelationAppender
                     DateTime stamp = loggingEvent.TimeStamp;
 
                     // "(null)" is log4net's text for a null value; such values are not stored.
-                    if (value.Equals("(null)") == false)
+                    if (value != null && value.Equals("(null)") == false)
                     {
                         
                         // A source value older than an already written target marks earlier output
