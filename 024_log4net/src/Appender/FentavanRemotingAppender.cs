@@ -163,8 +163,8 @@ namespace log4net.Appender
         }
 
         /// <summary>
-        /// Stops the connection test timer, releases the buffer and the attached appenders
-        /// and waits for the queued events to be sent.
+        /// Stops the connection test timer, releases the buffer, waits for the queued events
+        /// to be sent and then releases the attached appenders.
         /// </summary>
         protected override void OnClose()
         {
@@ -181,12 +181,6 @@ namespace log4net.Appender
                 // Flushing the buffer may call SendBuffer again, which adds to the queued count
                 // that is waited on below.
                 base.OnClose(); // release the entire buffer
-                //close all appenders if present, also buffers
-                if (_AppenderAttachedImpl != null)
-                {
-                    //Close attached appenders
-                    _AppenderAttachedImpl.RemoveAllAppenders(); // release all appender in the list.
-                }
             }
 
             // Wait for the work queue to become empty.  This means all events in the buffer have been 
@@ -195,6 +189,16 @@ namespace log4net.Appender
             if (!_WorkQueueEmptyEvent.WaitOne(30000, false))
             {
                 this.ErrorHandler.Error("FentavanRemotingAppender [" + Name + "] failed to send all queued events before close, in OnClose.");
+            }
+
+            lock (this)
+            {
+                //close all appenders if present, also buffers
+                if (_AppenderAttachedImpl != null)
+                {
+                    //Close attached appenders
+                    _AppenderAttachedImpl.RemoveAllAppenders(); // release all appender in the list.
+                }
             }
 
             //this fix is necessary because of some remote-problems
@@ -276,6 +280,7 @@ namespace log4net.Appender
                         eventsOutbound[i] = copiedEvent;
                     }
                 }
+                events = eventsOutbound;
 
                 // Passing lockTaken by ref means the finally block exits only a lock that was
                 // actually acquired.
