@@ -66,6 +66,8 @@ namespace log4net.Appender {
           return events.ToArray();
         } catch (Exception ex) {
           LogLog.Error("XmlReadableAppender [" + Name + "] could not ReadEvents", ex);
+          // Reopens the file so logging continues after a failed read.
+          SafeOpenFile(File, true);
         }
       }
       return null;
