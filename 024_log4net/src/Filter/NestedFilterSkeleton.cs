@@ -172,11 +172,11 @@ namespace log4net.Filter
                 NestedFilter nestedFilter = this.NestedFilterHead as NestedFilter;
 
                 #region NestedFilters configuration
-                // Every nested filter receives the same nestedFilter element set, not one element
-                // per filter; nested entries that are not NestedFilter end the walk.
+                // Each nested filter receives the nestedFilter element at its own position;
+                // nested entries that are not NestedFilter end the walk.
                 while(nestedFilter != null)
                 {
-                    var nestedElement = nestedFilterElements;
+                    var nestedElement = nestedFilterElements.Skip(nestFilterCount).Take(1);
 
                     nestedFilter.InternalConversionPattern = nestedElement;
 
