@@ -39,7 +39,7 @@ namespace log4netExt.Tests
             stamp.ActivateOptions();
             Assert.Equal(new DateTime(2020, 5, 6, 7, 8, 9), stamp.Format(e));
             stamp.DateTimeKind = FentavanTimeStampLayout.DateTimeKindEnum.unspecified;
-            Assert.Null(stamp.Format(e));
+            Assert.Equal(e.Properties["STAMP"], stamp.Format(e));
         }
     }
 }

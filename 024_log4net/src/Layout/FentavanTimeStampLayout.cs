@@ -105,8 +105,8 @@ namespace log4net.Layout {
                         // ToUniversalTime treats an Unspecified kind as local time.
                         return ((DateTime)loggingEvent.LookupProperty(m_key)).ToUniversalTime();
                     default:
-                        // unspecified and any other value give null.
-                        return null;
+                        // unspecified and any other value give the time as given.
+                        return (DateTime)value;
                 }
             }
             return null;
