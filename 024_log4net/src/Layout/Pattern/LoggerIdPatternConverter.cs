@@ -13,11 +13,14 @@ namespace log4net.Layout.Pattern {
 
     /// <summary>
     /// Writes the property stored under the per-process random key. If the event lacks that
-    /// property, the lookup yields null and nothing appears in the output.
+    /// property, the hash code of the logger name is written instead.
     /// </summary>
     protected override void Convert(TextWriter writer, LoggingEvent loggingEvent) {
-      // add the message loggerID property to the event.
-      writer.Write(loggingEvent.LookupProperty(_loggerIDPropertyName));
+      object loggerID = loggingEvent.LookupProperty(_loggerIDPropertyName);
+      if (loggerID == null) {
+        loggerID = loggingEvent.LoggerName?.GetHashCode();
+      }
+      writer.Write(loggerID);
     }
   }
 }
