@@ -193,7 +193,11 @@ namespace log4net
                     {
                         while (!shouldCreateCategory)
                         {
-                            foreach (var pc in performanceCounterCategory.GetCounters())
+                            string[] instanceNames = performanceCounterCategory.GetInstanceNames();
+                            PerformanceCounter[] existingCounters = instanceNames.Length > 0
+                                ? performanceCounterCategory.GetCounters(instanceNames[0])
+                                : performanceCounterCategory.GetCounters();
+                            foreach (var pc in existingCounters)
                             {
                                 if (pc.CounterName.Equals(counter.CounterName) && pc.CounterType != counter.CounterType)
                                 {
