@@ -32,7 +32,7 @@ namespace log4net.Update
         public override string GetAdoNetUpdateCommand(string mainLoggingTab, string openSchemaContextTab)
         {
             m_AdoUpdateCommand = m_AdoUpdateCommand.Replace(@"@mainLoggingTab", @"[" + mainLoggingTab + @"]");
-            m_AdoUpdateCommand = m_AdoUpdateCommand.Replace(@"@mainLoggingTab", @"[" + mainLoggingTab + @"]");
+            m_AdoUpdateCommand = m_AdoUpdateCommand.Replace(@"@openSchemaContextTab", @"[" + openSchemaContextTab + @"]");
             return m_AdoUpdateCommand;
         }
 
