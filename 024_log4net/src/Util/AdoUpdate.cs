@@ -64,12 +64,16 @@ namespace log4net.Util
 
                 // This will end in a valid SQL statement like the following
                 // AND ID IN ( SELECT ID FROM MainTable WHERE [ID] IN (
-                commandText += "AND ID IN ( SELECT ID FROM " + app.OSTab_Main + " WHERE [ID] IN ( ";
                 // Nested groups are built against the same command, so their parameters continue
                 // the shared @updateParamN numbering.
-                commandText += SetInternalUpdateSelectionCommand(com, nestedFilter, app);
+                string nestedCommandText = SetInternalUpdateSelectionCommand(com, nestedFilter, app);
+                if (nestedCommandText != null)
+                {
+                    commandText += "AND ID IN ( SELECT ID FROM " + app.OSTab_Main + " WHERE [ID] IN ( ";
+                    commandText += nestedCommandText;
+                    commandText += " ) )";
+                }
                 nestedFilter = nestedFilter.Next;
-                commandText += " ) )";
             }
 
             // I must work with the FilterHead because of the mapping of .NET linked list instead of an C# LinkedList. This filter linked list
@@ -77,6 +81,13 @@ namespace log4net.Util
             IFilter filters = f.FilterHead;
 
             string tempCommandText = SetInternalUpdateSelectionCommand(com, filters, app, f.FilterMode);
+            if (commandText != null)
+            {
+                // Wrapped, so an OR between the own groups cannot bind to the nested AND parts.
+                tempCommandText = string.IsNullOrEmpty(tempCommandText)
+                    ? "SELECT [ID] FROM " + app.OSTab_Main + " WHERE 1 = 1 "
+                    : "SELECT [ID] FROM " + app.OSTab_Main + " WHERE [ID] IN ( " + tempCommandText + " ) ";
+            }
             // Each nested part starts with AND, so it continues the condition produced by the
             // group's own filters.
             commandText = tempCommandText + commandText;
@@ -177,7 +188,7 @@ namespace log4net.Util
                                     {
                                         mainTabCondition += " " + cmdTextMode + " ";
                                     }
-                                    if (!layoutFilter.AcceptOnMatch && mainTabCondition != null)
+                                    if (!layoutFilter.AcceptOnMatch)
                                     {
                                         mainTabCondition += "NOT ";
                                     }
@@ -205,9 +216,10 @@ namespace log4net.Util
                             }
                             if (keyString == null)
                             {
-                                // break leaves the whole filter loop, so the remaining filters of
-                                // the chain are not processed.
-                                break;
+                                // This filter is skipped, and the loop continues with the next
+                                // filter of the chain.
+                                f = f.Next;
+                                continue;
                             }
 
                             bool useRefTable = false;
@@ -251,11 +263,14 @@ namespace log4net.Util
                                     openSchemaCondition += " " + cmdTextMode + " ";
                                 }
 
-                                if (!layoutFilter.AcceptOnMatch && openSchemaCondition != null)
+                                if (!layoutFilter.AcceptOnMatch)
                                 {
-                                    openSchemaCondition += "NOT ";
+                                    openSchemaCondition += "NOT (" + cond + ")";
                                 }
-                                openSchemaCondition += cond;
+                                else
+                                {
+                                    openSchemaCondition += cond;
+                                }
                             }
                             // An empty condition means an unknown key or no match value, and it
                             // abandons the whole chain.
@@ -277,7 +292,7 @@ namespace log4net.Util
             bool updUseSubstQuery = false;
 
             // Each non-null group becomes a SELECT [ID] subquery. Later groups are prefixed with
-            // AND [ID] IN so they narrow the first, for example "SELECT [ID] FROM M WHERE ( a )
+            // the mode and [ID] IN, so in AND mode they narrow the first, for example "SELECT [ID] FROM M WHERE ( a )
             // AND [ID] IN ( SELECT [ID] FROM M WHERE ( b ))".
             if (mainTabCondition != null)
             {
@@ -289,7 +304,7 @@ namespace log4net.Util
                 openSchemaCondition = "SELECT [ID] FROM " + app.OSTab_Main + " WHERE ( " + openSchemaCondition + ")";
                 if (updUseSubstQuery)
                 {
-                    openSchemaCondition = " AND [ID] IN ( " + openSchemaCondition + ")";
+                    openSchemaCondition = cmdTextMode + "[ID] IN ( " + openSchemaCondition + ")";
                 }
                 updUseSubstQuery = true;
             }
@@ -298,7 +313,7 @@ namespace log4net.Util
                 openSchemaStringRefCondition = "SELECT [ID] FROM " + app.OSTab_StringRef + " WHERE ( " + openSchemaStringRefCondition + ")";
                 if (updUseSubstQuery)
                 {
-                    openSchemaStringRefCondition = "AND [ID] IN ( " + openSchemaStringRefCondition + ")";
+                    openSchemaStringRefCondition = cmdTextMode + "[ID] IN ( " + openSchemaStringRefCondition + ")";
                 }
                 updUseSubstQuery = true;
             }
@@ -307,7 +322,7 @@ namespace log4net.Util
                 timeTabCondition = "SELECT [ID] FROM " + app.OSTab_Time + " WHERE ( " + timeTabCondition + ")";
                 if (updUseSubstQuery)
                 {
-                    timeTabCondition = "AND [ID] IN ( " + timeTabCondition + ")";
+                    timeTabCondition = cmdTextMode + "[ID] IN ( " + timeTabCondition + ")";
                 }
                 updUseSubstQuery = true;
             }
