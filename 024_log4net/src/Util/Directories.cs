@@ -63,7 +63,8 @@ namespace log4net.Util
             _MaR_ApplicationDataDirectory = new DirectoryInfo(LoggingDefinitions.MaRTmpUserApplicationDataDirectory);
             // Reads the registry and may create folders, so initializing the type touches both the
             // registry and the file system.
-            _MaR_ReportingConfigDirectory = new DirectoryInfo(GetReportingConfigDirectory());
+            string reportingConfigDirectoryString = GetReportingConfigDirectory();
+            _MaR_ReportingConfigDirectory = reportingConfigDirectoryString != null ? new DirectoryInfo(reportingConfigDirectoryString) : null;
 
         }
 
@@ -182,7 +183,7 @@ namespace log4net.Util
                 // ensures the sub directory of CommonApplicationData
                 FentavanLoggingDefinitions.EnsureSubFolderOfCommonAppDataForAllUsers(reportingConfigDataDirectory);
 
-                reportingConfigDataDirectoryString = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), _FentavanCommonDataPathExtension);
+                reportingConfigDataDirectoryString = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), reportingConfigDataDirectory);
                 return reportingConfigDataDirectoryString;
             }
             catch (Exception e)
