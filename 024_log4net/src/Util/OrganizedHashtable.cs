@@ -131,7 +131,7 @@ namespace log4net.Util
                     // set is being walked.
                     var remKeys = this.m_organization.Keys.Where(k => this.m_organization[k] <= minReferenzed).ToList();
 
-                    foreach (string key in remKeys)
+                    foreach (object key in remKeys)
                     {
                         // Stops inside a tie group once the limit is reached.
                         if (this.Count <= schwellwert)
