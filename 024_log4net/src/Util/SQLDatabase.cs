@@ -83,7 +83,7 @@ namespace log4net.Util
             if (connectionString == null) return null;
 
             string s = m_passwordRegex.Match(connectionString).Value;
-            s = m_equalsRegex.Replace(s, "").Trim();
+            s = s.Substring(s.IndexOf('=') + 1).Trim();
             return s;
         }
 
