@@ -147,12 +147,12 @@ namespace MiveTra.Base.Communication.Distributed
         }
         e.UseReturnValues = useReturnValues;
 
-        // ProxyIds entries are appended without a duplicate check, so a proxy can appear twice in
-        // the list and be invoked twice.
+        // ProxyIds entries are appended only when not already collected, so each proxy is invoked
+        // once.
         if (e.ProxyIds != null && e.ProxyIds.Any())
         {
           ProxyInfo[] idInstances = _ServerObjects.Values.Where(p => e.ProxyIds.Any(q => p.Proxy.InstanceId == q)).ToArray();
-          all.AddRange(idInstances);
+          all.AddRange(idInstances.Where(pi => !all.Any(p => ReferenceEquals(p, pi))).ToArray());
         }
         else
         {
