@@ -127,13 +127,19 @@ namespace MiveTra.Base.Communication.Distributed
         }
 
         /// <summary>
-        /// Scans every registration under the registry lock, taking no per-entry client lock.
+        /// Scans a snapshot of every registration, taking each entry's client lock in turn.
         /// </summary>
         public bool IsClientInstanceRegistered(Guid clientInstanceId)
         {
+            RegisteredEntry[] copy;
             lock (_RegisteredEntries)
             {
-                foreach (var re in _RegisteredEntries)
+                copy = _RegisteredEntries.ToArray();
+            }
+
+            foreach (var re in copy)
+            {
+                lock (re.ConnectedClients)
                 {
                     foreach (var cc in re.ConnectedClients)
                     {
@@ -876,9 +882,8 @@ namespace MiveTra.Base.Communication.Distributed
         }
 
         /// <summary>
-        /// Base interfaces are reached both directly and through recursion, so an event can be
-        /// listed more than once. Each duplicate adds another handler and another client call per
-        /// raise.
+        /// GetInterfaces already returns every inherited interface, so each one's events are added
+        /// once without recursing further.
         /// </summary>
         internal static void GetAllEvents(Type t, List<EventInfo> events)
         {
@@ -888,7 +893,7 @@ namespace MiveTra.Base.Communication.Distributed
             var interfaces = t.GetInterfaces();
             foreach (var ti in interfaces)
             {
-                GetAllEvents(ti, events);
+                events.AddRange(ti.GetEvents());
             }
         }
 
