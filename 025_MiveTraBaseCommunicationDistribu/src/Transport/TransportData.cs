@@ -139,7 +139,44 @@ namespace MiveTra.Base.Communication.Distributed.Transport
                         genericTypeMap[genericParameterType] = types[i];
                     }
                 }
-                else if (parameters[i].ParameterType != types[i])
+                else if (!MatchGenericType(parameters[i].ParameterType, types[i], genericTypeMap))
+                    return false;
+            }
+
+            return true;
+        }
+
+        private static bool MatchGenericType(Type parameterType, Type type, Dictionary<Type, Type> genericTypeMap)
+        {
+            if (parameterType.IsGenericParameter)
+            {
+                Type mapped;
+                if (genericTypeMap.TryGetValue(parameterType, out mapped))
+                    return mapped == type;
+                genericTypeMap[parameterType] = type;
+                return true;
+            }
+
+            if (!parameterType.ContainsGenericParameters || type == null)
+                return parameterType == type;
+
+            if (parameterType.IsArray || parameterType.IsByRef)
+                return parameterType.IsArray == type.IsArray && parameterType.IsByRef == type.IsByRef
+                       && (!parameterType.IsArray || parameterType.GetArrayRank() == type.GetArrayRank())
+                       && MatchGenericType(parameterType.GetElementType(), type.GetElementType(), genericTypeMap);
+
+            if (!parameterType.IsGenericType || !type.IsGenericType
+                || parameterType.GetGenericTypeDefinition() != type.GetGenericTypeDefinition())
+                return false;
+
+            Type[] parameterArguments = parameterType.GetGenericArguments();
+            Type[] typeArguments = type.GetGenericArguments();
+            if (parameterArguments.Length != typeArguments.Length)
+                return false;
+
+            for (int i = 0; i < parameterArguments.Length; i++)
+            {
+                if (!MatchGenericType(parameterArguments[i], typeArguments[i], genericTypeMap))
                     return false;
             }
 
