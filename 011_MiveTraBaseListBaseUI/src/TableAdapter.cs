@@ -227,21 +227,22 @@ namespace MiveTra.Base.ListBase.UI
                         }
                         finally
                         {
-                            // Count is decremented on a pool thread outside _Sync, while AddTask
-                            // increments it under the lock; the value is only a rough measure of
-                            // the queue length.
-                            --Count;
+                            // Count is decremented on a pool thread outside _Sync, so both sides
+                            // change it atomically.
+                            Interlocked.Decrement(ref _Count);
                         }
                     });
                     // fac holds the count before this task was added, so the overflow event fires
                     // only once more than _MaxElements + 1 tasks are pending.
-                    fac = Count++;
+                    fac = Interlocked.Increment(ref _Count) - 1;
                 }
                 if (fac > _MaxElements)
                     OnQueueOverflowed();
             }
 
-            public int Count { get; set; }
+            public int Count { get { return _Count; } set { _Count = value; } }
+
+            private int _Count;
 
             public void Clear()
             {

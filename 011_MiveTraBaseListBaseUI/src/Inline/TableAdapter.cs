@@ -178,11 +178,11 @@ namespace MiveTra.Base.ListBase.UI.Inline
                                 finally
                                 {
                                     // Decrement count after, so in case an exception occurs, the count is corrrect
-                                    Count--;
+                                    Interlocked.Decrement(ref _Count);
                                 }
                             });
 
-                    count = Count++;
+                    count = Interlocked.Increment(ref _Count) - 1;
                 }
                 finally
                 {
@@ -203,7 +203,9 @@ namespace MiveTra.Base.ListBase.UI.Inline
             /// <summary>
             /// Changed from the queue's continuations as well as from AddTask.
             /// </summary>
-            public int Count { get; set; }
+            public int Count { get { return _Count; } set { _Count = value; } }
+
+            private int _Count;
 
             #region Clear
 
