@@ -15,6 +15,12 @@ namespace MiveTra.Base.Communication.Distributed.Tests
         event EventHandler<ValueEventArgs> ValueChanged;
     }
 
+    public interface ICalcView : ICalc { }
+
+    public interface ICalcPanel : ICalcView { }
+
+    public class CalcPanel : Calc, ICalcPanel { }
+
     public interface ISession : IDisposable
     {
         string WhoAmI();
@@ -170,9 +176,11 @@ namespace MiveTra.Base.Communication.Distributed.Tests
         {
             var transport = new InProcessTransport();
             var calc = new Calc();
+            var panel = new CalcPanel();
             using (var server = new SipcServer())
             {
                 server.RegisterProxy<ICalc>(calc);
+                server.RegisterProxy<ICalcPanel>(panel);
                 server.Start(transport);
                 using (var client = new SipcClient(transport, true))
                 {
@@ -185,10 +193,19 @@ namespace MiveTra.Base.Communication.Distributed.Tests
                     calc.Raise(42);
                     Assert.True(WaitFor(() => { lock (received) return received.Contains(42); }));
 
+                    // an event inherited over two interface levels arrives once
+                    var panelProxy = client.CreateProxy<ICalcPanel>();
+                    Assert.True(panelProxy.WaitConnected(Timeout));
+                    var panelReceived = new List<int>();
+                    panelProxy.ServerObject.ValueChanged += (s, e) => { lock (panelReceived) panelReceived.Add(e.Value); };
+                    panel.Raise(7);
+                    Assert.True(WaitFor(() => { lock (panelReceived) return panelReceived.Count > 0; }));
+
                     proxy.ServerObject.ValueChanged -= handler;
                     calc.Raise(43);
                     Thread.Sleep(300);
                     Assert.DoesNotContain(43, received);
+                    Assert.Equal(new[] { 7 }, panelReceived);
                 }
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.InteropServices;
 using dotNETOcci;
 using dotNETOcci.Simulation;
 using MiveTra.Base.Communication.Items.Browse;
@@ -17,6 +18,13 @@ namespace MiveTra.Base.Communication.Items.Tests
     {
         public int A;
         public short B;
+    }
+
+    public class Labelled
+    {
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 4)]
+        public string Name;
+        public sbyte Delta;
     }
 
     public class WrongRecord
@@ -161,6 +169,12 @@ namespace MiveTra.Base.Communication.Items.Tests
 
             Record record = new ItemValueResult(bytes, DataQuality.Good, null, new ItemResult(null)).ConvertToInstance<Record>(true);
             Assert.Equal(0x01020304, record.A);
+
+            // a text that fills its slot, then a negative signed byte
+            ItemValueConverter<Labelled> labelledConverter = new ItemValueConverter<Labelled>();
+            Labelled labelled = labelledConverter.FromByteArray(labelledConverter.ToByteArray(new Labelled { Name = "ABCD", Delta = -1 }));
+            Assert.Equal("ABCD", labelled.Name);
+            Assert.Equal(-1, labelled.Delta);
             Assert.Throws<ArgumentException>(() => new ItemValueResult(5, DataQuality.Good, null, new ItemResult(null)).ConvertToInstance<Record>());
 
             Assert.Throws<InvalidOperationException>(() => ItemValueChecker.CheckSymbols<Record>(new Item("Rec")));

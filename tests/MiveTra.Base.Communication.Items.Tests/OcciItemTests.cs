@@ -200,6 +200,8 @@ namespace MiveTra.Base.Communication.Items.Tests
                 changes.Next(r => r.Quality == DataQuality.NotConnected);
                 Test.WaitFor(() => manager.State == ItemManagerState.Offline);
                 Assert.Equal(ResultCode.NotConnected, speed.Read().Result.ErrorCode);
+                // the cache keeps the last value without a connection
+                Assert.Equal(3, speed.Cache.Value);
 
                 _Sim.Reconnect();
                 changes.Next(r => r.Quality == DataQuality.Connected);

@@ -278,6 +278,8 @@ namespace MiveTra.Base.ListBase.Tests
                 client.ServerListTryAdd(new Tool { Name = "x" });
                 Assert.True(Wait.For(() => { lock (list.Saved) return list.Saved.Contains("restored,x"); }));
                 autoSave.Stop(true);
+                // a change after Stop is counted for the next start
+                list.AddOnServer(new Tool { Name = "y" });
             }
 
             var cyclic = new ToolList();

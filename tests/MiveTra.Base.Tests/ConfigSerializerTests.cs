@@ -75,6 +75,11 @@ namespace MiveTra.Base.Tests
             read.Main = read.Machines[0];
             links.UpdateKeys(read);
             Assert.Equal("m1", read.MainId);
+
+            // An unset optional key leaves the link empty
+            read.MainId = null;
+            links.ResolveReferences(read);
+            Assert.Null(read.Main);
         }
     }
 }

@@ -37,7 +37,7 @@ namespace MiveTra.Base.Tests
         {
             var folder = TestFolder.Create();
             var h1 = System.IO.Path.Combine(folder, "h1");
-            File.WriteAllText(h1, "header\n-----------------------------------------------------------------------\nSpeed 1200 ; max\nEND\nLater 1\n");
+            File.WriteAllText(h1, "header\n-----------------------------------------------------------------------\nSpeed 1200 ; max\nA 5 ; max -\nEND\nLater 1\n");
             var ini = System.IO.Path.Combine(folder, "machine.ini");
             File.WriteAllText(ini, "; comment\n[Axis X]\nLength = 3000\n[Spindle]\nRpm=18000\n");
 
@@ -50,6 +50,7 @@ namespace MiveTra.Base.Tests
             });
             var manager = new ConfigManager(config);
             Assert.Equal("1200", manager.GetValue("/Control/Speed"));
+            Assert.Equal("A", manager.GetXml("/Control/A[1]").DocumentElement.Name);
             Assert.Equal("3000", manager.GetValue("/Config/Machine/" + XmlConvert.EncodeLocalName("Axis X") + "/Length"));
             Assert.Equal("18000", manager.GetValue("/Config/Machine/Spindle/Rpm"));
             Assert.Throws<XmlException>(() => manager.GetValue("/Control/Speed/@unit"));

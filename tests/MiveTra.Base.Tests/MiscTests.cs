@@ -28,6 +28,7 @@ namespace MiveTra.Base.Tests
         }
         public class Hen { public Hen(Egg egg) { } }
         public class Egg { public Egg(Hen hen) { } }
+        public class Axle { public Axle(Engine left, Engine right) { Right = right; } public Engine Right; }
 
         // B7: registrations, singletons and transients, constructor arguments, and the errors
         [Fact]
@@ -43,6 +44,7 @@ namespace MiveTra.Base.Tests
             Assert.Throws<CannotInstantiateAbstractClassException>(() => locator.Resolve<AbstractPart>());
             Assert.Throws<CannotInstantiateInterfaceException>(() => locator.Resolve<IGuidGenerator>());
             Assert.Throws<CyclicDependencyException>(() => locator.Resolve<Hen>());
+            Assert.NotNull(locator.Resolve<Axle>().Right);
 
             var transient = new ServiceLocator();
             transient.Register<IEngine, Engine>(true);

@@ -27,6 +27,8 @@ namespace MiveTra.Base.Tests
         public void ConvertAndFormat()
         {
             Assert.Equal(1.0, UnitConverter.ConvertTo(25.4, Unit.LengthMillimeter, Unit.LengthInch), 9);
+            Assert.Equal(1000.0, UnitConverter.ConvertTo(1, Unit.DensityGramPerCubicCentimeter, Unit.DensityKilogramPerCubicmeter), 9);
+            Assert.Equal(5.0, UnitConverter.ConvertTo(5, Unit.DensityKilogramPerCubicmeter, Unit.DensityMilligramPerCubicCentimeter), 9);
             IUnit mm = UnitEnumHelper.ToIUnit(Unit.LengthMillimeter);
             IUnit inch = UnitEnumHelper.ToIUnit(Unit.LengthInch);
             Assert.Equal(2.0, UnitConverter.ConvertTo(50.8, mm, inch), 9);

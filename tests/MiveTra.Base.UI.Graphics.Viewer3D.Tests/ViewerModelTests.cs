@@ -53,6 +53,19 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.Tests
         }
 
         [Fact]
+        public void NestedGroupAfterAnEmptyArrayIsKept()
+        {
+            var lInner = new Component3DGroup("Inner", new TransformationCollection(), "M");
+            var lGroup = new Component3DGroup("Outer", new TransformationCollection(), "M");
+            lGroup.Subcomponents.Add(Object3DGeneratorFunctions.CreateAngularArrayComponent(NewZone(), new TransformationCollection(), new Coordinate3D(0, 0, 1), new Coordinate3D(), 0, 0, 360));
+            lGroup.Subcomponents.Add(lInner);
+
+            new Component3DGenerator().ExpandArrayToComponent3DGroup(lGroup);
+
+            Assert.Same(lInner, lGroup.Subcomponents.Single());
+        }
+
+        [Fact]
         public void ZonesWithLabelAndOffsetGetALabelInNestedGroups()
         {
             var lInner = new Component3DGroup("Inner", new TransformationCollection(), "M");

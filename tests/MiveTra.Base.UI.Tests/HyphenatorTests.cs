@@ -16,6 +16,7 @@ namespace MiveTra.Base.UI.Tests
         [InlineData("en-US", "hyphenation", "hy\u00ADphen\u00ADation")]
         [InlineData("en-GB", "hyphenation", "hy\u00ADphen\u00ADation")]
         [InlineData("de-AT", "Silbentrennung", "Sil\u00ADben\u00ADtren\u00ADnung")]
+        [InlineData("de-DE", "Silbentrennung Silbentrennungsregeln", "Sil\u00ADben\u00ADtren\u00ADnung Sil\u00ADben\u00ADtren\u00ADnungs\u00ADre\u00ADgeln")]
         public void GetString_PutsSoftHyphensAtTheBreaksOfTheLanguage(string culture, string word, string expected)
         {
             using (var hyphenator = new Hyphenator())

@@ -276,5 +276,26 @@ namespace MiveTra.Connectors.Framework.Diagnose.Tests
                 Assert.Equal(C.MessageStateChanges.Acknowledge, lMessage.StateChanges);
             }
         }
+
+        [Fact]
+        public void CachedNullTextIsATranslation()
+        {
+            using (var lServer = new DiagnoseServer("DiagNullTextTest"))
+            {
+                lServer.GetLocalizedText += (s, e) => e.LocalizedText = e.TextIds.Select(id => id == "b" ? null : "t:" + id).ToArray();
+                var lCache = new Services.TranslatorCache(lServer, new Services.MessageManager(lServer));
+                lCache.GetTranslatedText("de", LocalizedType.Message, new[] { "b" });
+                Assert.Equal(new[] { "t:a", null, "t:c" }, lCache.GetTranslatedText("de", LocalizedType.Message, new[] { "a", "b", "c" }));
+            }
+        }
+
+        [Fact]
+        public void ViewerContractsConvertBack()
+        {
+            Assert.Equal(ParameterType.LocalizableText, Parameter.ConvertReverseParameter(new C.Parameter { Id = "p1", Type = C.ParameterType.LocalizableText }).Type);
+            var lCause = Cause.ConvertReverseCauses(new[] { new C.Cause { Id = "c" } }).Single();
+            Assert.Empty(lCause.RelatedMessageIds);
+            Assert.Empty(lCause.ParameterList);
+        }
     }
 }

@@ -44,6 +44,7 @@ namespace log4netExt.Tests
             Assert.Equal("MaR", SqlDatabase.GetDataBaseFromConnectionString(cs));
             Assert.Equal("logger", SqlDatabase.GetUserNameFromConnectionString(cs));
             Assert.Equal("pw", SqlDatabase.GetPasswordFromConnectionString(cs));
+            Assert.Equal("p=w", SqlDatabase.GetPasswordFromConnectionString("Data Source=x;Password=p=w"));
 
             OrganizedHashtable cache = new OrganizedHashtable();
             cache.Add("a", 1L);
