@@ -19,7 +19,7 @@ namespace Fentavan.LaRInterop.Tests
             return LoggerManager.GetRepository(repository).GetAppenders().OfType<MemoryAppender>().Single().GetEvents();
         }
 
-        // L21: the COM classes as plain .NET calls: logging with context objects and arrays, reporting, old dates shifted
+        // the COM classes as plain .NET calls: logging with context objects and arrays, reporting, old dates shifted
         [Fact]
         public void LoggingAndReportingThroughComClasses()
         {

@@ -32,7 +32,7 @@ namespace Fentavan.Logging.Tests
             return LoggerManager.GetRepository(logging.RepositoryName).GetAppenders().OfType<MemoryAppender>().Single().GetEvents();
         }
 
-        // L18: one repository per app/instance, watched, repeat calls reload the first file, context values, unit-test output, shutdown
+        // one repository per app/instance, watched, repeat calls reload the first file, context values, unit-test output, shutdown
         [Fact]
         public void ConfigureAndWatch_ContextValuesAndShutdown()
         {
@@ -73,7 +73,7 @@ namespace Fentavan.Logging.Tests
             Assert.Single(memory.GetEvents());
         }
 
-        // L19: loggers taken before configuration drop calls and write once configured; six levels, bags, formats, checks
+        // loggers taken before configuration drop calls and write once configured; six levels, bags, formats, checks
         [Fact]
         public void Loggers_BeforeAndAfterConfiguration()
         {

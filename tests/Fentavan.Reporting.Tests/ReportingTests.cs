@@ -18,7 +18,7 @@ namespace Fentavan.Reporting.Tests
             "<appender name='mem' type='log4net.Appender.MemoryAppender' />" +
             "<root><level value='" + level + "' /><appender-ref ref='file' /><appender-ref ref='mem' /></root></log4net>";
 
-        // L20: configure from <app>_<inst>_reporting.config, report a bag at REPORT with reporting context values, watch for changes, shut down
+        // configure from <app>_<inst>_reporting.config, report a bag at REPORT with reporting context values, watch for changes, shut down
         [Fact]
         public void ReportContextBag_WatchAndShutdown()
         {

@@ -6,7 +6,7 @@ namespace Fentavan.Tests
 {
     public class LaRTests
     {
-        // L17: the case-insensitive context bag, thread/global properties and repository naming
+        // the case-insensitive context bag, thread/global properties and repository naming
         [Fact]
         public void ContextBagPropertiesAndRepositoryNames()
         {

@@ -95,7 +95,7 @@ namespace MiveTra.Base.Communication.Distributed.Tests
             return true;
         }
 
-        // S1: a call through the proxy runs on the server instance; a server exception is rethrown
+        // a call through the proxy runs on the server instance; a server exception is rethrown
         // at the caller; Stop disconnects.
         [Fact]
         public void RpcThroughProxy()
@@ -130,7 +130,7 @@ namespace MiveTra.Base.Communication.Distributed.Tests
             }
         }
 
-        // S2: the server calls back all, a specific client and a specific proxy.
+        // the server calls back all, a specific client and a specific proxy.
         [Fact]
         public void ServerToClientCallbacks()
         {
@@ -163,14 +163,14 @@ namespace MiveTra.Base.Communication.Distributed.Tests
                 Assert.True(WaitFor(() => { lock (clientEvents) return clientEvents.Contains(false); }));
                 Assert.Contains(true, clientEvents);
 
-                // S5: a known but disconnected client or proxy cannot be called directly.
+                // a known but disconnected client or proxy cannot be called directly.
                 var left = callbackProxy.Clients.Single();
                 Assert.Throws<ClientNotFoundException>(() => callbackProxy.Clients.CallDirect(left).Notify("late"));
                 Assert.Throws<ProxyNotFoundException>(() => callbackProxy.ClientProxyIds.CallDirect(callbackProxy.ClientProxyIds.Single()).Notify("late"));
             }
         }
 
-        // S3: an event raised by the server instance reaches the handler added on the proxy.
+        // an event raised by the server instance reaches the handler added on the proxy.
         [Fact]
         public void EventForwarding()
         {
@@ -210,7 +210,7 @@ namespace MiveTra.Base.Communication.Distributed.Tests
             }
         }
 
-        // S4: one instance per client, disposed when the client leaves; the call context carries the
+        // one instance per client, disposed when the client leaves; the call context carries the
         // client, the proxy id and the client information.
         [Fact]
         public void PerClientInstancesAndCallContext()
@@ -253,7 +253,7 @@ namespace MiveTra.Base.Communication.Distributed.Tests
             }
         }
 
-        // S5: registration rules, connect errors reported to the proxy and calls that cannot be made.
+        // registration rules, connect errors reported to the proxy and calls that cannot be made.
         [Fact]
         public void RulesAndErrorPaths()
         {

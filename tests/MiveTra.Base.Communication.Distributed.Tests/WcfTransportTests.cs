@@ -17,7 +17,7 @@ namespace MiveTra.Base.Communication.Distributed.Tests
             return port;
         }
 
-        // S6: the WCF transport on 127.0.0.1, host address and client search set through the
+        // the WCF transport on 127.0.0.1, host address and client search set through the
         // transport's own hooks; calls and callbacks pass the net.tcp session.
         [Fact]
         public void CallsAndCallbacksOverLoopback()

@@ -30,7 +30,7 @@ namespace MiveTra.Base.Communication.Items.Tests
             + "</LogicalItems></Controller></Config>";
 
         [Fact]
-        public void I1_LoadBuildsFlatItemTreeWithProviderPrefixAndExpandsArrays()
+        public void LoadBuildsFlatItemTreeWithProviderPrefixAndExpandsArrays()
         {
             // the item config file as a program mounts it: an XmlProvider in the ConfigManager's tree
             string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "items_" + Guid.NewGuid().ToString("N") + ".xml");

@@ -30,7 +30,7 @@ namespace MiveTra.Base.Communication.Items.Tests
         }
 
         [Fact]
-        public void I10_SubscribeAcknowledgeAndReadHistory()
+        public void SubscribeAcknowledgeAndReadHistory()
         {
             SimulatedOcciServer sim = SimulatedOcci.DefineServer(Test.Host, _Server);
             sim.DefineEventType(1, "Overheat");

@@ -64,7 +64,7 @@ namespace MiveTra.Base.Communication.Items.Tests
         }
 
         [Fact]
-        public void I6_ItemToPropertyMapping()
+        public void ItemToPropertyMapping()
         {
             SimulatedOcciServer sim = DefineServer(OCCI_BYTE_ORDER.OCCI_BO_LITTLE, new byte[6]);
             Machine machine = new Machine();
@@ -109,7 +109,7 @@ namespace MiveTra.Base.Communication.Items.Tests
         }
 
         [Fact]
-        public void I7_BrowseSymbols()
+        public void BrowseSymbols()
         {
             DefineServer(OCCI_BYTE_ORDER.OCCI_BO_LITTLE, new byte[6]);
             using (ItemManager manager = CreateManager())
@@ -130,7 +130,7 @@ namespace MiveTra.Base.Communication.Items.Tests
         }
 
         [Fact]
-        public void I8_CheckSymbolsAndConvertBlobOfBothByteOrders()
+        public void CheckSymbolsAndConvertBlobOfBothByteOrders()
         {
             foreach (OCCI_BYTE_ORDER byteOrder in new[] { OCCI_BYTE_ORDER.OCCI_BO_LITTLE, OCCI_BYTE_ORDER.OCCI_BO_BIG })
             {

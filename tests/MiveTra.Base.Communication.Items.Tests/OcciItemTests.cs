@@ -33,7 +33,7 @@ namespace MiveTra.Base.Communication.Items.Tests
         }
 
         [Fact]
-        public void I2_ItemLifecycle()
+        public void ItemLifecycle()
         {
             using (ItemManager manager = CreateManager())
             using (Item item = new Item("Speed"))
@@ -72,7 +72,7 @@ namespace MiveTra.Base.Communication.Items.Tests
         }
 
         [Fact]
-        public void I3_ReadWriteOneItem()
+        public void ReadWriteOneItem()
         {
             using (ItemManager manager = CreateManager())
             using (Item speed = new Item("Speed"))
@@ -116,7 +116,7 @@ namespace MiveTra.Base.Communication.Items.Tests
         }
 
         [Fact]
-        public void I9_ConfiguredConversionIsAppliedOnReadAndWrite()
+        public void ConfiguredConversionIsAppliedOnReadAndWrite()
         {
             using (ItemManager manager = CreateManager())
             using (Item scaled = new Item("Scaled"))
@@ -135,7 +135,7 @@ namespace MiveTra.Base.Communication.Items.Tests
         }
 
         [Fact]
-        public void I9_ValueTheConversionCannotConvertGivesAnErrorResult()
+        public void ValueTheConversionCannotConvertGivesAnErrorResult()
         {
             using (ItemManager manager = CreateManager())
             using (Item scaled = new Item("Scaled"))
@@ -156,7 +156,7 @@ namespace MiveTra.Base.Communication.Items.Tests
         }
 
         [Fact]
-        public void I4_ChangeNotificationsGroupedByRateAndMarshalled()
+        public void ChangeNotificationsGroupedByRateAndMarshalled()
         {
             using (ItemManager manager = CreateManager())
             using (Item speed = new Item("Speed", true, 15))
@@ -185,7 +185,7 @@ namespace MiveTra.Base.Communication.Items.Tests
         }
 
         [Fact]
-        public void I5_ConnectionStateFollowsServer()
+        public void ConnectionStateFollowsServer()
         {
             using (ItemManager manager = CreateManager())
             using (Item speed = new Item("Speed", true, 10))
@@ -235,7 +235,7 @@ namespace MiveTra.Base.Communication.Items.Tests
         }
 
         [Fact]
-        public void I11_ChangeAutoUpdateSwitchesDataChanges()
+        public void ChangeAutoUpdateSwitchesDataChanges()
         {
             using (ItemManager manager = CreateManager())
             using (Item speed = new Item("Speed", false, 10))

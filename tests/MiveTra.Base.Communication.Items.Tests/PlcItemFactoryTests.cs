@@ -35,7 +35,7 @@ namespace MiveTra.Base.Communication.Items.Tests
         }
 
         [Fact]
-        public void I2_I3_LifecycleReadWrite()
+        public void LifecycleReadWrite()
         {
             using (ItemManager manager = CreateManager())
             using (Item level = new Item("Level"))
@@ -80,7 +80,7 @@ namespace MiveTra.Base.Communication.Items.Tests
         }
 
         [Fact]
-        public void I4_I5_I11_ChangesStateAndAutoUpdate()
+        public void ChangesStateAndAutoUpdate()
         {
             using (ItemManager manager = CreateManager())
             using (Item level = new Item("Level", true, 50))

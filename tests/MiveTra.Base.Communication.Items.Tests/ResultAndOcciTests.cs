@@ -10,7 +10,7 @@ namespace MiveTra.Base.Communication.Items.Tests
     public class ResultAndOcciTests
     {
         [Fact]
-        public void I12_ResultTypes()
+        public void ResultTypes()
         {
             ItemResults results = new ItemResults(new[] { new ItemResult(null), new ItemResult(null, ResultCode.NotConnected, "down") });
             Assert.True(results.HasErrors);
@@ -39,7 +39,7 @@ namespace MiveTra.Base.Communication.Items.Tests
         }
 
         [Fact]
-        public void I13_OcciValueVocabulary()
+        public void OcciValueVocabulary()
         {
             OCCI_BLOB blob = new OCCI_BLOB { data = new byte[] { 1, 2 }, byte_order = OCCI_BYTE_ORDER.OCCI_BO_BIG };
             OCCI_VALUE value = new OCCI_VALUE { datatype = OCCI_DATATYPE.OCCI_DT_BLOB_ARRAY, value = new[] { blob } };
@@ -61,7 +61,7 @@ namespace MiveTra.Base.Communication.Items.Tests
         }
 
         [Fact]
-        public void I14_SimulatedServerAsTheOcciProviderUsesIt()
+        public void SimulatedServerAsTheOcciProviderUsesIt()
         {
             string server = Test.UniqueName("srv");
             SimulatedOcciServer sim = SimulatedOcci.DefineServer(Test.Host, server);

@@ -11,7 +11,7 @@ namespace MiveTra.Base.ListBase.Tests
 {
     public class ListTests
     {
-        // S7: the columns come from the [Parameter] properties, the view and the entry types from the
+        // the columns come from the [Parameter] properties, the view and the entry types from the
         // list; the client receives them with the list config.
         [Fact]
         public void DefineServerList()
@@ -43,7 +43,7 @@ namespace MiveTra.Base.ListBase.Tests
             }
         }
 
-        // S8: values through the configs (property or additional parameter, with conversion) and the
+        // values through the configs (property or additional parameter, with conversion) and the
         // localisation keys, also as the client gets them localized by the server.
         [Fact]
         public void ParameterValuesAndLocalizationKeys()
@@ -84,7 +84,7 @@ namespace MiveTra.Base.ListBase.Tests
             }
         }
 
-        // S9: a client manager started before the server connects once the server starts; a list
+        // a client manager started before the server connects once the server starts; a list
         // registered later is loaded; unregistering and disposing disconnect.
         [Fact]
         public void InProcessHosting()
@@ -122,7 +122,7 @@ namespace MiveTra.Base.ListBase.Tests
             }
         }
 
-        // S10: the client asks, the server changes and notifies all active clients; the requests
+        // the client asks, the server changes and notifies all active clients; the requests
         // return what the server stored; errors arrive as ServerException.
         [Fact]
         public void ClientListWork()
@@ -202,7 +202,7 @@ namespace MiveTra.Base.ListBase.Tests
             return host.List.Entries.Select(p => p.Name).ToArray();
         }
 
-        // S11: pessimistic row locks: all or nothing, enforced on modify/remove, visible to the other
+        // pessimistic row locks: all or nothing, enforced on modify/remove, visible to the other
         // clients, taken over by force, freed by unlock and when the holder leaves.
         [Fact]
         public void RowLocking()
@@ -245,7 +245,7 @@ namespace MiveTra.Base.ListBase.Tests
             }
         }
 
-        // S11: without a locking mode every lock succeeds and nothing is enforced.
+        // without a locking mode every lock succeeds and nothing is enforced.
         [Fact]
         public void NoLockingMode()
         {
@@ -261,7 +261,7 @@ namespace MiveTra.Base.ListBase.Tests
             }
         }
 
-        // S12: the auto-save manager restores on start and saves after changes.
+        // the auto-save manager restores on start and saves after changes.
         [Fact]
         public void AutoSave()
         {

@@ -25,7 +25,7 @@ namespace MiveTra.Base.ListBase.Tests
             return client;
         }
 
-        // S13: lists over SIPC on one in-process transport, a client manager with its own SIPC client
+        // lists over SIPC on one in-process transport, a client manager with its own SIPC client
         // and one on an assigned client; modifications reach the other client batched.
         [Fact]
         public void ListsOverSipcWithBatching()

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace MiveTra.Base.Parser.Tests
 {
-    /// <summary>P8: the language rules and error paths of the formula engine, through the wrapper.</summary>
+    /// <summary>The language rules and error paths of the formula engine, through the wrapper.</summary>
     public class EngineRulesTests
     {
         private static int Run(string formula, out DiverseWrapper result, Action<SParserWrapper> setup = null)

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace MiveTra.Base.Parser.Tests
 {
-    /// <summary>P1-P6: the parser as a program uses it.</summary>
+    /// <summary>The parser as a program uses it.</summary>
     public class ParserTests
     {
         private class Provider : IVariableListProvider
@@ -38,7 +38,7 @@ namespace MiveTra.Base.Parser.Tests
         }
 
         [Fact]
-        public void P1_ParseEvaluatesToValueOrReportsTheError()
+        public void ParseEvaluatesToValueOrReportsTheError()
         {
             Provider lProvider;
             using (Parser lParser = NewParser(out lProvider))
@@ -68,7 +68,7 @@ namespace MiveTra.Base.Parser.Tests
         }
 
         [Fact]
-        public void P2_SyntaxCheckOnlyEvaluatesNothing()
+        public void SyntaxCheckOnlyEvaluatesNothing()
         {
             Provider lProvider;
             using (Parser lParser = NewParser(out lProvider))
@@ -82,7 +82,7 @@ namespace MiveTra.Base.Parser.Tests
         }
 
         [Fact]
-        public void P3_ParseTreeShowsNodesAndSubResults()
+        public void ParseTreeShowsNodesAndSubResults()
         {
             Provider lProvider;
             using (Parser lParser = NewParser(out lProvider))
@@ -109,7 +109,7 @@ namespace MiveTra.Base.Parser.Tests
         }
 
         [Fact]
-        public void P4_VariablesComeFromTheProvider()
+        public void VariablesComeFromTheProvider()
         {
             using (Parser lParser = new Parser())
             {
@@ -129,7 +129,7 @@ namespace MiveTra.Base.Parser.Tests
         }
 
         [Fact]
-        public void P5_TuningSettingsTakeEffect()
+        public void TuningSettingsTakeEffect()
         {
             Provider lProvider;
             using (Parser lParser = NewParser(out lProvider))

@@ -37,7 +37,7 @@ namespace MiveTra.Base.Parser.Tests
         }
     }
 
-    /// <summary>P7: the wrapper used directly.</summary>
+    /// <summary>The wrapper used directly.</summary>
     public class WrapperTests
     {
         [Fact]

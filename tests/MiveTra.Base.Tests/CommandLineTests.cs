@@ -20,7 +20,7 @@ namespace MiveTra.Base.Tests
             public string File { get; set; }
         }
 
-        // B8: -name, /name, -name=value and -name:value; names ignore case; errors are reported,
+        // -name, /name, -name=value and -name:value; names ignore case; errors are reported,
         // the other arguments still assigned
         [Fact]
         public void ParseAndReport()

@@ -49,7 +49,7 @@ namespace MiveTra.Base.Tests
   <pd:Element Name='Machine'><pd:Attribute Name='Id' ValueType='StringValue'/></pd:Element>
 </pd:DocumentDescription>";
 
-        // B4: a typed config file is written through the config engine and read back, with its
+        // a typed config file is written through the config engine and read back, with its
         // Global node; LinkManager resolves the link by id and writes the id back
         [Fact]
         public void WriteReadAndLinks()

@@ -9,7 +9,7 @@ namespace MiveTra.Base.Tests
 {
     public class ConfigTests
     {
-        // B2: the config tree as the program builds it reads the shipped BaseConfig.xml through the
+        // the config tree as the program builds it reads the shipped BaseConfig.xml through the
         // config engine and BaseConfig.xml.xslt; ConfigSystem.xml gives the same provider
         [Fact]
         public void ShippedBaseConfigAndConfigSystem()
@@ -30,7 +30,7 @@ namespace MiveTra.Base.Tests
             Assert.Equal("21.5", fromFile.GetValue("/Config/Software/Base/Screen/@Diagonal"));
         }
 
-        // B2: H1 and INI providers in one tree; a changed file is read again (cache miss), an
+        // H1 and INI providers in one tree; a changed file is read again (cache miss), an
         // unknown path throws, a missing config file is a fatal error
         [Fact]
         public void H1AndIniProvidersAndCache()
@@ -67,7 +67,7 @@ namespace MiveTra.Base.Tests
             Assert.Single(errors.Messages);
         }
 
-        // B3: texts of the XLIFF side files, by culture with fallback to the main language
+        // texts of the XLIFF side files, by culture with fallback to the main language
         [Fact]
         public void LocalizedTexts()
         {

@@ -10,7 +10,7 @@ namespace MiveTra.Base.Tests
 {
     public class LoggingTests
     {
-        // B1 + L22: Init from a file, typed and extended loggers, the context logger's bag, the
+        // Init from a file, typed and extended loggers, the context logger's bag, the
         // Debug(params object[]) form
         [Fact]
         public void InitGetLoggerAndContextLogger()

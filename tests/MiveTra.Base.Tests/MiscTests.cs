@@ -30,7 +30,7 @@ namespace MiveTra.Base.Tests
         public class Egg { public Egg(Hen hen) { } }
         public class Axle { public Axle(Engine left, Engine right) { Right = right; } public Engine Right; }
 
-        // B7: registrations, singletons and transients, constructor arguments, and the errors
+        // registrations, singletons and transients, constructor arguments, and the errors
         [Fact]
         public void ServiceLocatorResolves()
         {
@@ -51,7 +51,7 @@ namespace MiveTra.Base.Tests
             Assert.NotSame(transient.Resolve<IEngine>(), transient.Resolve<IEngine>());
         }
 
-        // B13: a console exit signals EndEvent; B14: under Mono the receiver is inert
+        // a console exit signals EndEvent; under Mono the receiver is inert
         [Fact]
         public void ConsoleExitAndWindowMessages()
         {
@@ -65,7 +65,7 @@ namespace MiveTra.Base.Tests
             receiver.RegisterMessage(0x400);
         }
 
-        // B16: random and time-sequential GUIDs
+        // random and time-sequential GUIDs
         [Fact]
         public void GuidGenerators()
         {
@@ -76,7 +76,7 @@ namespace MiveTra.Base.Tests
             Assert.Equal(3, guids.Distinct().Count());
         }
 
-        // B17: tolerant conversions, generic TryTo, languages and secure strings
+        // tolerant conversions, generic TryTo, languages and secure strings
         [Fact]
         public void Converters()
         {
@@ -93,7 +93,7 @@ namespace MiveTra.Base.Tests
             Assert.True(secure.SecureStringEqual("geheim"));
         }
 
-        // B18: ordered calls run in order; an exception goes to the exception action; overflow is raised
+        // ordered calls run in order; an exception goes to the exception action; overflow is raised
         [Fact]
         public void OrderedCallbacks()
         {

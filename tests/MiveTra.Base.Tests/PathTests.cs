@@ -8,7 +8,7 @@ namespace MiveTra.Base.Tests
 {
     public class PathTests
     {
-        // B9: developer mode derives every folder from the exe folder
+        // developer mode derives every folder from the exe folder
         [Fact]
         public void DeveloperModeFolders()
         {

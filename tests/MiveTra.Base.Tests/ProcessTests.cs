@@ -8,7 +8,7 @@ namespace MiveTra.Base.Tests
 {
     public class ProcessTests
     {
-        // B11: start a hidden process, wait for it, and terminate every process of a name
+        // start a hidden process, wait for it, and terminate every process of a name
         [Fact]
         public void StartAndTerminate()
         {
@@ -27,7 +27,7 @@ namespace MiveTra.Base.Tests
             Assert.False(ProcessManager.StartProcess(sleep + "x", null, null, StartupAppearance.Hidden, 0, out id));
         }
 
-        // B12: the second instance finds the first, hands it its arguments
+        // the second instance finds the first, hands it its arguments
         [Fact]
         public void SingleInstanceNotifies()
         {

@@ -8,7 +8,7 @@ namespace MiveTra.Base.Tests
 {
     public class SettingsTests
     {
-        // B5: global and application settings per scope, persisted and read back, notifications,
+        // global and application settings per scope, persisted and read back, notifications,
         // the query interface, and a change made by another writer is merged before writing
         [Fact]
         public void GlobalAndApplicationSettings()

@@ -22,7 +22,7 @@ namespace MiveTra.Base.Tests
             public event EventHandler<UnitSystemChangedEventArgs> SystemChanged { add { } remove { } }
         }
 
-        // B6: conversion by enum and by IUnit, display values through a unit manager, format strings
+        // conversion by enum and by IUnit, display values through a unit manager, format strings
         [Fact]
         public void ConvertAndFormat()
         {
@@ -56,7 +56,7 @@ namespace MiveTra.Base.Tests
             Assert.Equal(30.0, UnitConverter.ConvertTo(3, custom, mm));
         }
 
-        // B6: inch fractions are shown in 1/64 and parsed back
+        // inch fractions are shown in 1/64 and parsed back
         [Fact]
         public void FractionInch()
         {

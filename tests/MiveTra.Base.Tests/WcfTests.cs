@@ -78,7 +78,7 @@ namespace MiveTra.Base.Tests
             public void Pong(string text) { Text = text; Got.Set(); }
         }
 
-        // B19 + B20 (+B18 callbacks): a host on net.tcp://127.0.0.1 with the default binding and
+        // a host on net.tcp://127.0.0.1 with the default binding and
         // behaviours; a duplex ClientProxy found by its known address; remote debug data
         [Fact]
         public void HostAndClientProxy()
@@ -130,7 +130,7 @@ namespace MiveTra.Base.Tests
             }
         }
 
-        // B19: a request-reply service with StatisticBehavior (as the list and SIPC hosts add it)
+        // a request-reply service with StatisticBehavior (as the list and SIPC hosts add it)
         // answers; Mono hands its dispatch inspectors a null channel
         [Fact]
         public void StatisticBehaviorLetsRequestReplyCallsThrough()

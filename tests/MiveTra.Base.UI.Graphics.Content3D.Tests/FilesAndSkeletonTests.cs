@@ -9,7 +9,7 @@ using Xunit;
 
 namespace MiveTra.Base.UI.Graphics.Content3D.Tests
 {
-    /// <summary>G2 model-file lookup, G4 CAD skeleton.</summary>
+    /// <summary>Model-file lookup, CAD skeleton.</summary>
     public class FilesAndSkeletonTests
     {
         [Fact]

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace MiveTra.Base.UI.Graphics.Content3D.Tests
 {
-    /// <summary>G1 scene model and machine XML, G3 naming/parsing/building.</summary>
+    /// <summary>Scene model and machine XML, naming/parsing/building.</summary>
     public class SceneModelTests
     {
         [Fact]

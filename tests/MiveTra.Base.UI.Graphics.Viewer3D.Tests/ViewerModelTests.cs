@@ -13,7 +13,7 @@ using Xunit;
 
 namespace MiveTra.Base.UI.Graphics.Viewer3D.Tests
 {
-    /// <summary>G5 array and label expansion, G6 viewer settings, G7 machine loading (no WPF type is touched).</summary>
+    /// <summary>Array and label expansion, viewer settings, machine loading (no WPF type is touched).</summary>
     public class ViewerModelTests
     {
         private static CircularZone NewZone()

@@ -11,7 +11,7 @@ using Xunit;
 namespace MiveTra.Base.UI.HelpSystem.Tests
 {
     /// <summary>
-    /// U11: help key lookup, the file-name and folder rules, and the launch fallback. The tests
+    /// Help key lookup, the file-name and folder rules, and the launch fallback. The tests
     /// set environment variables, so they share one class (xunit runs a class sequentially).
     /// </summary>
     public sealed class PdfHelpViewerTests : IDisposable

@@ -7,7 +7,7 @@ using Xunit;
 namespace MiveTra.Base.UI.Tests
 {
     /// <summary>
-    /// U6: soft hyphens from the embedded dictionaries (through stubs/NHunspell).
+    /// Soft hyphens from the embedded dictionaries (through stubs/NHunspell).
     /// </summary>
     public class HyphenatorTests
     {

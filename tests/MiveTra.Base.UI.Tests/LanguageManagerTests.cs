@@ -11,7 +11,7 @@ using Xunit;
 namespace MiveTra.Base.UI.Tests
 {
     /// <summary>
-    /// U5: LanguageManager and its resources; U7: the thread slots of UIAdjustments.
+    /// LanguageManager and its resources; the thread slots of UIAdjustments.
     /// Under Mono no ResourceManager can be created for MiveTra.Base.UI (its ThemeInfo attribute
     /// names PresentationFramework), so the embedded texts are read with a ResourceReader here.
     /// </summary>

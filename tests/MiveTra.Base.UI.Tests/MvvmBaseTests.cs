@@ -7,7 +7,7 @@ using Xunit;
 namespace MiveTra.Base.UI.Tests
 {
     /// <summary>
-    /// U10: NotifyPropertyChangedBase, RelayCommand, RelayEditCommand, DispatcherWrapper.
+    /// NotifyPropertyChangedBase, RelayCommand, RelayEditCommand, DispatcherWrapper.
     /// </summary>
     public class MvvmBaseTests
     {

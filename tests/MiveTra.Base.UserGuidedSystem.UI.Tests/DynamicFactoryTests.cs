@@ -15,7 +15,7 @@ namespace MiveTra.Base.UserGuidedSystem.UI.Tests
 {
     public class DynamicFactoryTests
     {
-        // U15: one shared factory per column count; rows compiled once, 15 + 10·n properties that
+        // one shared factory per column count; rows compiled once, 15 + 10·n properties that
         // raise PropertyChanged, the enum DataType stored in its int property as the view model does
         [Fact]
         public void RowTypeIsCompiledOnceAndRaisesPropertyChanged()

@@ -83,7 +83,7 @@ namespace MiveTra.Connectors.WoodScout.Tests
                 Assert.Equal("Saw_1", lDisplay.Shown[0].ArchitectureObjectInstanceName);
                 Assert.Equal(DiagnoseSourceCategory.Error, lDisplay.Shown[0].Category);
 
-                // F12: nameId, then the text of the culture (or the neutral one), #n# filled
+                // nameId, then the text of the culture (or the neutral one), #n# filled
                 Assert.Equal("Säge A klemmt bei 3 mm", Text(lDisplay.Shown[0], "de-DE"));
                 Assert.Equal("Saw A jammed at 3 mm", Text(lDisplay.Shown[0], "en-US"));
                 Assert.Equal("Door open", Text(lDisplay.Shown[1], "de-DE"));

@@ -11,9 +11,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper.Tests
     {
         private const string Machine = "<Machine Name='M1' Speed='2' Count='3' Active='true' Color='Red'><Axis Id='X'/><Axis Id='Y'/></Machine>";
 
-        // C1: the XmlHelper.LoadFile path: Read, Validate, Valid, export.
+        // the XmlHelper.LoadFile path: Read, Validate, Valid, export.
         [Fact]
-        public void C1_ReadsValidatesAndExportsAFileWithoutDescriptions()
+        public void ReadsValidatesAndExportsAFileWithoutDescriptions()
         {
             using (var f = new Fixture(false))
             {
@@ -34,9 +34,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper.Tests
             }
         }
 
-        // C2: the XmlHelper.SaveFile path: description, import of serializer output, generate, write, read back.
+        // the XmlHelper.SaveFile path: description, import of serializer output, generate, write, read back.
         [Fact]
-        public void C2_ImportsGeneratesWritesAndReadsBack()
+        public void ImportsGeneratesWritesAndReadsBack()
         {
             using (var f = new Fixture())
             {
@@ -62,9 +62,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper.Tests
             }
         }
 
-        // C3: errors raised by the engine.
+        // errors raised by the engine.
         [Fact]
-        public void C3_RaisesConfigExceptionsWithErrors()
+        public void RaisesConfigExceptionsWithErrors()
         {
             using (var f = new Fixture(false))
             {
@@ -85,9 +85,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper.Tests
             }
         }
 
-        // C4: tree editing through appendable descriptions.
+        // tree editing through appendable descriptions.
         [Fact]
-        public void C4_EditsTheTree()
+        public void EditsTheTree()
         {
             using (var f = new Fixture(true, Machine))
             {
@@ -121,9 +121,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper.Tests
             }
         }
 
-        // C5: typed attributes by value type.
+        // typed attributes by value type.
         [Fact]
-        public void C5_GetsAndSetsTypedValues()
+        public void GetsAndSetsTypedValues()
         {
             using (var f = new Fixture(true, Machine))
             {
@@ -160,9 +160,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper.Tests
             }
         }
 
-        // C6: description queries.
+        // description queries.
         [Fact]
-        public void C6_AnswersDescriptionQueries()
+        public void AnswersDescriptionQueries()
         {
             using (var f = new Fixture())
             {
@@ -189,9 +189,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper.Tests
             }
         }
 
-        // C7: XPath selection and XPath creation.
+        // XPath selection and XPath creation.
         [Fact]
-        public void C7_SelectsByXPath()
+        public void SelectsByXPath()
         {
             using (var f = new Fixture(true, Machine))
             {
@@ -209,9 +209,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper.Tests
             }
         }
 
-        // C8: NLS texts and the XLIFF side files.
+        // NLS texts and the XLIFF side files.
         [Fact]
-        public void C8_WritesAndReadsXliffSideFiles()
+        public void WritesAndReadsXliffSideFiles()
         {
             using (var f = new Fixture(false, "<Config/>"))
             {
@@ -240,9 +240,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper.Tests
             }
         }
 
-        // C9: metadata, also through a write and read.
+        // metadata, also through a write and read.
         [Fact]
-        public void C9_StoresMetaData()
+        public void StoresMetaData()
         {
             using (var f = new Fixture(false, "<Config><Item/></Config>"))
             {
@@ -264,9 +264,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper.Tests
             }
         }
 
-        // C10: header and versions.
+        // header and versions.
         [Fact]
-        public void C10_KeepsHeaderAndVersion()
+        public void KeepsHeaderAndVersion()
         {
             using (var f = new Fixture(false, "<Config/>"))
             {
@@ -285,9 +285,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper.Tests
             }
         }
 
-        // C11: undo and redo over several edit kinds.
+        // undo and redo over several edit kinds.
         [Fact]
-        public void C11_UndoesAndRedoesEdits()
+        public void UndoesAndRedoesEdits()
         {
             using (var f = new Fixture(true, Machine))
             {
@@ -318,9 +318,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper.Tests
             }
         }
 
-        // C12: change log and comments.
+        // change log and comments.
         [Fact]
-        public void C12_LogsChangesAndComments()
+        public void LogsChangesAndComments()
         {
             using (var f = new Fixture(true, Machine))
             {
@@ -352,9 +352,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper.Tests
             }
         }
 
-        // C13: recording sets, played back from a file on another manager.
+        // recording sets, played back from a file on another manager.
         [Fact]
-        public void C13_RecordsAndPlaysEdits()
+        public void RecordsAndPlaysEdits()
         {
             using (var f = new Fixture(true, Machine))
             {
@@ -383,9 +383,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper.Tests
             }
         }
 
-        // C14: copy, cut and paste of document parts.
+        // copy, cut and paste of document parts.
         [Fact]
-        public void C14_CopiesCutsAndPastes()
+        public void CopiesCutsAndPastes()
         {
             using (var f = new Fixture(true, Machine))
             {
@@ -410,9 +410,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper.Tests
             }
         }
 
-        // C15: link attributes.
+        // link attributes.
         [Fact]
-        public void C15_ResolvesLinks()
+        public void ResolvesLinks()
         {
             using (var f = new Fixture(true, Machine))
             {
@@ -430,9 +430,9 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper.Tests
             }
         }
 
-        // C16: NLS checks.
+        // NLS checks.
         [Fact]
-        public void C16_ChecksNlsTexts()
+        public void ChecksNlsTexts()
         {
             using (var f = new Fixture(true, Machine))
             {

@@ -6,7 +6,7 @@ using Xunit;
 namespace RenraTo.MakeST.UI.Tests
 {
     /// <summary>
-    /// M5: database column names and their display names.
+    /// Database column names and their display names.
     /// </summary>
     public class ColumnNameTests
     {

@@ -12,7 +12,7 @@ using Xunit;
 namespace RenraTo.MakeST.UI.Tests
 {
     /// <summary>
-    /// M9: the export writers given rows, and the report time range.
+    /// The export writers given rows, and the report time range.
     /// </summary>
     public class ExportWriterTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 namespace RenraTo.MakeST.UI.Tests
 {
     /// <summary>
-    /// M6: the field moves of the file screen and the lookup of the procedure script.
+    /// The field moves of the file screen and the lookup of the procedure script.
     /// </summary>
     public class FileScreenTests
     {

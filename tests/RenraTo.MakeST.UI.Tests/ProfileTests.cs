@@ -9,7 +9,7 @@ using Xunit;
 namespace RenraTo.MakeST.UI.Tests
 {
     /// <summary>
-    /// M3 the profile file and M4 profile switching through the four screens.
+    /// The profile file and profile switching through the four screens.
     /// </summary>
     public class ProfileTests
     {

@@ -27,7 +27,7 @@ namespace log4netExt.Tests
             "<layout type='log4net.Layout.PatternLayout'><conversionPattern value='%level %message%newline' /></layout></appender>" +
             "<root><level value='ALL' /><appender-ref ref='roll' /></root>";
 
-        // L5: rolling file written (no Fentavan log folder on this machine: File is kept); Monitored drops writes under ExclusiveLock
+        // rolling file written (no Fentavan log folder on this machine: File is kept); Monitored drops writes under ExclusiveLock
         [Fact]
         public void RollingFile_WritesUnlessMonitoredUnderExclusiveLock()
         {
@@ -44,7 +44,7 @@ namespace log4netExt.Tests
             Assert.False(File.Exists(monitoredFile) && File.ReadAllText(monitoredFile).Length > 0);
         }
 
-        // L6: events written as XML are read back (with level and properties) and the file is emptied
+        // events written as XML are read back (with level and properties) and the file is emptied
         [Fact]
         public void XmlReadableAppender_ReadsEventsBackAndEmptiesFile()
         {
@@ -72,7 +72,7 @@ namespace log4netExt.Tests
             hierarchy.Shutdown();
         }
 
-        // L7: events go through a .NET Remoting sink on 127.0.0.1 into the server's repository, filtered properties stripped
+        // events go through a .NET Remoting sink on 127.0.0.1 into the server's repository, filtered properties stripped
         [Fact]
         public void Remoting_SendsFilteredEventsToServerRepository()
         {
@@ -95,7 +95,7 @@ namespace log4netExt.Tests
             });
         }
 
-        // L7: events the failover appender holds are sent first, filtered and host-prefixed like the current ones
+        // events the failover appender holds are sent first, filtered and host-prefixed like the current ones
         [Fact]
         public void Remoting_SendsStoredFailoverEventsFiltered()
         {

@@ -7,7 +7,7 @@ namespace log4netExt.Tests
 {
     public class ContextTests
     {
-        // L4: context bag; thread and global properties stored under upper-cased keys reach events
+        // context bag; thread and global properties stored under upper-cased keys reach events
         [Fact]
         public void ContextBagAndUpperCasedThreadAndGlobalProperties()
         {

@@ -6,7 +6,7 @@ namespace log4netExt.Tests
 {
     public class DefinitionsTests
     {
-        // L15: machine definitions from the (emulated) registry and the environment
+        // machine definitions from the (emulated) registry and the environment
         [Fact]
         public void LoggingDefinitions_FromRegistryAndEnvironment()
         {

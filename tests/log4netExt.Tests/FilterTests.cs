@@ -23,7 +23,7 @@ namespace log4netExt.Tests
 
     public class FilterTests
     {
-        // L8: message blacklist, OR message filter tree with an inverted branch, property filter and property blacklist on a copy
+        // message blacklist, OR message filter tree with an inverted branch, property filter and property blacklist on a copy
         [Fact]
         public void FilteredAppender_DropsAndStripsByConfiguredFilters()
         {
@@ -62,7 +62,7 @@ namespace log4netExt.Tests
             Assert.False(kept.Properties.Contains("TMP"));
         }
 
-        // L8: a property blacklist with more keys than the event has still strips the listed ones
+        // a property blacklist with more keys than the event has still strips the listed ones
         [Fact]
         public void PropertyBlacklist_LongerThanEventKeys_Strips()
         {
@@ -81,7 +81,7 @@ namespace log4netExt.Tests
             Assert.Equal("k", capture.Sent.Single().Properties["KEEP"]);
         }
 
-        // L8: a layout filter inside a property filter decides on the copy (which keeps the repository)
+        // a layout filter inside a property filter decides on the copy (which keeps the repository)
         [Fact]
         public void PropertyFilter_WithLayoutFilter_StripsMatchedProperty()
         {
@@ -102,7 +102,7 @@ namespace log4netExt.Tests
             Assert.Equal("k", capture.Sent.Single().Properties["KEEP"]);
         }
 
-        // L8: AND tree, inversion, and the layout filter matching on layout output
+        // AND tree, inversion, and the layout filter matching on layout output
         [Fact]
         public void NestedFilter_AndModeInversionAndLayoutMatch()
         {

@@ -13,7 +13,7 @@ namespace log4netExt.Tests
 {
     public class HierarchyTests
     {
-        // L1: upper-cased names, REPORT level, loggers a new configuration no longer names are reset
+        // upper-cased names, REPORT level, loggers a new configuration no longer names are reset
         [Fact]
         public void Hierarchy_UpperCasesNames_KnowsReport_ResetsUnusedLoggers()
         {
@@ -38,7 +38,7 @@ namespace log4netExt.Tests
             Assert.DoesNotContain(logger, hierarchy.GetXmlConfiguredLoggers());
         }
 
-        // L2: a watched file is reloaded after a change and ConfigurationChanged is raised; remote loggers register once
+        // a watched file is reloaded after a change and ConfigurationChanged is raised; remote loggers register once
         [Fact]
         public void ConfigureAndWatch_ReloadsChangedFile_AndRegistersLoggersOnce()
         {
@@ -63,7 +63,7 @@ namespace log4netExt.Tests
             Assert.Equal(new object[] { "REMOTE.LOGGER" }, hierarchy.RegisteredLogger.ToArray());
         }
 
-        // L3: property bag and repository properties reach the event (bag wins); Trace and REPORT levels
+        // property bag and repository properties reach the event (bag wins); Trace and REPORT levels
         [Fact]
         public void LogWithPropertyBag_AndReport()
         {
@@ -95,7 +95,7 @@ namespace log4netExt.Tests
             Assert.True(ReportLogManager.GetLogger(hierarchy.Name, "rep").IsReportEnabled);
         }
 
-        // L3: the 1-, 2- and 3-argument format forms of the ILog carry the repository properties too
+        // the 1-, 2- and 3-argument format forms of the ILog carry the repository properties too
         [Fact]
         public void FormatForms_CarryRepositoryProperties()
         {

@@ -21,7 +21,7 @@ namespace log4netExt.Tests
             return e;
         }
 
-        // L16: %propertyFiltered{regex}, %utcdate{PROPERTY} and the time stamp layout
+        // %propertyFiltered{regex}, %utcdate{PROPERTY} and the time stamp layout
         [Fact]
         public void ExtraLayoutsAndConverters()
         {

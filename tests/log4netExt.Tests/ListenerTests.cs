@@ -20,7 +20,7 @@ namespace log4netExt.Tests
 
     public class ListenerTests
     {
-        // L13: a <listener> in a logger bridges a TraceSource into the logger; a reload does not add it twice
+        // a <listener> in a logger bridges a TraceSource into the logger; a reload does not add it twice
         [Fact]
         public void TraceSourceListener_BridgesTraceSourceOncePerConfiguration()
         {
@@ -47,7 +47,7 @@ namespace log4netExt.Tests
             Assert.Empty(Repo.Memory(hierarchy).GetEvents());
         }
 
-        // L13: a trace without args (how .NET's TraceInformation(string) calls; Mono's is empty) is logged as it is
+        // a trace without args (how .NET's TraceInformation(string) calls; Mono's is empty) is logged as it is
         [Fact]
         public void TraceSourceListener_LogsMessageWithoutArgs()
         {
@@ -60,7 +60,7 @@ namespace log4netExt.Tests
             Assert.Equal("as {is}", Repo.Memory(hierarchy).GetEvents().Single().RenderedMessage);
         }
 
-        // L13: the trace file keeps appending and is started anew once it reaches its size limit
+        // the trace file keeps appending and is started anew once it reaches its size limit
         [Fact]
         public void LimitedFileSizeTraceListener_AppendsAndStaysUnderLimit()
         {
@@ -76,7 +76,7 @@ namespace log4netExt.Tests
             Assert.True(new FileInfo(file).Length <= 1024);
         }
 
-        // L12: unit-test console output is attached to root and non-additive configured loggers only, and detached again
+        // unit-test console output is attached to root and non-additive configured loggers only, and detached again
         [Fact]
         public void UnitTestAppender_AttachAndDetach()
         {

@@ -12,7 +12,7 @@ namespace log4netExt.Tests
 {
     public class OpenSchemaTests
     {
-        // L10: default parameters, the OverrideParameters rule and table names
+        // default parameters, the OverrideParameters rule and table names
         [Fact]
         public void AdoNetOSAppender_ParametersAndTableNames()
         {
@@ -35,7 +35,7 @@ namespace log4netExt.Tests
             Assert.Equal("Log", SqlDatabase.GetLoggingTabName("OS_Log_Main"));
         }
 
-        // L10: connection-string parsing, id cache trimming and parameter values on a command without connection
+        // connection-string parsing, id cache trimming and parameter values on a command without connection
         [Fact]
         public void ConnectionStringCacheAndParameterValues()
         {
