@@ -1,5 +1,5 @@
 // Stand-in for the native OCCI client library: the four enums, the native record layouts and the
-// native half of OCCI_VALUE that the managed wrapper (026_dotNETOcci) compiles against. Nothing in
+// native half of OCCI_VALUE that the managed wrapper (dotNETOcci) compiles against. Nothing in
 // the simulated library hands native records around, so the set/get methods are never called.
 using System;
 

@@ -7,7 +7,7 @@ using Xunit;
 namespace RenraTo.MakeST.UI.Tests
 {
     /// <summary>
-    /// The switches of MakeST through 008's parser, as App's constructor parses them.
+    /// The switches of MakeST through MiveTra.Base's parser, as App's constructor parses them.
     /// </summary>
     public class CommandLineTests
     {

@@ -14,7 +14,7 @@ using Xunit;
 namespace RenraTo.MakeST.UI.Tests
 {
     /// <summary>
-    /// Points 008's Path at a temp folder before its type initialiser runs (once per process).
+    /// Points MiveTra.Base's Path at a temp folder before its type initialiser runs (once per process).
     /// </summary>
     internal static class TestEnvironment
     {
