@@ -70,10 +70,24 @@ namespace log4netExt.Tests
             listener.WriteLine("one");
             listener.WriteLine("two");
             Assert.Equal(new[] { "one", "two" }, File.ReadAllLines(file));
+            listener.IndentLevel = 1;
+            listener.Write("three");
+            listener.IndentLevel = 0;
+            listener.WriteLine("");
+            Assert.Equal("    three", File.ReadAllLines(file)[2]);
             for (int i = 0; i < 100; i++)
                 listener.WriteLine(new string('x', 30));
             listener.Close();
             Assert.True(new FileInfo(file).Length <= 1024);
+            // the full file is rolled into the backups, no line is lost
+            Assert.Equal(103, new[] { file, file + ".1", file + ".2" }.Sum(f => File.ReadAllLines(f).Length));
+
+            // a writer handed in stays open over several messages
+            StringWriter writer = new StringWriter();
+            LimitedFileSizeTraceListener writerListener = new LimitedFileSizeTraceListener(writer);
+            writerListener.WriteLine("a");
+            writerListener.WriteLine("b");
+            Assert.Equal("a" + Environment.NewLine + "b" + Environment.NewLine, writer.ToString());
         }
 
         // unit-test console output is attached to root and non-additive configured loggers only, and detached again

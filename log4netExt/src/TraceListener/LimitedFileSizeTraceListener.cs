@@ -136,8 +136,8 @@ namespace log4net.TraceListener
 				throw new ArgumentNullException("stream");
 			}
 
-            // This writer is closed by the first Write or WriteLine through ReleaseWriter; after
-            // that only a listener with a file name can reopen.
+            // Kept open across writes; only writers that the listener opened on its file are
+            // released after each message.
             _Writer = new StreamWriter(stream);
         }
 
@@ -184,7 +184,12 @@ namespace log4net.TraceListener
 						WriteIndent();
 					}
 
-					_Writer.Write(message);
+					// WriteIndent writes through Write, which releases the writer, so it is
+					// ensured again.
+					if (EnsureWriter())
+					{
+						_Writer.Write(message);
+					}
 			}
             // Closing after every message releases the file for other readers and roll renames, at
             // the cost of one open per write.
@@ -230,6 +235,10 @@ namespace log4net.TraceListener
 
         internal void ReleaseWriter()
         {
+            if (!_StreamBuildInternally)
+            {
+                return;
+            }
             _Stream = null;
             if (_Writer != null)
             {
@@ -265,8 +274,12 @@ namespace log4net.TraceListener
                     try
                     {
                         FileInfo check = new FileInfo(basePath);
-                        // A file already at or over the limit is truncated by FileMode.Create
-                        // instead of being reopened.
+                        // A file already at or over the limit is rolled into the backups first and
+                        // then started anew by FileMode.Create.
+                        if (check.Exists && check.Length >= MaxLogFileSize)
+                        {
+                            RollOverRenameFiles(basePath);
+                        }
                         FileMode mode = check.Exists == true && check.Length < MaxLogFileSize ? FileMode.Append : FileMode.Create;
                         // FileShare.ReadWrite lets other processes keep reading or writing the log
                         // while it is open.
