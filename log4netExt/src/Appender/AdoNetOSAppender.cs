@@ -63,6 +63,8 @@ namespace log4net.Appender
 
         private string m_connectionString;
         private string m_connectionType;
+        private string m_fallbackUserName;
+        private string m_fallbackPassword;
         private string m_commandInsert_OSMain;
         private string m_commandInsert_OSLoggerID;
         private string m_commandInsert_OSKeyID; 
@@ -124,6 +126,24 @@ namespace log4net.Appender
         {
             get { return m_connectionString; }
             set { m_connectionString = value; }
+        }
+
+        /// <summary>
+        /// Gets or sets the account that checks whether the database exists when the account of
+        /// the connection string cannot. Without it no second check is made.
+        /// </summary>
+        public string FallbackUserName
+        {
+            get { return m_fallbackUserName; }
+            set { m_fallbackUserName = value; }
+        }
+
+        /// <summary>
+        /// Sets the password of <see cref="FallbackUserName"/>.
+        /// </summary>
+        public string FallbackPassword
+        {
+            set { m_fallbackPassword = value; }
         }
 
         /// <summary>
@@ -1696,9 +1716,9 @@ namespace log4net.Appender
 
         private void TestDatabaseExist()
         {
-            if (!TestDatabaseExist(SqlDatabase.GetUserNameFromConnectionString(m_connectionString), SqlDatabase.GetPasswordFromConnectionString(m_connectionString)))
+            if (!TestDatabaseExist(SqlDatabase.GetUserNameFromConnectionString(m_connectionString), SqlDatabase.GetPasswordFromConnectionString(m_connectionString)) && !string.IsNullOrEmpty(m_fallbackUserName))
             {
-                TestDatabaseExist("sa", "SA_PASSWORD_PLACEHOLDER");
+                TestDatabaseExist(m_fallbackUserName, m_fallbackPassword);
             }
         }
 
@@ -1742,7 +1762,7 @@ namespace log4net.Appender
                 }
                 catch (Exception ex)
                 {
-                    if (!userName.Equals("sa") && password.Equals("SA_PASSWORD_PLACEHOLDER"))
+                    if (!userName.Equals(m_fallbackUserName) && password.Equals(m_fallbackPassword))
                     {
                         // we were not successful with the normal connectionstr
                         LogLog.Debug("Could not check existing databases from server [" + ServerName + "]", ex);
