@@ -123,8 +123,9 @@ namespace MiveTra.Base
             {
               if (stream != null)
                 stream.Dispose();
+              // Released on a failed write too, so the watcher is not left with an abandoned mutex.
+              silentWakeup.ReleaseMutex();
             }
-            silentWakeup.ReleaseMutex();
           }
         }
         return true;

@@ -39,18 +39,21 @@ namespace MiveTra.Base.Tests
                 var got = new ManualResetEvent(false);
                 first.NotifyMe += (s, e) => { received.AddRange(e.Args); got.Set(); };
 
-                bool otherRunning = false, notified = false;
+                bool otherRunning = false, notified = false, tooLong = false;
                 var thread = new Thread(() =>
                 {
                     using (var second = new SingleInstance(name))
                     {
                         otherRunning = second.IsAnyOtherInstanceRunning();
+                        // arguments too long for the shared block fail, and the next notification still arrives
+                        try { second.NotifyOtherInstance(new[] { new string('x', 5000) }); } catch (Exception) { tooLong = true; }
                         notified = second.NotifyOtherInstance(new[] { "-open", "a.txt" });
                     }
                 });
                 thread.Start();
                 thread.Join();
                 Assert.True(otherRunning);
+                Assert.True(tooLong);
                 Assert.True(notified);
                 Assert.True(got.WaitOne(5000));
                 Assert.Equal(new[] { "-open", "a.txt" }, received);
