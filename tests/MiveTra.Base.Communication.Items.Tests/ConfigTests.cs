@@ -45,6 +45,10 @@ namespace MiveTra.Base.Communication.Items.Tests
             Assert.Equal("x10", config.ItemConfigDictionary["Machine.Speed"].Conversion);
             Assert.Equal(10, ((ConversionByFactor)config.Conversions.Single()).Factor);
             Assert.Equal("Overheat", config.OcciEventGroups.Single().OcciEventSubscriptions.Single().EventNames.Single());
+            ProviderParameter parameter = (ProviderParameter)new System.Xml.Serialization.XmlSerializer(typeof(ProviderParameter))
+                .Deserialize(new System.IO.StringReader("<ProviderParameter rack=\"1\"><Slot>2</Slot></ProviderParameter>"));
+            Assert.Equal("1", parameter.Attributes.Single().Value);
+            Assert.Equal("2", parameter.Nodes.Single().InnerText);
 
             Assert.True(config.ExpandItemArray("Machine.Pos#", 3));
             Assert.False(config.ItemConfigDictionary.ContainsKey("Machine.Pos#"));

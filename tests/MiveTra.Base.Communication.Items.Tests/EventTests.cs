@@ -135,6 +135,8 @@ namespace MiveTra.Base.Communication.Items.Tests
                 IOcciEventData data = Next();
                 Assert.Equal(id, data.EventId);
                 Assert.Equal(1000, data.Severity);
+                sim.RaiseEvent(7, OCCI_EVENT.OCCI_EVENT_CATEGORY_ALARM, OCCI_SEVERITY.OCCI_SEVERITY_EMERGENCY, "burning");
+                Assert.True(Next().Severity > data.Severity);
             }
         }
     }

@@ -22,6 +22,6 @@ namespace MiveTra.Base.Communication.Items.Config {
         /// </summary>
         [SuppressMessage("Microsoft.Performance", "CA1819:PropertiesShouldNotReturnArrays")]
         [XmlAnyAttribute]
-        public XmlElement[] Attributes { get; set; }
+        public XmlAttribute[] Attributes { get; set; }
     }
 }

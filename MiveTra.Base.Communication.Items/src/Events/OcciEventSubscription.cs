@@ -302,17 +302,15 @@ namespace MiveTra.Base.Communication.Items.Events
             }
 
             /// <summary>
-            /// Emergency maps to 0 rather than the highest number, so the numeric order does not
-            /// follow the OCCI order at that end. For example, Alert gives 1000, Warning 400 and
-            /// Emergency 0. Any other severity throws, which aborts the whole batch being
-            /// converted.
+            /// The numbers rise in steps of 200 with the OCCI order, from Notice 200 to Emergency
+            /// 1200. Any other severity throws, which aborts the whole batch being converted.
             /// </summary>
             private static ushort ConvertSeverity(OCCI_SEVERITY occiSeverity)
             {
                 switch (occiSeverity)
                 {
                     case OCCI_SEVERITY.OCCI_SEVERITY_EMERGENCY:
-                        return 0;
+                        return 1200;
                     case OCCI_SEVERITY.OCCI_SEVERITY_ALERT:
                         return 1000;
                     case OCCI_SEVERITY.OCCI_SEVERITY_CRITICAL:
