@@ -303,6 +303,8 @@ namespace MiveTra.Base.UI.HelpSystem
                     {
                         string message = String.Format(CultureInfo.InvariantCulture, "Failed to show help document {0}", helpDocumentFullFileName);
                         HelpViewer.Logger.Error(message, exFallback);
+                        // The process never started; the next launch creates a fresh one.
+                        this._HelpProcess = null;
                         return false;
                     }
                 }

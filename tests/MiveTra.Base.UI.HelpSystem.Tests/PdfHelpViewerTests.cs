@@ -144,6 +144,7 @@ namespace MiveTra.Base.UI.HelpSystem.Tests
             using (var viewer = new PdfHelpViewer(null, "no-such-pdf-viewer.exe", "no-such-generic-viewer.exe"))
             {
                 Assert.False(viewer.LaunchViewer(_Root, "Drilling", _Root));
+                Assert.False(viewer.LaunchViewer(_Root, "Drilling", _Root));
             }
         }
     }
