@@ -253,7 +253,7 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 		}
 		public virtual IDocument Current
 		{
-			get;
+			get { unsafe { return Wrap.Document(global::MiveTra.RenneTo.Config.Library.Native.Item(this._containerRef, this._index) as global::MiveTra.RenneTo.Config.Library.CfgDocument); } }
 		}
 		object IEnumerator.Current
 		{
@@ -305,7 +305,7 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 		}
 		public virtual IDocumentDescription Current
 		{
-			get;
+			get { unsafe { return Wrap.DocumentDescription(global::MiveTra.RenneTo.Config.Library.Native.Item(this._containerRef, this._index) as global::MiveTra.RenneTo.Config.Library.CfgDocumentDescription); } }
 		}
 		object IEnumerator.Current
 		{
@@ -357,7 +357,7 @@ namespace MiveTra.RenneTo.Config.DotNetWrapper
 		}
 		public virtual INlsTextError Current
 		{
-			get;
+			get { unsafe { return Wrap.NlsTextError(global::MiveTra.RenneTo.Config.Library.Native.Item(this._containerRef, this._index) as global::MiveTra.RenneTo.Config.Library.CfgNlsTextError); } }
 		}
 		object IEnumerator.Current
 		{
