@@ -144,8 +144,8 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.ControlContent {
                 // container's set of active drop zones during the loop.
                 List<KeyValuePair<Object3D, IAssignable>> dropClones = visualObjectContainer.GetActiveDropZonesClone().ToList();
 
-                // Every active drop zone receives the same loaded component, and its
-                // transformations are added again for each zone.
+                // Every active drop zone receives the same loaded component, placed by that zone's
+                // transformations alone.
                 foreach (KeyValuePair<Object3D, IAssignable> dropZone in dropClones) {
                     // for all activated spindels
                     GeneratedCircularZone circularZone = dropZone.Key as GeneratedCircularZone;
@@ -209,12 +209,14 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.ControlContent {
             // with a frame diameter of 1 or more is enlarged by 1000 first and then placed. For
             // example, a part 0.05 units long becomes 50 units long before the zone's offset is
             // applied.
+            // The zone's transformations go into a copy, and the component's own list is put back
+            // after mapping, so the next zone starts from the component's own transformations.
+            TransformationCollection ownTransformations = loadedComponent.TransformationGroup;
+            loadedComponent.TransformationGroup = new TransformationCollection();
+            loadedComponent.TransformationGroup.AddRange(ownTransformations);
             if (circularZone.FrameDiameter >= 1)
             {
                 ScaleTransform scaleTransform = new ScaleTransform(new Coordinate3D(1000, 1000, 1000));
-                // TransformationGroup is changed on the passed component itself, so each repeated
-                // call for the same component adds another scale and another set of zone
-                // transformations.
                 loadedComponent.TransformationGroup.Add(scaleTransform);
             }
 
@@ -229,6 +231,7 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.ControlContent {
             loadedComponent.ParentName = circularZone.ParentName;
             loadedComponent.Layer = circularZone.Layer.Name;
             Collection<Object3D> returnObjects = modelToVisualObjectMapper.GetModelObjects(loadedComponent);
+            loadedComponent.TransformationGroup = ownTransformations;
 
             // AssignedItemName only changes when the mapper produced objects; otherwise the zone
             // keeps its previous name.

@@ -453,27 +453,21 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.Helper
         {
             double jointLength = GetLinearJointLength(linearJoint);
             double moveIncrement = 1;
-            // Each test can overwrite the result of the previous one, so the last test that passes
-            // decides. With length 50 the /10 test gives 1 and the final test fails (5 is not
-            // greater than 10), so the result is 1. With length 150 the final test passes (15 >
-            // 10), so the result is 0.01. In effect, lengths up to 100 give 1 and longer ones give
-            // 0.01.
+            // The first test that passes decides, so longer joints get larger steps: over 1000
+            // gives 100, over 100 gives 10, and every shorter joint gives 1.
             if (Math.Abs(jointLength / 1000) > 1)
             {
                 moveIncrement = 100;
             }
-
-            if (Math.Abs(jointLength / 100) > 1)
+            else if (Math.Abs(jointLength / 100) > 1)
             {
                 moveIncrement = 10;
             }
-
-            if (Math.Abs(jointLength / 10) > 1)
+            else if (Math.Abs(jointLength / 10) > 1)
             {
                 moveIncrement = 1;
             }
-
-            if (Math.Abs(jointLength * 0.1) > 10)
+            else if (Math.Abs(jointLength * 0.1) > 10)
             {
                 moveIncrement = 0.01;
             }

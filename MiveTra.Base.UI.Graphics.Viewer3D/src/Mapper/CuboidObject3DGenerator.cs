@@ -37,20 +37,22 @@ namespace MiveTra.Base.UI.Graphics.Viewer3D.Mapper
         /// <returns></returns>
         private static Object3D ConvertCuboidToObject3D(CuboidComponent cuboid, IEnumerable<Transformation> transformationGroup)
         {
-            // The supplied transformations are added to the cuboid itself, which changes it. The
-            // Contains check stops repeated generation from adding the same transformation twice.
+            // A copy is used so the cuboid's own transformation list does not grow with parent
+            // transformations on repeated generation.
+            var transformations = new TransformationCollection();
+            transformations.AddRange(cuboid.TransformationGroup);
             foreach (var transformation in transformationGroup)
             {
-                if (!cuboid.TransformationGroup.Contains(transformation))
+                if (!transformations.Contains(transformation))
                 {
-                    cuboid.TransformationGroup.Add(transformation);
+                    transformations.Add(transformation);
                 }
             }
-            // The transform is built from the cuboid's full list, its own transformations followed
-            // by any added ones, in that order.
+            // The transform is built from the cuboid's own transformations followed by the
+            // supplied ones, in that order.
             var cuboidObject3D = new GeneratedCuboidObject3D(
                 Helper.TransformationHelper.ConvertModelTransformationsToTransform3DGroup(
-                    cuboid.TransformationGroup), cuboid);
+                    transformations), cuboid);
             // Content is loaded before the object is returned, so the caller receives an object
             // that is ready to display.
             cuboidObject3D.LoadContent();
