@@ -129,12 +129,11 @@ namespace log4net.Appender
         }
 
         /// <summary>
-        /// Gets or sets the account that checks whether the database exists when the account of
+        /// Sets the account that checks whether the database exists when the account of
         /// the connection string cannot. Without it no second check is made.
         /// </summary>
         public string FallbackUserName
         {
-            get { return m_fallbackUserName; }
             set { m_fallbackUserName = value; }
         }
 
